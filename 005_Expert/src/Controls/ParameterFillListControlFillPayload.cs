@@ -1,0 +1,23 @@
+using System;
+using ExpertModels.Mail;
+using ExpertModels.Metrology;
+using ExpertModels.Parameters;
+using ExpertModels.Parameters.Enums;
+using Microsoft.Data.SqlClient;
+using System.Windows.Forms;
+using Expert;
+using DevExpress.XtraGrid.Views.Grid;
+using DevExpress.XtraEditors;
+using DevExpress.Utils;
+using DevExpress.Utils.Extensions;
+
+namespace Expert.Controls;
+/// <summary>
+/// Both values are nullable, so a payload may carry a date, a view, both or neither; readers must
+/// handle null.
+/// </summary>
+public class ParameterFillListControlFillPayload
+{
+    public DateTime? Dated { get; set; }
+    public ParameterView? ParameterView { get; set; }
+}

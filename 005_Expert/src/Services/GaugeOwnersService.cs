@@ -1,0 +1,10 @@
+using ExpertModels.Laboratory;
+
+namespace Expert.Services;
+
+/// <summary>
+/// Движения владельца.
+/// </summary>
+public class GaugeOwnersService : RegisterCrudService<GaugeOwnerModel>
+{
+}

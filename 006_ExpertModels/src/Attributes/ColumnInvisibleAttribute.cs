@@ -1,0 +1,12 @@
+using System;
+
+namespace ExpertModels.Attributes;
+
+/// <summary>
+/// Passing false keeps the column visible.
+/// </summary>
+[AttributeUsage(AttributeTargets.Property)]
+public class ColumnInvisibleAttribute(bool columnInvisible = true) : Attribute
+{
+    public bool ColumnInvisible { get; set; } = columnInvisible;
+}

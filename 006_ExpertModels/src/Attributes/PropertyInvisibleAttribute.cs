@@ -1,0 +1,12 @@
+using System;
+
+namespace ExpertModels.Attributes;
+
+/// <summary>
+/// Passing false keeps the property visible.
+/// </summary>
+[AttributeUsage(AttributeTargets.Property)]
+public class PropertyInvisibleAttribute(bool propertyInvisible = true) : Attribute
+{
+    public bool PropertyInvisible { get; set; } = propertyInvisible;
+}
