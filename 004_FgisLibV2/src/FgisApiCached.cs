@@ -25,7 +25,7 @@ public class FgisApiCached
 
     public string? GetCacheStatistics()
     {
-        var stats = _cache.GetCurrentStatistics();
+        var stats = (_cache as MemoryCache)?.GetCurrentStatistics();
         if (stats != null)
         {
             return $"CurrentEntryCount={stats.CurrentEntryCount}, CurrentEstimatedSize={stats.CurrentEstimatedSize}, TotalHits={stats.TotalHits}, TotalMisses={stats.TotalMisses}";

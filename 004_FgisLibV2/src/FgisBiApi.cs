@@ -2,7 +2,6 @@
 
 using FgisLibV2.Models;
 using FgisLibV2.Models.Bi;
-using FgisLibV2.Models.Fgis;
 using FgisLibV2.Models.Nsi;
 using FgisLibV2.Models.Nsi.Address;
 using FgisLibV2.Models.Protocol;

@@ -15,6 +15,10 @@ namespace FgisLibV2.Models
     {
         public event PropertyChangedEventHandler? PropertyChanged;
 
+        protected void OnPropertyChanged(string propertyName) => OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
+
+        protected void OnPropertyChanged(PropertyChangedEventArgs args) => PropertyChanged?.Invoke(this, args);
+
         [Display(Name = "#")]
         [JsonProperty("id")]
         public int Id { get; set; }

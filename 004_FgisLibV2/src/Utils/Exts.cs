@@ -7,6 +7,11 @@ namespace FgisLibV2.Utils
     public static class Exts
     {
         /// <summary>
+        /// The JSON name of the property <paramref name="propertyName"/> of <paramref name="type"/>.
+        /// </summary>
+        public static string GetJsonProperty(this string propertyName, Type type) => type.GetJsonProperty(propertyName);
+
+        /// <summary>
         /// Returns the JSON name a property serialises under, falling back to the CLR name when no
         /// JsonProperty name is set. Throws for a missing or non-public property.
         /// </summary>

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
-using FgisLibV2.Models.Attributes;
 
 namespace FgisLibV2.Models.Bi;
 

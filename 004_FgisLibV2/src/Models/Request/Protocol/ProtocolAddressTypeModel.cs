@@ -1,4 +1,3 @@
-using FgisLibV2.Models.FgisExchange.OrgData;
 using Newtonsoft.Json;
 
 namespace FgisLibV2.Models.Request.Protocol;
