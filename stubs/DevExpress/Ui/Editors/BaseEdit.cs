@@ -1,0 +1,326 @@
+// Stand-in for XtraEditors BaseEdit/TextEdit/ButtonEdit/PopupBaseEdit/MemoEdit: a Control hosting a WinForms editor, with a bindable EditValue.
+using System.ComponentModel;
+using DevExpress.XtraEditors.Controls;
+using DevExpress.XtraEditors.Repository;
+
+namespace DevExpress.XtraEditors
+{
+    /// <summary>Base of the editors: EditValue (bindable through DataBindings, EditValueChanged raised on every change),
+    /// EditValueChanging before a user change, Properties holding the settings and events.</summary>
+    public class BaseEdit : Control
+    {
+        private RepositoryItem _properties;
+        private object _value;
+        private System.Windows.Forms.Timer _buffer;
+        private ChangingEventArgs _pending;
+        protected bool Updating;
+
+        public BaseEdit()
+        {
+            SetStyle(ControlStyles.Selectable, false);
+            Size = new Size(100, 20);
+        }
+
+        protected virtual RepositoryItem CreateProperties() => new RepositoryItem();
+
+        [Browsable(false)]
+        public RepositoryItem Properties => _properties ?? SetProperties(CreateProperties());
+
+        internal RepositoryItem SetProperties(RepositoryItem item)
+        {
+            if (_properties != null) _properties.PropertiesChanged -= OnPropertiesChanged;
+            _properties = item;
+            item.PropertiesChanged += OnPropertiesChanged;
+            OnPropertiesChanged(item, EventArgs.Empty);
+            return item;
+        }
+
+        private void OnPropertiesChanged(object sender, EventArgs e)
+        {
+            Updating = true;
+            try { ApplyProperties(); ShowValue(); }
+            finally { Updating = false; }
+        }
+
+        /// <summary>Puts the settings on the hosted control.</summary>
+        protected virtual void ApplyProperties() { }
+        /// <summary>Shows the current EditValue in the hosted control.</summary>
+        protected virtual void ShowValue() { }
+
+        public object MenuManager { get; set; }
+        public object StyleController { get; set; }
+        public string ToolTip { get; set; }
+        public bool ReadOnly { get => Properties.ReadOnly; set => Properties.ReadOnly = value; }
+
+        [Bindable(true)]
+        public virtual object EditValue
+        {
+            get => _value;
+            set => SetValue(value, false);
+        }
+
+        public event EventHandler EditValueChanged;
+        public event ChangingEventHandler EditValueChanging;
+        public event CustomDisplayTextEventHandler CustomDisplayText;
+
+        /// <summary>Changes the value; a user change may be refused by EditValueChanging. Raises EditValueChanged with a ChangingEventArgs.</summary>
+        protected internal bool SetValue(object value, bool byUser)
+        {
+            if (value is DBNull) value = null;
+            var old = _value;
+            if (Equals(old, value)) return true;
+            var args = new ChangingEventArgs(old, value);
+            if (byUser)
+            {
+                EditValueChanging?.Invoke(this, args);
+                Properties.RaiseEditValueChanging(this, args);
+                if (args.Cancel) { ShowValueSafe(); return false; }
+                value = args.NewValue;
+            }
+            _value = value;
+            if (!byUser) ShowValueSafe();
+            if (byUser && Properties.EditValueChangedFiringMode == EditValueChangedFiringMode.Buffered && Properties.EditValueChangedDelay > 0)
+            {
+                _pending = new ChangingEventArgs(_pending?.OldValue ?? old, value);
+                _buffer ??= new System.Windows.Forms.Timer();
+                _buffer.Stop();
+                _buffer.Interval = Properties.EditValueChangedDelay;
+                _buffer.Tick -= FlushBuffer;
+                _buffer.Tick += FlushBuffer;
+                _buffer.Start();
+            }
+            else OnEditValueChanged(args);
+            return true;
+        }
+
+        private void FlushBuffer(object s, EventArgs e)
+        {
+            _buffer.Stop();
+            var a = _pending; _pending = null;
+            if (a != null) OnEditValueChanged(new ChangingEventArgs(a.OldValue, _value));
+        }
+
+        /// <summary>Raises a buffered change now (the value is about to be read).</summary>
+        public virtual bool DoValidate() { if (_pending != null) FlushBuffer(this, EventArgs.Empty); return true; }
+
+        protected virtual void OnEditValueChanged(EventArgs e)
+        {
+            EditValueChanged?.Invoke(this, e);
+            Properties.RaiseEditValueChanged(this, e);
+        }
+
+        private void ShowValueSafe()
+        {
+            var was = Updating; Updating = true;
+            try { ShowValue(); } finally { Updating = was; }
+        }
+
+        /// <summary>The text for the current value, after CustomDisplayText handlers of the editor.</summary>
+        public virtual string GetDisplayText(object value)
+        {
+            var text = Properties.GetDisplayText(value);
+            if (CustomDisplayText == null) return text;
+            var e = new CustomDisplayTextEventArgs(value, text);
+            CustomDisplayText(this, e);
+            return e.DisplayText;
+        }
+
+        public override string Text { get => GetDisplayText(EditValue); set => EditValue = value; }
+
+        /// <summary>Hooks a hosted control so that keys, mouse and focus reach the editor's own events.</summary>
+        protected void Host(Control inner)
+        {
+            inner.Dock = DockStyle.Fill;
+            inner.KeyDown += (_, e) => OnKeyDown(e);
+            inner.KeyUp += (_, e) => OnKeyUp(e);
+            inner.KeyPress += (_, e) => OnKeyPress(e);
+            inner.Click += (_, e) => OnClick(e);
+            inner.DoubleClick += (_, e) => OnDoubleClick(e);
+            inner.MouseUp += (_, e) => OnMouseUp(e);
+            inner.MouseDown += (_, e) => OnMouseDown(e);
+            inner.Enter += (_, e) => OnEnter(e);
+            inner.Leave += (_, e) => OnLeave(e);
+            inner.Validated += (_, e) => OnValidated(e);
+            inner.MouseWheel += (_, e) => { if (!Properties.AllowMouseWheel && e is HandledMouseEventArgs h) h.Handled = true; };
+            Controls.Add(inner);
+        }
+
+        protected override void OnGotFocus(EventArgs e)
+        {
+            base.OnGotFocus(e);
+            if (Controls.Count > 0) Controls[0].Focus();
+        }
+
+        protected override void OnContextMenuStripChanged(EventArgs e)
+        {
+            base.OnContextMenuStripChanged(e);
+            foreach (Control c in Controls) c.ContextMenuStrip = ContextMenuStrip;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) { _buffer?.Dispose(); if (_properties != null) _properties.PropertiesChanged -= OnPropertiesChanged; }
+            base.Dispose(disposing);
+        }
+    }
+
+    /// <summary>Single-line text editor over a TextBox; EditValue follows the typed text.</summary>
+    public class TextEdit : BaseEdit
+    {
+        protected readonly TextBox Box = new() { BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle };
+
+        public TextEdit()
+        {
+            Box.TextChanged += (_, _) => { if (!Updating && !Box.ReadOnly) OnTextTyped(Box.Text); };
+            Host(Box);
+        }
+
+        protected override RepositoryItem CreateProperties() => new RepositoryItemTextEdit();
+        public new RepositoryItemTextEdit Properties => (RepositoryItemTextEdit)base.Properties;
+
+        /// <summary>What typing does to the value (a text editor takes the text).</summary>
+        protected virtual void OnTextTyped(string text) => SetValue(text, true);
+
+        protected override void ApplyProperties()
+        {
+            Box.ReadOnly = Properties.ReadOnly || IsTextLocked;
+            Box.MaxLength = Properties.MaxLength > 0 ? Properties.MaxLength : 32767;
+            Box.UseSystemPasswordChar = Properties.UseSystemPasswordChar;
+            if (Properties.PasswordChar != '\0') Box.PasswordChar = Properties.PasswordChar;
+            Properties.Appearance.ApplyTo(Box);
+        }
+
+        protected virtual bool IsTextLocked => false;
+
+        protected override void ShowValue()
+        {
+            var text = EditValue is string s ? s : GetDisplayText(EditValue);
+            if (Box.Text != text) Box.Text = text;
+        }
+
+        public override string Text { get => Box.Text; set => EditValue = value; }
+        public void SelectAll() => Box.SelectAll();
+    }
+
+    /// <summary>Text editor with buttons at the right (Properties.Buttons); pressing one raises ButtonPressed/ButtonClick.</summary>
+    public class ButtonEdit : TextEdit
+    {
+        private readonly FlowLayoutPanel _buttons = new() { Dock = DockStyle.Right, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, WrapContents = false, Margin = Padding.Empty, Padding = Padding.Empty };
+        private readonly ToolTip _tips = new();
+
+        public ButtonEdit() { Controls.Add(_buttons); }
+
+        protected override RepositoryItem CreateProperties() => new RepositoryItemButtonEdit();
+        public new RepositoryItemButtonEdit Properties => (RepositoryItemButtonEdit)base.Properties;
+
+        public event ButtonPressedEventHandler ButtonClick;
+        public event ButtonPressedEventHandler ButtonPressed;
+
+        protected override bool IsTextLocked => Properties.TextEditStyle != TextEditStyles.Standard;
+
+        protected override void ApplyProperties()
+        {
+            base.ApplyProperties();
+            Box.Visible = Properties.TextEditStyle != TextEditStyles.HideTextEditor;
+            _buttons.Controls.Clear();
+            foreach (var b in Properties.Buttons.Where(x => x.Visible))
+            {
+                var btn = new Button
+                {
+                    Text = b.Caption is { Length: > 0 } c ? c : b.ImageOptions?.Image != null ? "" : Glyph(b.Kind),
+                    Image = b.ImageOptions?.Image, Enabled = b.Enabled && Enabled, Margin = Padding.Empty, FlatStyle = FlatStyle.System,
+                    Width = b.Width > 0 ? b.Width : 22, Height = 20, TabStop = false,
+                };
+                if (!string.IsNullOrEmpty(b.ToolTip)) _tips.SetToolTip(btn, b.ToolTip);
+                var button = b;
+                btn.Click += (_, _) => PerformClick(button);
+                _buttons.Controls.Add(btn);
+            }
+        }
+
+        private static string Glyph(ButtonPredefines kind) => kind switch
+        {
+            ButtonPredefines.Combo or ButtonPredefines.DropDown => "▾", ButtonPredefines.Ellipsis => "…", ButtonPredefines.Close or ButtonPredefines.Delete or ButtonPredefines.Clear => "✕",
+            ButtonPredefines.Plus => "+", ButtonPredefines.Minus => "−", ButtonPredefines.Search => "⌕", ButtonPredefines.OK => "✓", _ => "",
+        };
+
+        /// <summary>Presses the button: ButtonPressed, the button's Click, then ButtonClick.</summary>
+        public virtual void PerformClick(EditorButton button)
+        {
+            if (button == null || !button.Enabled) return;
+            var e = new ButtonPressedEventArgs(button);
+            ButtonPressed?.Invoke(this, e);
+            Properties.RaiseButton(this, button);
+            ButtonClick?.Invoke(this, e);
+        }
+
+        protected override void OnEnabledChanged(EventArgs e) { base.OnEnabledChanged(e); ApplyProperties(); }
+    }
+
+    /// <summary>Button editor whose combo button (or a click, per ShowDropDown) opens a popup control under it.</summary>
+    public class PopupBaseEdit : ButtonEdit
+    {
+        private ToolStripDropDown _drop;
+
+        public PopupBaseEdit()
+        {
+            Box.Click += (_, _) => { if (IsTextLocked && Properties.ShowDropDown == ShowDropDown.SingleClick) ShowPopup(); };
+            Box.DoubleClick += (_, _) => { if (IsTextLocked && Properties.ShowDropDown == ShowDropDown.DoubleClick) ShowPopup(); };
+            Box.KeyDown += (_, e) => { if (e.Alt && e.KeyCode == Keys.Down || e.KeyCode == Keys.F4) ShowPopup(); };
+        }
+
+        protected override RepositoryItem CreateProperties() => new RepositoryItemPopupBase();
+        public new RepositoryItemPopupBase Properties => (RepositoryItemPopupBase)base.Properties;
+
+        public event EventHandler Popup;
+        public event EventHandler Closed;
+        public bool IsPopupOpen => _drop is { Visible: true };
+
+        public override void PerformClick(EditorButton button)
+        {
+            if (button is { Kind: ButtonPredefines.Combo or ButtonPredefines.DropDown, Enabled: true }) ShowPopup();
+            base.PerformClick(button);
+        }
+
+        /// <summary>The control shown in the popup (null: no popup).</summary>
+        protected virtual Control CreatePopupControl() => null;
+
+        public virtual void ShowPopup()
+        {
+            if (Properties.ReadOnly || IsPopupOpen || !Properties.RaiseQueryPopUp(this)) return;
+            var content = CreatePopupControl();
+            if (content == null) return;
+            var min = Properties.PopupFormMinSize;
+            content.Size = new Size(Math.Max(content.Width, Math.Max(Width, min.Width)), Math.Max(content.Height, min.Height));
+            _drop = new ToolStripDropDown { AutoClose = true, Padding = Padding.Empty };
+            _drop.Items.Add(new ToolStripControlHost(content) { Margin = Padding.Empty, Padding = Padding.Empty, AutoSize = false, Size = content.Size });
+            _drop.Closed += (_, _) => { Closed?.Invoke(this, EventArgs.Empty); };
+            _drop.Show(this, new Point(0, Height));
+            Popup?.Invoke(this, EventArgs.Empty);
+            content.Focus();
+        }
+
+        public virtual void ClosePopup() { _drop?.Close(); }
+    }
+
+    /// <summary>Multi-line text editor.</summary>
+    public class MemoEdit : TextEdit
+    {
+        public MemoEdit()
+        {
+            Box.Multiline = true;
+            Box.AcceptsReturn = true;
+            Size = new Size(100, 96);
+        }
+        protected override RepositoryItem CreateProperties() => new RepositoryItemMemoEdit();
+        public new RepositoryItemMemoEdit Properties => (RepositoryItemMemoEdit)base.Properties;
+
+        protected override void ApplyProperties()
+        {
+            base.ApplyProperties();
+            Box.WordWrap = Properties.WordWrap;
+            Box.ScrollBars = Properties.ScrollBars;
+            if (Properties.LinesCount > 0) Height = Math.Max(Height, Properties.LinesCount * Font.Height + 8);
+        }
+    }
+}
