@@ -35,6 +35,22 @@ namespace ExpertModels
         }
 
 
+        private DateTime dated;
+        /// <summary>
+        /// Дата документа; each document declares its own Dated over this one.
+        /// </summary>
+        [Display(Name = "Дата")]
+        public DateTime Dated
+        {
+            get => dated;
+            set
+            {
+                if (DateTime.Equals(dated, value)) return;
+                dated = value;
+                OnPropertyChanged();
+            }
+        }
+
         /// <summary>
         /// Computed for display only and ignored by both JSON serializers, so an Image is never
         /// written out or read back.

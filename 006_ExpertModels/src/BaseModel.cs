@@ -104,6 +104,33 @@ namespace ExpertModels
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
+
+        protected void OnPropertyChanged(ReadOnlySpan<char> propertyName) => OnPropertyChanged(propertyName.ToString());
+
+        /// <summary>
+        /// Raises PropertyChanged with cached event arguments.
+        /// </summary>
+        protected void OnPropertyChanged(PropertyChangedEventArgs args) => PropertyChanged?.Invoke(this, args);
+
+        protected void NotifyPropertyChanged([CallerMemberName] string? propertyName = null) => OnPropertyChanged(propertyName);
+
+        protected void NotifyChanged(string propertyName) => OnPropertyChanged(propertyName);
+
+        protected void OnChanged(string propertyName) => OnPropertyChanged(propertyName);
+
+        protected void On(string propertyName) => OnPropertyChanged(propertyName);
+
+        /// <summary>
+        /// Stores the value and raises PropertyChanged; returns false and raises nothing when the
+        /// value is equal to the stored one.
+        /// </summary>
+        protected bool Set<T>(ref T field, T value, [CallerMemberName] string? propertyName = null)
+        {
+            if (EqualityComparer<T>.Default.Equals(field, value)) return false;
+            field = value;
+            OnPropertyChanged(propertyName);
+            return true;
+        }
 		#endregion
 	}
 }

@@ -41,5 +41,12 @@ namespace ExpertModels
         [Editable(false)]
         [DatabaseGenerated(DatabaseGeneratedOption.Computed)]
         public byte[] Data { get; set; }
+        /// <summary>
+        /// Name shown for the file where it is a source (the file name)
+        /// </summary>
+        [NotMapped]
+        [ColumnInvisible(true)]
+        [PropertyInvisible(true)]
+        public string Name => Filename;
     }
 }

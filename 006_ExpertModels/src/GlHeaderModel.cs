@@ -23,5 +23,10 @@ namespace ExpertModels
         [Display(Name = "Идентификатор")]
         [Required]
         public int SourceId { get; set; }
+        /// <summary>
+        /// Name shown for the header where it is a source: table and row id
+        /// </summary>
+        [NotMapped]
+        public string Name => $"{SourceName} #{SourceId}";
     }
 }

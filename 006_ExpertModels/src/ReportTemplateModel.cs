@@ -11,7 +11,7 @@ namespace ExpertModels
     /// </summary>
     [Display(Name = "Шаблоны печатных форм")]
     [Table("report_templates")]
-    [Policy("LaboratoryId", nameof(LaboratoryPolicy))]
+    [Policy("LaboratoryId", "LaboratoryPolicy")]
     [MenuPath("MetrologyMenu", 500, true, "Шаблоны печатных форм")]
     [UseView]
     public class ReportTemplateModel : BaseModel

@@ -1,5 +1,4 @@
 using ExpertModels.Attributes;
-using ExpertModels.Settings;
 using System.ComponentModel.DataAnnotations;
 using System.ComponentModel.DataAnnotations.Schema;
 

@@ -6,7 +6,7 @@ namespace ExpertModels.Attributes;
 /// Passing false keeps the column visible.
 /// </summary>
 [AttributeUsage(AttributeTargets.Property)]
-public class ColumnInvisibleAttribute(bool columnInvisible = true) : Attribute
+public class ColumnInvisibleAttribute(bool invisible = true) : Attribute
 {
-    public bool ColumnInvisible { get; set; } = columnInvisible;
+    public bool ColumnInvisible { get; set; } = invisible;
 }

@@ -30,6 +30,26 @@ public class MenuPathAttribute(
         ? new HashSet<UserType>(SetUserTypes(userTypesId))
         : null;
 
+    /// <summary>Named-property form: Name is the path, SubTitle the caption.</summary>
+    public MenuPathAttribute() : this(null) { }
+
+    /// <summary>Form with the caption given as name.</summary>
+    public MenuPathAttribute(string path, int order, bool beginGroup, string name, MenuFormType formType)
+        : this(path, order, beginGroup, name, formType, null) { }
+
+    /// <summary>Form with the form type given as _type.</summary>
+    public MenuPathAttribute(string path, int order, bool beginGroup, MenuFormType _type)
+        : this(path, order, beginGroup, null, _type) { }
+
+    /// <summary>Form with the user type ids given as readRoleIds.</summary>
+    public MenuPathAttribute(string path, int order, MenuFormType formType, int[] readRoleIds)
+        : this(path, order, false, null, formType, readRoleIds) { }
+
+    public string Name { get => Path; set => Path = value; }
+    public string SubTitle { get => Caption; set => Caption = value; }
+    /// <summary>Whether the menu entry needs a role right.</summary>
+    public bool MustRole { get; set; }
+
     private static IEnumerable<UserType> SetUserTypes(int[] userTypesId)
     {
         var userTypes = new HashSet<UserType>();

@@ -6,7 +6,7 @@ namespace ExpertModels.Attributes;
 /// Passing false keeps the property visible.
 /// </summary>
 [AttributeUsage(AttributeTargets.Property)]
-public class PropertyInvisibleAttribute(bool propertyInvisible = true) : Attribute
+public class PropertyInvisibleAttribute(bool invisible = true) : Attribute
 {
-    public bool PropertyInvisible { get; set; } = propertyInvisible;
+    public bool PropertyInvisible { get; set; } = invisible;
 }

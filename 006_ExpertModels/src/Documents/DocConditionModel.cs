@@ -6,7 +6,6 @@ using System.ComponentModel.DataAnnotations.Schema;
 
 using ExpertModels.Attributes;
 using ExpertModels.Interfaces;
-using ExpertModels.Serialization;
 
 namespace ExpertModels.Documents;
 
@@ -52,7 +51,7 @@ public class DocConditionModel : BaseDocModel, ICreatedIndexModel
 	[Display(Name = "Адрес лаборатории"), ReadOnly(true)]
 	[PropertyInvisible(true)]
 	[DatabaseGenerated(DatabaseGeneratedOption.Computed)]
-	[RefSource(nameof(LaboratoryAddressId), nameof(Name))]
+	[RefSource(nameof(LaboratoryAddressId), "Name")]
 	public string LaboratoryAddressName
 	{
 		get => laboratoryAddressName;

@@ -6,7 +6,6 @@ using System.ComponentModel.DataAnnotations.Schema;
 
 using ExpertModels.Attributes;
 using ExpertModels.Laboratory;
-using ExpertModels.Serialization;
 
 namespace ExpertModels.Documents;
 
@@ -74,7 +73,7 @@ public class DocEquipmentMoveModel : BaseDocModel
 	[Display(Name = "Оборудование"), ReadOnly(true)]
 	[PropertyInvisible(true)]
 	[DatabaseGenerated(DatabaseGeneratedOption.Computed)]
-	[RefSource(nameof(GaugeId), nameof(Name))]
+	[RefSource(nameof(GaugeId), "Name")]
 	public string GaugeName
 	{
 		get => gaugeName;
@@ -116,7 +115,7 @@ public class DocEquipmentMoveModel : BaseDocModel
 	[Display(Name = "Адрес лаборатории"), ReadOnly(true)]
 	[PropertyInvisible(true)]
 	[DatabaseGenerated(DatabaseGeneratedOption.Computed)]
-	[RefSource(nameof(LaboratoryAddressId), nameof(Name))]
+	[RefSource(nameof(LaboratoryAddressId), "Name")]
 	public string LaboratoryAddressName
 	{
 		get => laboratoryAddressName;
@@ -160,7 +159,7 @@ public class DocEquipmentMoveModel : BaseDocModel
 	[Display(Name = "Состояние"), ReadOnly(true)]
 	[PropertyInvisible(true)]
 	[DatabaseGenerated(DatabaseGeneratedOption.Computed)]
-	[RefSource(nameof(StateKindId), nameof(Name))]
+	[RefSource(nameof(StateKindId), "Name")]
 	public string StateKindName
 	{
 		get => stateKindName;

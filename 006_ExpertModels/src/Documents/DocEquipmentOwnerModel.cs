@@ -6,7 +6,6 @@ using System.ComponentModel.DataAnnotations.Schema;
 
 using ExpertModels.Attributes;
 using ExpertModels.Laboratory;
-using ExpertModels.Serialization;
 
 namespace ExpertModels.Documents;
 
@@ -72,7 +71,7 @@ public class DocEquipmentOwnerModel : BaseDocModel
 	[Display(Name = "Оборудование"), ReadOnly(true)]
 	[PropertyInvisible(true)]
 	[DatabaseGenerated(DatabaseGeneratedOption.Computed)]
-	[RefSource(nameof(GaugeId), nameof(Name))]
+	[RefSource(nameof(GaugeId), "Name")]
 	public string GaugeName
 	{
 		get => gaugeName;
@@ -119,7 +118,7 @@ public class DocEquipmentOwnerModel : BaseDocModel
 	[Display(Name = "Новый владелец"), ReadOnly(true)]
 	[PropertyInvisible(true)]
 	[DatabaseGenerated(DatabaseGeneratedOption.Computed)]
-	[RefSource(nameof(OwnerId), nameof(Name))]
+	[RefSource(nameof(OwnerId), "Name")]
 	public string OwnerName
 	{
 		get => ownerName;
@@ -163,7 +162,7 @@ public class DocEquipmentOwnerModel : BaseDocModel
 	[Display(Name = "Вид владения"), ReadOnly(true)]
 	[PropertyInvisible(true)]
 	[DatabaseGenerated(DatabaseGeneratedOption.Computed)]
-	[RefSource(nameof(OwnershipTypeId), nameof(Name))]
+	[RefSource(nameof(OwnershipTypeId), "Name")]
 	public string OwnershipTypeName
 	{
 		get => ownershipTypeName;
@@ -207,7 +206,7 @@ public class DocEquipmentOwnerModel : BaseDocModel
 	[Display(Name = "Документ-основание"), ReadOnly(true)]
 	[PropertyInvisible(true)]
 	[DatabaseGenerated(DatabaseGeneratedOption.Computed)]
-	[RefSource(nameof(ContractId), nameof(Name))]
+	[RefSource(nameof(ContractId), "Name")]
 	public string ContractName
 	{
 		get => contractName;
@@ -324,7 +323,7 @@ public class DocEquipmentOwnerModel : BaseDocModel
 	[Display(Name = "Адрес лаборатории"), ReadOnly(true)]
 	[PropertyInvisible(true)]
 	[DatabaseGenerated(DatabaseGeneratedOption.Computed)]
-	[RefSource(nameof(LaboratoryAddressId), nameof(Name))]
+	[RefSource(nameof(LaboratoryAddressId), "Name")]
 	public string LaboratoryAddressName
 	{
 		get => laboratoryAddressName;

@@ -145,14 +145,14 @@ namespace ExpertModels.Documents
         /// </summary>
         [Display(Name = "Документ-основание #")]
         [ColumnInvisible(true)]
-        [Source(typeof(ExpertModels.Documents.ContractModel), nameof(ExpertModels.Documents.ContractModel.Id), nameof(ExpertModels.Documents.ContractModel.Name))]
+        [Source(typeof(ExpertModels.ContractModel), nameof(ExpertModels.ContractModel.Id), nameof(ExpertModels.ContractModel.Name))]
         public int? ContractId { get => m_ContractId; set { if (m_ContractId == value) return; m_ContractId = value; NotifyChanged(nameof(ContractId)); } }
         int? m_ContractId;
 
         [ReadOnly(true)]
         [Display(Name = "Документ-основание")]
         [DatabaseGenerated(DatabaseGeneratedOption.Computed)]
-        [RefSource(nameof(ContractId), nameof(ExpertModels.Documents.ContractModel.Name))]
+        [RefSource(nameof(ContractId), nameof(ExpertModels.ContractModel.Name))]
         [PropertyInvisible(true)]
         public string ContractName { get => m_ContractName; set { if (string.Equals(m_ContractName, value, StringComparison.Ordinal)) return; m_ContractName = value; NotifyChanged(nameof(ContractName)); } }
         string m_ContractName;

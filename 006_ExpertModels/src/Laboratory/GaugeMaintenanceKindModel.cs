@@ -12,7 +12,7 @@ namespace ExpertModels.Laboratory;
 [Display(Name = "Виды ТО оборудования")]
 [Table("gauge_maintenance_kinds")]
 [UseView]
-[Policy(nameof(LaboratoryAddressId), nameof(LaboratoryAddressPolicy))]
+[Policy(nameof(LaboratoryAddressId), "LaboratoryAddressPolicy")]
 [MenuPath("MetrologyMenu", 210, false, "Виды ТО оборудования",
     MenuFormType.List)]
 public class GaugeMaintenanceKindModel : BaseModel

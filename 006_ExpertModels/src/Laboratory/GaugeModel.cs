@@ -13,7 +13,7 @@ namespace ExpertModels.Laboratory;
 [Display(Name = "Оборудование")]
 [Table("gauges")]
 [UseView]
-[Policy(nameof(LaboratoryAddressId), nameof(LaboratoryAddressPolicy))]
+[Policy(nameof(LaboratoryAddressId), "LaboratoryAddressPolicy")]
 [MenuPath("MetrologyMenu", 10, false, null,
     MenuFormType.List)]
 public class GaugeModel : BaseModel

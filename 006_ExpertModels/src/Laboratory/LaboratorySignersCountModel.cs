@@ -44,7 +44,7 @@ public class LaboratorySignersCountModel : BaseModel
     [ReadOnly(true)]
     [PropertyInvisible(true)]
     [DatabaseGenerated(DatabaseGeneratedOption.Computed)]
-    [RefSource(nameof(LaboratoryId), nameof(Name))]
+    [RefSource(nameof(LaboratoryId), "Name")]
     public string LaboratoryName
     {
         // Computed by the view through RefSource on LaboratoryId; values set here are for display

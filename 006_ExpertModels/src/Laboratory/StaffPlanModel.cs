@@ -54,7 +54,7 @@ public class StaffPlanModel : BaseModel
     [ReadOnly(true)]
     [PropertyInvisible(true)]
     [DatabaseGenerated(DatabaseGeneratedOption.Computed)]
-    [RefSource(nameof(LaboratoryAddressId), nameof(Name))]
+    [RefSource(nameof(LaboratoryAddressId), "Name")]
     public string LaboratoryAddressName
     {
         get => _laboratoryAddressName;
@@ -99,7 +99,7 @@ public class StaffPlanModel : BaseModel
     [ReadOnly(true)]
     [PropertyInvisible(true)]
     [DatabaseGenerated(DatabaseGeneratedOption.Computed)]
-    [RefSource(nameof(PositionId), nameof(Name))]
+    [RefSource(nameof(PositionId), "Name")]
     public string PositionName
     {
         get => _positionName;
@@ -129,7 +129,7 @@ public class StaffPlanModel : BaseModel
     [ReadOnly(true)]
     [PropertyInvisible(true)]
     [DatabaseGenerated(DatabaseGeneratedOption.Computed)]
-    [RefSource(nameof(StaffId), nameof(Name))]
+    [RefSource(nameof(StaffId), "Name")]
     public string StaffName
     {
         get => _staffName;

@@ -17,7 +17,7 @@ namespace ExpertModels.Fgis.Mapping;
 [UseView]
 [MenuPath("RefMenu|ФГИС", 999,
     Caption = "Показатели испытаний")]
-[Policy(nameof(LaboratoryAddressId), nameof(LaboratoryAddressPolicy))]
+[Policy(nameof(LaboratoryAddressId), "LaboratoryAddressPolicy")]
 public class MappingMeasureModel : BaseModel
 {
     #region Location
