@@ -1,29 +1,27 @@
-using System.ComponentModel;
-
 namespace ExpertModels
 {
     /// <summary>
-    /// Cached event arguments for the property names that the models raise, one per name.
+    /// Names of the properties that the models raise change notifications for, one per name.
     /// </summary>
     internal static class PropertyArgs
     {
-        public static readonly PropertyChangedEventArgs BrandId = new("BrandId");
-        public static readonly PropertyChangedEventArgs BrandName = new("BrandName");
-        public static readonly PropertyChangedEventArgs Comments = new("Comments");
-        public static readonly PropertyChangedEventArgs ConfigId = new("ConfigId");
-        public static readonly PropertyChangedEventArgs ConfigName = new("ConfigName");
-        public static readonly PropertyChangedEventArgs CreatedIndex = new("CreatedIndex");
-        public static readonly PropertyChangedEventArgs Dated = new("Dated");
-        public static readonly PropertyChangedEventArgs Dc = new("Dc");
-        public static readonly PropertyChangedEventArgs DriveType = new("DriveType");
-        public static readonly PropertyChangedEventArgs FrameId = new("FrameId");
-        public static readonly PropertyChangedEventArgs FrameName = new("FrameName");
-        public static readonly PropertyChangedEventArgs LaboratoryAddressId = new("LaboratoryAddressId");
-        public static readonly PropertyChangedEventArgs LaboratoryAddressName = new("LaboratoryAddressName");
-        public static readonly PropertyChangedEventArgs ModelId = new("ModelId");
-        public static readonly PropertyChangedEventArgs ModelName = new("ModelName");
-        public static readonly PropertyChangedEventArgs Name = new("Name");
-        public static readonly PropertyChangedEventArgs TransmissionType = new("TransmissionType");
-        public static readonly PropertyChangedEventArgs Vin = new("Vin");
+        public const string BrandId = "BrandId";
+        public const string BrandName = "BrandName";
+        public const string Comments = "Comments";
+        public const string ConfigId = "ConfigId";
+        public const string ConfigName = "ConfigName";
+        public const string CreatedIndex = "CreatedIndex";
+        public const string Dated = "Dated";
+        public const string Dc = "Dc";
+        public const string DriveType = "DriveType";
+        public const string FrameId = "FrameId";
+        public const string FrameName = "FrameName";
+        public const string LaboratoryAddressId = "LaboratoryAddressId";
+        public const string LaboratoryAddressName = "LaboratoryAddressName";
+        public const string ModelId = "ModelId";
+        public const string ModelName = "ModelName";
+        public const string Name = "Name";
+        public const string TransmissionType = "TransmissionType";
+        public const string Vin = "Vin";
     }
 }
