@@ -62,6 +62,8 @@ public class JpegOptim
         {
             " --stdin ",
             " --stdout ",
+            // "-" names stdin as the input file: Debian's jpegoptim 1.4.7 refuses --stdin without one.
+            " - ",
             " -v ",
             _options.Progressive ? " --all-progressive " : " --all-normal ",
             $" --max={_options.Quality} "
@@ -86,8 +88,8 @@ public class JpegOptim
         p.StartInfo.UseShellExecute = false;
         p.StartInfo.RedirectStandardOutput = true;
         p.StartInfo.FileName = _options.JpegOptimExePath;
-        // For example, the defaults give " --stdin  --stdout  -v  --all-progressive  --max=75  -f
-        // -s ".
+        // For example, the defaults give " --stdin  --stdout  -  -v  --all-progressive  --max=75
+        // -f  -s ".
         p.StartInfo.Arguments = string.Join("", args);
         p.StartInfo.RedirectStandardInput = true;
         p.StartInfo.CreateNoWindow = true;
@@ -136,6 +138,7 @@ public class JpegOptim
         {
             " --stdin ",
             " --stdout ",
+            " - ",
             " -v ",
             _options.Progressive ? " --all-progressive " : " --all-normal ",
             $" --max={_options.Quality} "
