@@ -63,5 +63,4 @@ public class FgisTests
         Assert.Contains("\"researchStartDate\":\"2024-05-03T00:00:00.000Z\"", json);
         Assert.Contains("\"researchEndDate\":null", json);
     }
-
 }
