@@ -8,6 +8,7 @@ using DevExpress.Utils.Menu;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.Repository;
 using DevExpress.XtraGrid.Columns;
+using DevExpress.XtraGrid.Menu;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraGrid.Views.Grid.ViewInfo;
@@ -38,7 +39,7 @@ namespace DevExpress.XtraGrid
         internal readonly GridDataGridView Table = new();
         private readonly Panel _findPanel = new() { Dock = DockStyle.Top, Height = 30, Visible = false };
         private readonly TextBox _findBox = new() { Left = 60, Top = 4, Width = 260 };
-        private readonly Timer _findTimer = new() { Interval = 300 };
+        private readonly System.Windows.Forms.Timer _findTimer = new() { Interval = 300 };
         private readonly Label _loading = new() { Text = "Загрузка…", AutoSize = false, TextAlign = ContentAlignment.MiddleCenter, Size = new Size(160, 40), BorderStyle = BorderStyle.FixedSingle, Visible = false, BackColor = SystemColors.Info };
         private bool _syncing, _syncPosted, _columnsDirty = true;
         private List<GridColumn> _shownColumns = new();
