@@ -122,7 +122,7 @@ namespace DevExpress.XtraGrid.Columns
     {
         private readonly List<GridColumn> _items = new();
         private readonly GridView _view;
-        internal GridColumnCollection(GridView view) { _view = view; }
+        protected internal GridColumnCollection(GridView view) { _view = view; }
 
         public int Count => _items.Count;
         public GridColumn this[int index] => _items[index];
@@ -276,6 +276,16 @@ namespace DevExpress.XtraGrid.Views.BandedGrid
         }
     }
 
+    /// <summary>The columns of a banded view (banded columns).</summary>
+    public class BandedGridColumnCollection : GridColumnCollection
+    {
+        internal BandedGridColumnCollection(GridView view) : base(view) { }
+        public new BandedGridColumn this[int index] => (BandedGridColumn)base[index];
+        public new BandedGridColumn this[string fieldName] => (BandedGridColumn)base[fieldName];
+        public new BandedGridColumn ColumnByFieldName(string fieldName) => (BandedGridColumn)base.ColumnByFieldName(fieldName);
+        public new BandedGridColumn AddField(string fieldName) => (BandedGridColumn)base.AddField(fieldName);
+    }
+
     public class GridBandCollection : Collection<GridBand>
     {
         private readonly AdvBandedGridView _view;
@@ -289,6 +299,8 @@ namespace DevExpress.XtraGrid.Views.BandedGrid
     {
         public AdvBandedGridView() { Bands = new GridBandCollection(this); }
         public GridBandCollection Bands { get; }
+        public new BandedGridColumnCollection Columns => (BandedGridColumnCollection)base.Columns;
+        protected override GridColumnCollection CreateColumnCollection() => new BandedGridColumnCollection(this);
         public override GridColumn CreateColumn() => new BandedGridColumn();
 
         /// <summary>Visible columns in band order (band by band, then by row and column inside the band), then those in no band.</summary>

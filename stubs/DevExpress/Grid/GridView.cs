@@ -69,8 +69,10 @@ namespace DevExpress.XtraGrid.Views.Grid
 
         public GridView()
         {
-            Columns = new GridColumnCollection(this);
+            Columns = CreateColumnCollection();
         }
+
+        protected virtual GridColumnCollection CreateColumnCollection() => new(this);
 
         public GridColumnCollection Columns { get; }
         internal List<GridColumn> VisibleColumnsList { get; } = new();
