@@ -305,6 +305,12 @@ namespace DevExpress.XtraGrid
             Table.CurrentCellChanged += (_, _) =>
             {
                 if (_syncing || View == null || Table.CurrentCell == null) return;
+                if (!Table.ContainsFocus && MouseButtons == MouseButtons.None)
+                {
+                    // the table moved its current cell by itself (on being shown): keep the view's focused row
+                    if (IsHandleCreated) BeginInvoke(new Action(() => { if (View != null) SyncFocus(View); }));
+                    return;
+                }
                 CloseEditor(View, true);
                 View.FocusedColumn = ColumnAt(Table.CurrentCell.ColumnIndex) ?? View.FocusedColumn;
                 _syncing = true;
