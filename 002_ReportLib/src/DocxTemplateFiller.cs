@@ -600,7 +600,7 @@ public static class DocxTemplateFiller
         if (sets.Count < 2)
             return;
 
-        var keys = sets.Select(s => (IReadOnlySet<string>)s.SelectMany(m => m.Keys).ToHashSet(StringComparer.Ordinal)).ToList();
+        var keys = sets.Select(s => (ISet<string>)s.SelectMany(m => m.Keys).ToHashSet(StringComparer.Ordinal)).ToList();
 
         ForEachPart(document, part =>
         {
@@ -619,7 +619,7 @@ public static class DocxTemplateFiller
     }
 
     /// <summary>Единственная строка таблицы в теле документа, где стоит хоть один из ключей.</summary>
-    private static (SubDocument Part, Table Table, int Row)? FindRowTemplate(Document document, IReadOnlySet<string> keys, string name)
+    private static (SubDocument Part, Table Table, int Row)? FindRowTemplate(Document document, ISet<string> keys, string name)
     {
         (SubDocument, Table, int)? found = null;
         var count = 0;
@@ -652,7 +652,7 @@ public static class DocxTemplateFiller
         return found;
     }
 
-    private static bool RowHasAnyTag(SubDocument part, TableRow row, IReadOnlySet<string> keys) =>
+    private static bool RowHasAnyTag(SubDocument part, TableRow row, ISet<string> keys) =>
         RowTags(part, row).Any(keys.Contains);
 
     /// <summary>Теги ячеек строки без вложенных таблиц.</summary>
