@@ -205,7 +205,7 @@ public static class DocxTemplateFiller
         foreach (var text in xml.Descendants(W + "t")
             .Where(w => w.Value.Contains(MergeUpMarker, StringComparison.Ordinal)).ToList())
         {
-            text.Value = text.Value.Replace(MergeUpMarker, string.Empty, StringComparison.Ordinal);
+            text.Value = text.Value.Replace(MergeUpMarker, string.Empty);
             changed = true;
         }
 
@@ -585,7 +585,7 @@ public static class DocxTemplateFiller
 
         var (part, table, index) = located.Value;
         return table.Rows[index].Cells
-            .Select(s => (IReadOnlyList<string>)TagRe.Matches(OwnText(part, s))
+            .Select(s => (IReadOnlyList<string>)TagRe.Matches(OwnText(part, s)).Cast<Match>()
             .Select(m => m.Groups[1].Value.Trim())
             .Distinct(StringComparer.Ordinal).ToList())
             .ToList();
@@ -659,7 +659,7 @@ public static class DocxTemplateFiller
     private static IEnumerable<string> RowTags(SubDocument part, TableRow row)
     {
         var text = string.Concat(row.Cells.Select(s => OwnText(part, s)));
-        return TagRe.Matches(text).Select(s => s.Groups[1].Value.Trim());
+        return TagRe.Matches(text).Cast<Match>().Select(s => s.Groups[1].Value.Trim());
     }
 
     /// <summary>Текст ячейки, из которого вырезан текст вложенных в неё таблиц.</summary>
@@ -713,7 +713,7 @@ public static class DocxTemplateFiller
     {
         // Если в строке есть и помеченные к удалению ячейки, и обычные,
         // помеченные ячейки очищаются; иначе теги заменяются значениями.
-        var occurrences = row.Cells.Select(s => TagRe.Matches(part.GetText(s.ContentRange)).Select(m => m.Value)
+        var occurrences = row.Cells.Select(s => TagRe.Matches(part.GetText(s.ContentRange)).Cast<Match>().Select(m => m.Value)
             .Distinct(StringComparer.Ordinal).ToList()).ToList();
         var marked = occurrences.Select(s => IsMarked(s, values)).ToList();
         // Marked cells are emptied only when the row is mixed; in a fully marked row the markers

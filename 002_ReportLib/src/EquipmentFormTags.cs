@@ -95,17 +95,17 @@ public static class EquipmentFormTags
     /// </summary>
     public static string FormNo(GaugeKind kind) => kind switch
     {
-        GaugeKind.MeasuringInstrument => "2",
-        GaugeKind.TestingEquipment => "3",
-        GaugeKind.AuxiliaryEquipment => "4",
+        GaugeKind.СИ => "2",
+        GaugeKind.ИО => "3",
+        GaugeKind.ВО => "4",
         _ => "2",
     };
 
     public static string KindText(GaugeKind kind) => kind switch
     {
-        GaugeKind.MeasuringInstrument => "средствами измерений (СИ)",
-        GaugeKind.TestingEquipment => "испытательным оборудованием (ИО)",
-        GaugeKind.AuxiliaryEquipment => "вспомогательным оборудованием (ВО)",
+        GaugeKind.СИ => "средствами измерений (СИ)",
+        GaugeKind.ИО => "испытательным оборудованием (ИО)",
+        GaugeKind.ВО => "вспомогательным оборудованием (ВО)",
         _ => string.Empty,
     };
 

@@ -109,8 +109,8 @@ namespace ReportLib
             {
                 // A side whose tags the template does not use yields no rows. Its columns are
                 // still written as empty strings through Put with null.
-                var stores = Sides(source, GaugeConditionKind.Storage, "stores", declared);
-                var opers = Sides(source, GaugeConditionKind.Operation, "opers", declared);
+                var stores = Sides(source, GaugeConditionKind.Хранение, "stores", declared);
+                var opers = Sides(source, GaugeConditionKind.Эксплуатация, "opers", declared);
                 var count = Math.Max(Math.Max(stores.Count, opers.Count), 1);
                 var rows = new List<IReadOnlyDictionary<string, string>>();
                 for (var i = 0; i < count; i++)
@@ -202,8 +202,8 @@ namespace ReportLib
             {
                 ["range"] = Math.Max(source.Ranges?.Count ?? 0, 1),
                 ["cond"] = Math.Max(source.Conditions?.Count ?? 0, 1),
-                ["store"] = Math.Max(source.Conditions?.Count(w => w.ConditionKind == GaugeConditionKind.Storage) ?? 0, 1),
-                ["oper"] = Math.Max(source.Conditions?.Count(w => w.ConditionKind == GaugeConditionKind.Operation) ?? 0, 1),
+                ["store"] = Math.Max(source.Conditions?.Count(w => w.ConditionKind == GaugeConditionKind.Хранение) ?? 0, 1),
+                ["oper"] = Math.Max(source.Conditions?.Count(w => w.ConditionKind == GaugeConditionKind.Эксплуатация) ?? 0, 1),
                 ["check"] = Math.Max(source.Checks?.Count ?? 0, 1),
             };
             var catalogue = new List<(string Tag, string Section, string Description)>();
@@ -220,7 +220,7 @@ namespace ReportLib
                 for (var i = 1; i <= groupSizes[group]; i++)
                 {
                     catalogue.Add((
-                        s.Tag.Replace(group + "N_", $"{group}{i}_", StringComparison.Ordinal),
+                        s.Tag.Replace(group + "N_", $"{group}{i}_"),
                         s.Section,
                         s.Description));
                 }
@@ -488,9 +488,9 @@ namespace ReportLib
             // condition can appear in both the cond rows and a store or oper row.
             Fill(values, declaredTags, "range", source.Ranges, "диапазонов измерений", RangeFields);
             Fill(values, declaredTags, "cond", source.Conditions, "условий применения", ConditionFields);
-            var stores = source.Conditions?.Where(w => w.ConditionKind == GaugeConditionKind.Storage).ToList()
+            var stores = source.Conditions?.Where(w => w.ConditionKind == GaugeConditionKind.Хранение).ToList()
                          ?? new List<GaugeConditionModel>();
-            var opers = source.Conditions?.Where(w => w.ConditionKind == GaugeConditionKind.Operation).ToList()
+            var opers = source.Conditions?.Where(w => w.ConditionKind == GaugeConditionKind.Эксплуатация).ToList()
                         ?? new List<GaugeConditionModel>();
             Fill(values, declaredTags, "store", stores, "условий хранения", SideFields);
             Fill(values, declaredTags, "oper", opers, "условий эксплуатации", SideFields);

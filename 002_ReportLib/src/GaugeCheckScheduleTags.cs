@@ -129,8 +129,8 @@ public static class GaugeCheckScheduleTags
     /// </summary>
     private static string ControlOf(MetrologicalControlKind control) => control switch
     {
-        MetrologicalControlKind.Attestation => "аттестации",
-        MetrologicalControlKind.Calibration => "калибровки",
+        MetrologicalControlKind.Аттестация => "аттестации",
+        MetrologicalControlKind.Калибровка => "калибровки",
         _ => "поверки"
     };
 

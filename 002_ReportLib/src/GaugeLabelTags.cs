@@ -170,9 +170,9 @@ public static class GaugeLabelTags
     /// </summary>
     private static string ControlOf(MetrologicalControlKind? kind) => kind switch
     {
-        MetrologicalControlKind.Verification => "поверки",
-        MetrologicalControlKind.Attestation => "аттестации",
-        MetrologicalControlKind.Calibration => "калибровки",
+        MetrologicalControlKind.Поверка => "поверки",
+        MetrologicalControlKind.Аттестация => "аттестации",
+        MetrologicalControlKind.Калибровка => "калибровки",
         _ => "контроля"
     };
 
@@ -184,7 +184,7 @@ public static class GaugeLabelTags
     /// <summary>
     /// Прочерк, если контроль не требуется, иначе дата.
     /// </summary>
-    private static string DateOf(Item item, DateTime? value) => item.ControlType == MetrologicalControlKind.NotRequired ? "—" : Date(value);
+    private static string DateOf(Item item, DateTime? value) => item.ControlType == MetrologicalControlKind.НеТребуется ? "—" : Date(value);
 
     public class Source
     {

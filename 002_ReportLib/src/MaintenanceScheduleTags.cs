@@ -18,9 +18,9 @@ public static class MaintenanceScheduleTags
     /// <summary>Разделы графика в порядке печати: СИ, И.о., В.о.</summary>
     public static readonly IReadOnlyList<(GaugeKind Kind, string Prefix)> Sections =
     [
-        (GaugeKind.Si, "si"),
-        (GaugeKind.Io, "io"),
-        (GaugeKind.Vo, "vo"),
+        (GaugeKind.СИ, "si"),
+        (GaugeKind.ИО, "io"),
+        (GaugeKind.ВО, "vo"),
     ];
 
     /// <summary>Поля строки блока: «siRows», «ioRows» и «voRows».</summary>
