@@ -98,3 +98,8 @@ namespace DevExpress.XtraPrinting
         public bool ExportEditingFieldsToAcroForms { get; set; }
     }
 }
+
+namespace DevExpress.XtraPrinting
+{
+    public enum TextAlignment { TopLeft, TopCenter, TopRight, MiddleLeft, MiddleCenter, MiddleRight, BottomLeft, BottomCenter, BottomRight, TopJustify, MiddleJustify, BottomJustify }
+}
