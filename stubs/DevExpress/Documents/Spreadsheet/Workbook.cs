@@ -5,6 +5,7 @@ using ClosedXML.Excel;
 using ClosedXML.Excel.Drawings;
 using DevExpress.Office;
 using DevExpress.XtraPrinting;
+using DevExpress.XtraSpreadsheet.DocumentFormats;
 
 namespace DevExpress.Spreadsheet
 {
@@ -70,8 +71,8 @@ namespace DevExpress.Spreadsheet
         /// <summary>xlsx directly; anything else (xls) through LibreOffice first.</summary>
         void LoadDocument(byte[] data)
         {
-            if (!(data.Length > 1 && data[0] == 'P' && data[1] == 'K'))
-                data = Tools.Convert(data, data.Length > 1 && data[0] == 0xD0 && data[1] == 0xCF ? "xls" : "csv", "xlsx");
+            if (!SpreadsheetFormats.IsOpenXml(data))
+                data = Tools.Convert(data, SpreadsheetFormats.IsBinaryXls(data) ? "xls" : "csv", "xlsx");
             Open(new XLWorkbook(new MemoryStream(data)));
             Loaded?.Invoke(this, EventArgs.Empty);
         }
