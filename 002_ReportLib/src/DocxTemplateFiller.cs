@@ -205,7 +205,7 @@ public static class DocxTemplateFiller
         foreach (var text in xml.Descendants(W + "t")
             .Where(w => w.Value.Contains(MergeUpMarker, StringComparison.Ordinal)).ToList())
         {
-            text.Value = text.Value.Replace(MergeUpMarker, string.Empty, StringComparison.Ordinal);
+            text.Value = text.Value.Replace(MergeUpMarker, string.Empty);
             changed = true;
         }
 
@@ -585,7 +585,7 @@ public static class DocxTemplateFiller
 
         var (part, table, index) = located.Value;
         return table.Rows[index].Cells
-            .Select(s => (IReadOnlyList<string>)TagRe.Matches(OwnText(part, s))
+            .Select(s => (IReadOnlyList<string>)TagRe.Matches(OwnText(part, s)).Cast<Match>()
             .Select(m => m.Groups[1].Value.Trim())
             .Distinct(StringComparer.Ordinal).ToList())
             .ToList();
@@ -600,7 +600,7 @@ public static class DocxTemplateFiller
         if (sets.Count < 2)
             return;
 
-        var keys = sets.Select(s => (IReadOnlySet<string>)s.SelectMany(m => m.Keys).ToHashSet(StringComparer.Ordinal)).ToList();
+        var keys = sets.Select(s => (ISet<string>)s.SelectMany(m => m.Keys).ToHashSet(StringComparer.Ordinal)).ToList();
 
         ForEachPart(document, part =>
         {
@@ -619,7 +619,7 @@ public static class DocxTemplateFiller
     }
 
     /// <summary>Единственная строка таблицы в теле документа, где стоит хоть один из ключей.</summary>
-    private static (SubDocument Part, Table Table, int Row)? FindRowTemplate(Document document, IReadOnlySet<string> keys, string name)
+    private static (SubDocument Part, Table Table, int Row)? FindRowTemplate(Document document, ISet<string> keys, string name)
     {
         (SubDocument, Table, int)? found = null;
         var count = 0;
@@ -652,14 +652,14 @@ public static class DocxTemplateFiller
         return found;
     }
 
-    private static bool RowHasAnyTag(SubDocument part, TableRow row, IReadOnlySet<string> keys) =>
+    private static bool RowHasAnyTag(SubDocument part, TableRow row, ISet<string> keys) =>
         RowTags(part, row).Any(keys.Contains);
 
     /// <summary>Теги ячеек строки без вложенных таблиц.</summary>
     private static IEnumerable<string> RowTags(SubDocument part, TableRow row)
     {
         var text = string.Concat(row.Cells.Select(s => OwnText(part, s)));
-        return TagRe.Matches(text).Select(s => s.Groups[1].Value.Trim());
+        return TagRe.Matches(text).Cast<Match>().Select(s => s.Groups[1].Value.Trim());
     }
 
     /// <summary>Текст ячейки, из которого вырезан текст вложенных в неё таблиц.</summary>
@@ -713,7 +713,7 @@ public static class DocxTemplateFiller
     {
         // Если в строке есть и помеченные к удалению ячейки, и обычные,
         // помеченные ячейки очищаются; иначе теги заменяются значениями.
-        var occurrences = row.Cells.Select(s => TagRe.Matches(part.GetText(s.ContentRange)).Select(m => m.Value)
+        var occurrences = row.Cells.Select(s => TagRe.Matches(part.GetText(s.ContentRange)).Cast<Match>().Select(m => m.Value)
             .Distinct(StringComparer.Ordinal).ToList()).ToList();
         var marked = occurrences.Select(s => IsMarked(s, values)).ToList();
         // Marked cells are emptied only when the row is mixed; in a fully marked row the markers
