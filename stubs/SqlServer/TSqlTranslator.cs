@@ -119,7 +119,7 @@ namespace Microsoft.Data.SqlClient
         case "set":
           return !first.Is("update", "merge", "alter");
         case "insert": case "update": case "delete":
-          return !prev.Is("then", "on", "for", "instead", "after", "grant", "revoke") && !prev.Op(",") && !first.Is("grant", "revoke", "create");
+          return !prev.Is("then", "for", "instead", "after", "grant", "revoke") && !(prev.Is("on") && !x.Is("insert")) && !prev.Op(",") && !first.Is("grant", "revoke", "create");
         case "drop":
           return !first.Is("alter");
         case "if":
