@@ -156,7 +156,7 @@ namespace Microsoft.Data.SqlClient
           Enum e => Convert.ChangeType(e, Enum.GetUnderlyingType(e.GetType())),
           _ => p.Value ?? DBNull.Value
         };
-        if (p.Value is bool) c.DbType = DbType.Int16;
+        if (p.Value is bool || p.DbType == DbType.Boolean) c.DbType = DbType.Int16;
         cmd.Parameters.Add(c);
       }
       return cmd;
@@ -176,6 +176,7 @@ namespace Microsoft.Data.SqlClient
         if (CommandType != CommandType.StoredProcedure) return await run(cmd).ConfigureAwait(false);
         var ret = await cmd.ExecuteScalarAsync().ConfigureAwait(false);
         SetReturnValue(ret);
+        NpgsqlConnection.ClearAllPools(); // procedures change logins: idle pooled sessions must log in again
         return typeof(T) == typeof(int) ? (T)(object)-1 : default;
       }
       catch (Exception e) when (SqlException.From(e, _connection) is { } x) { throw x; }
@@ -221,7 +222,8 @@ namespace Microsoft.Data.SqlClient
           "23505" => (2601,
             $"Cannot insert duplicate key row in object '{table}' with unique index '{p.ConstraintName}'. The duplicate key value is ({key.Groups["v"].Value})."),
           "23502" => (515, $"Cannot insert the value NULL into column '{p.ColumnName}', table '{db}.{table}'; column does not allow nulls. {verb} fails."),
-          "28P01" or "28000" => (18456, $"Login failed for user '{connection?.Pg.UserName}'."),
+          "28000" => (18470, $"Login failed for user '{connection?.Pg.UserName}'. Reason: The account is disabled."),
+          "28P01" => (18456, $"Login failed for user '{connection?.Pg.UserName}'."),
           "3D000" => (4060, $"Cannot open database \"{connection?.Pg.Database}\" requested by the login. The login failed."),
           "40001" or "40P01" => (1205, "Transaction was deadlocked on lock resources with another process and has been chosen as the deadlock victim. Rerun the transaction."),
           "P0001" when int.TryParse(p.Detail, out var n) => (n, p.MessageText),

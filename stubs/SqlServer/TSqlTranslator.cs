@@ -9,7 +9,7 @@ namespace Microsoft.Data.SqlClient
     private readonly Dictionary<string, List<T>> _vars = new(StringComparer.OrdinalIgnoreCase); // DECLAREd batch values
     private readonly HashSet<string> _strVars = new(StringComparer.OrdinalIgnoreCase);
     private readonly List<string> _decl = new();
-    private bool _proc;                                                                           // plpgsql body: @x → _x
+    private bool _proc, _do;                                                                           // plpgsql body: @x → _x
 
     private static T W(string s) => new(K.W, s);
     private static T O(string s) => new(K.O, s);
@@ -65,7 +65,7 @@ namespace Microsoft.Data.SqlClient
         var x = Simple(s);
         if (!string.IsNullOrWhiteSpace(x)) r.Add(x.TrimEnd(';'));
       }
-      return string.Join(";\n", r);
+      return r.Count == 0 ? "select" : string.Join(";\n", r);
     }
 
     private static bool IsControl(List<T> s) => s[0].Is("if", "while", "print", "raiserror", "throw", "exec", "execute", "return")
@@ -231,7 +231,7 @@ namespace Microsoft.Data.SqlClient
           };
         }
         else if (x.K == K.S) str = true;
-        else if (_proc && x.Op("+") && (prevStr || nx?.K == K.S || (nx?.K == K.V && _strVars.Contains(nx.S)) || nx?.Is(StrFns) == true)) x = O("||");
+        else if (x.Op("+") && (prevStr || nx?.K == K.S || (nx?.K == K.V && _strVars.Contains(nx.S)) || nx?.Is(StrFns) == true)) x = O("||");
         o.Add(x);
         prevStr = str;
       }
@@ -252,7 +252,7 @@ namespace Microsoft.Data.SqlClient
         "isnull" => $"coalesce({string.Join(", ", a.Select(Expr))})",
         "getdate" or "sysdatetime" => "localtimestamp",
         "getutcdate" => "(now() at time zone 'utc')",
-        "suser_sname" or "suser_name" or "original_login" => "(session_user::text)",
+        "suser_sname" or "suser_name" or "original_login" => "(session_user::text collate ci)",
         "scope_identity" => "lastval()",
         "newid" => "gen_random_uuid()",
         "convert" => $"cast({Expr(a[1])} as {MapType(a[0], false)})",
@@ -286,7 +286,7 @@ namespace Microsoft.Data.SqlClient
         else if (x.Is("on") && (At(s, i + 1) is { K: K.Q, S: var p } && p.Equals("primary", StringComparison.OrdinalIgnoreCase)
                                 || (Is(s, i + 1, "primary") && !Is(s, i + 2, "key")))) s.RemoveRange(i--, 2);
         else if (x.Is("textimage_on")) s.RemoveRange(i--, 2);
-        else if (x.Is("with") && At(s, i + 1)?.Op("(") == true) s.RemoveRange(i--, Close(s, i + 1) - i + 1);
+        else if (x.Is("with") && At(s, i + 1)?.Op("(") == true) { s.RemoveRange(i, Close(s, i + 1) - i + 1); i--; }
         else if (x.Is("with") && Is(s, i + 1, "check", "nocheck")) s.RemoveRange(i--, 2);
         else if (x.Is("by") && Is(s, i + 1, "target") && Is(s, i - 1, "matched")) s.RemoveRange(i--, 2);
         else if (x.Is("outer", "cross") && Is(s, i + 1, "apply"))
@@ -496,7 +496,7 @@ end", "tvf");
 
     private string Do(List<T> t)
     {
-      _proc = true;
+      _proc = _do = true;
       return "do " + Dollar(Body(t, 0, t.Count), "batch");
     }
 
@@ -505,7 +505,7 @@ end", "tvf");
       _body = new StringBuilder();
       int i = from;
       Block(t, ref i, to, _ => false);
-      return $"declare __rc bigint;\n{string.Join("\n", _decl)}\nbegin\n{_body}return 0;\nend";
+      return $"declare __rc bigint;\n{string.Join("\n", _decl)}\nbegin\n{_body}return{(_do ? "" : " 0")};\nend";
     }
 
     private void Block(List<T> t, ref int i, int to, Func<int, bool> stop)
@@ -587,7 +587,7 @@ end", "tvf");
         var call = $"{Expr(s.GetRange(n, e - n))}({string.Join(", ", args)})";
         return n == 3 ? $"{Var(s[1])} := {call};" : $"perform {call};";
       }
-      if (f.Is("return")) return s.Count == 1 ? "return 0;" : $"return {Expr(s.GetRange(1, s.Count - 1))};";
+      if (f.Is("return")) return s.Count == 1 || _do ? (_do ? "return;" : "return 0;") : $"return {Expr(s.GetRange(1, s.Count - 1))};";
       if (f.Is("print")) return $"raise notice '%', {Expr(s.GetRange(1, s.Count - 1))};";
       if (f.Is("raiserror")) return $"raise exception '%', {Expr(Args(s, 2, Close(s, 1))[0])};";
       if (f.Is("throw"))
