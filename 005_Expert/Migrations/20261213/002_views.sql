@@ -178,19 +178,10 @@ SELECT x.*,
        LEFT OUTER JOIN dbo.doc_claims_vw m ON m.Id = x.MasterId;
 GO
 
-CREATE VIEW dbo.doc_conditions_vw
-AS
-SELECT x.*,
-       laboratoryaddress.Name AS LaboratoryAddressName,
-       CONVERT(date, x.Dated) AS CreatedIndex
-  FROM dbo.doc_conditions x
-       LEFT OUTER JOIN dbo.laboratories_address laboratoryaddress ON laboratoryaddress.Id = x.LaboratoryAddressId;
-GO
-
 CREATE VIEW dbo.doc_conditions_parameters_vw
 AS
 SELECT x.*,
-       m.Name AS MasterName,
+       CONCAT(N'Условия № ', m.Id, N' от ', FORMAT(m.Dated, 'dd.MM.yyyy')) AS MasterName,
        p.Name AS ParameterName,
        p.Type AS ParameterType,
        p.Fraction AS ParameterFraction,
@@ -201,7 +192,16 @@ SELECT x.*,
        p.RangeTo AS RangeTo
   FROM dbo.doc_conditions_parameters x
        LEFT OUTER JOIN dbo.parameters_vw p ON p.Id = x.ParameterId
-       LEFT OUTER JOIN dbo.doc_conditions_vw m ON m.Id = x.MasterId;
+       LEFT OUTER JOIN dbo.doc_conditions m ON m.Id = x.MasterId;
+GO
+
+CREATE VIEW dbo.doc_conditions_vw
+AS
+SELECT x.*,
+       laboratoryaddress.Name AS LaboratoryAddressName,
+       CONVERT(date, x.Dated) AS CreatedIndex
+  FROM dbo.doc_conditions x
+       LEFT OUTER JOIN dbo.laboratories_address laboratoryaddress ON laboratoryaddress.Id = x.LaboratoryAddressId;
 GO
 
 CREATE VIEW dbo.gauges_vw

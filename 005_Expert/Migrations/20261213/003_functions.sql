@@ -16,7 +16,7 @@ RETURN
                         FROM dbo.gauge_states x
                        WHERE x.GaugeId = g.Id
                          AND x.Period <= @date
-                       ORDER BY x.Period DESC, x.Id DESC) s;
+                       ORDER BY x.Period DESC, x.Id DESC) s
 GO
 
 -- Диапазоны измерений и погрешности вида оборудования одной строкой.
@@ -29,7 +29,7 @@ RETURN
          STRING_AGG(CONCAT(r.ParameterName, ': ', r.ErrorLimit), '; ')
            WITHIN GROUP (ORDER BY r.Sort, r.Id) AS ErrorLimitsText
     FROM dbo.gauge_ranges r
-   WHERE r.GaugeTypeId = @gaugeTypeId;
+   WHERE r.GaugeTypeId = @gaugeTypeId
 GO
 
 -- Строки формы сведений об оборудовании на дату: карточка и вид оборудования, размещение и
@@ -92,5 +92,5 @@ RETURN
                        ORDER BY x.Period DESC, x.Id DESC) o
          LEFT OUTER JOIN dbo.ownership_types ot ON ot.Id = o.OwnershipTypeId
          LEFT OUTER JOIN dbo.customers oc ON oc.Id = o.OwnerId
-         LEFT OUTER JOIN dbo.contracts_vw ct ON ct.Id = o.ContractId;
+         LEFT OUTER JOIN dbo.contracts_vw ct ON ct.Id = o.ContractId
 GO
