@@ -18,7 +18,6 @@ using DevExpress.Utils;
 using DevExpress.XtraSplashScreen;
 using System.Drawing;
 using ExpertModels;
-using ExpertModels.Dommel.Builders;
 using Microsoft.Data.SqlClient;
 using Dommel;
 using Expert.Services;

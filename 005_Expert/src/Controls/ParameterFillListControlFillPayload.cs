@@ -1,8 +1,5 @@
 using System;
-using ExpertModels.Mail;
-using ExpertModels.Metrology;
 using ExpertModels.Parameters;
-using ExpertModels.Parameters.Enums;
 using Microsoft.Data.SqlClient;
 using System.Windows.Forms;
 using Expert;

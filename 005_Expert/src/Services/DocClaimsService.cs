@@ -1,13 +1,8 @@
 using Dapper;
 using DevExpress.XtraEditors;
-using Expert.Laboratory;
 using Expert.Models;
-using Expert.NetClients;
 using Expert.Services.Interfaces;
 using Expert.Utils;
-using Expert.Utils.DevGrid;
-using Expert.Utils.DevGrid.Validation;
-using Expert.Utils.DevGrid.Validation.Interfaces;
 using ExpertModels;
 using ExpertModels.Documents;
 using ExpertModels.Laboratory;

@@ -12,7 +12,6 @@ using Microsoft.Data.SqlClient;
 using NLog;
 using Z.BulkOperations;
 using Z.Dapper.Plus;
-using static Expert.Services.ResultExt;
 
 namespace Expert.Services
 {

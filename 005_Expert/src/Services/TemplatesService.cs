@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Data;
 using ExpertModels;
-using Expert.Services.CommonData;
 using Expert.Services.Interfaces;
 using ExpertModels.Laboratory;
 using ExpertModels.Vehicle;

@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using System.Data;
 using ExpertModels;
-using Expert.Services.CommonData;
 using Expert.Services.Interfaces;
 using Expert.Utils;
 using System.ComponentModel.DataAnnotations;

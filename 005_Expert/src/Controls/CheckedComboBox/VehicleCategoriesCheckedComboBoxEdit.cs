@@ -1,5 +1,4 @@
 using DevExpress.XtraEditors;
-using ExpertModels.Attestat;
 using ExpertModels.Vehicle;
 using Expert.Models;
 using Expert.Services;

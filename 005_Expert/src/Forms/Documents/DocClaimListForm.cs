@@ -4,7 +4,6 @@ using DevExpress.Utils;
 using DevExpress.XtraBars;
 using DevExpress.XtraEditors;
 using Expert.Controls;
-using Expert.Extensions;
 using Expert.Forms.Utils;
 using Expert.Models;
 using Expert.Reports;
@@ -12,7 +11,6 @@ using Expert.Services;
 using Expert.Utils;
 using ExpertModels;
 using ExpertModels.Documents;
-using ExpertModels.Files;
 using ExpertModels.Parameters;
 using Microsoft.Data.SqlClient;
 

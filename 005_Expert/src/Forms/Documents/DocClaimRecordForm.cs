@@ -14,7 +14,6 @@ using DevExpress.XtraSpreadsheet.DocumentFormats;
 using DevExpress.XtraSplashScreen;
 using DevExpress.XtraTab;
 using Expert.Controls;
-using Expert.Exceptions;
 using Expert.Forms.Utils;
 using Expert.Models;
 using Expert.ParametersControls;

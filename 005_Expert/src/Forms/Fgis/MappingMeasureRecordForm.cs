@@ -5,7 +5,6 @@ using Expert.LookUps;
 using Expert.Services;
 using ExpertModels.Fgis.Mapping;
 using System.Windows.Forms;
-using Expert.Controls.Ribbon;
 using DevExpress.XtraEditors;
 using Expert.Properties;
 using Expert.Services.Interfaces;

@@ -4,7 +4,6 @@ using DevExpress.XtraEditors;
 using DevExpress.XtraSplashScreen;
 
 using Expert.Controls;
-using Expert.Controls.Utils;
 using Expert.Services;
 using Expert.Utils;
 

@@ -2,12 +2,10 @@ namespace Expert.Forms.Refs;
 
 using ExpertModels;
 using ExpertModels.Laboratory;
-using Expert.Reports.System;
 using Expert.Services;
 using DevExpress.XtraBars;
 using DevExpress.XtraEditors;
 using DevExpress.XtraScheduler;
-using Controls;
 
 /// <summary>
 /// This is a list of calibration checks. All behaviour comes from BaseListForm, configured through

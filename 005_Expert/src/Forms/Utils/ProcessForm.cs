@@ -13,7 +13,6 @@ using DevExpress.XtraGrid;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Base;
 using DevExpress.XtraGrid.Views.Grid;
-using Expert.Forms.Choosers;
 using Expert.Models;
 using Expert.Utils;
 using ExpertModels;

@@ -1,5 +1,4 @@
 using ExpertModels.Fgis;
-using ExpertModels.Vri;
 
 namespace Expert.Services.Interfaces
 {

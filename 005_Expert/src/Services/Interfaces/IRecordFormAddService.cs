@@ -4,7 +4,6 @@ using Expert.Models;
 using Expert.Utils;
 using ExpertModels;
 using DevExpress.XtraEditors;
-using Expert.Services.Vri;
 using System.Data;
 
 namespace Expert.Services.Interfaces

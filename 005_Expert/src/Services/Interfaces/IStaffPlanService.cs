@@ -6,7 +6,6 @@ using ExpertModels;
 using ExpertModels.Documents;
 using ExpertModels.Laboratory;
 using ExpertModels.Parameters;
-using ExpertModels.Vri;
 
 namespace Expert.Services.Interfaces
 {

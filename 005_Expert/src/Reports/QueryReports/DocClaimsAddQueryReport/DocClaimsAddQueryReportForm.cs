@@ -15,7 +15,6 @@ using Expert.Utils;
 using ExpertModels;
 using ExpertModels.Laboratory;
 using ExpertModels.Parameters;
-using ExpertModels.Parameters.Reports;
 
 #nullable enable
 namespace Expert.Reports.QueryReports.DocClaimsAddQueryReport

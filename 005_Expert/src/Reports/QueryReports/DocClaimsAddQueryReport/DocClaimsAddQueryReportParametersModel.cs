@@ -6,7 +6,6 @@ using DevExpress.XtraEditors.Controls;
 using Expert.Controls.QueryReport.Attributes;
 using Expert.LookUps;
 using Expert.Utils;
-using ExpertModels.Organizations.Brokers;
 
 #nullable enable
 namespace Expert.Reports.QueryReports.DocClaimsAddQueryReport

@@ -7,7 +7,6 @@ using Expert.Controls;
 using Expert.Controls.QueryReport;
 using Expert.Services;
 using ExpertModels;
-using ExpertModels.Models.QueryReport;
 using ReportLib;
 
 namespace Expert.Reports.QueryReports.EquipmentForms;

@@ -1,7 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using Dapper;
 using Expert.Controls.QueryReport.Attributes;
-using Expert.Controls.QueryReport.Model;
 
 namespace Expert.Reports.QueryReports.EquipmentForms;
 

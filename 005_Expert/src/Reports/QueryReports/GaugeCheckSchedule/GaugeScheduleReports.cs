@@ -1,6 +1,5 @@
 using System.ComponentModel.DataAnnotations;
 using Expert.Controls.QueryReport.Attributes;
-using Expert.Controls.QueryReport.Model;
 using Dapper;
 
 namespace Expert.Reports.QueryReports.GaugeCheckSchedule;

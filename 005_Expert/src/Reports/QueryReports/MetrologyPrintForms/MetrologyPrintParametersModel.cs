@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.CompilerServices;
 
-using Expert.Annotations;
 using Expert.Controls.QueryReport.Attributes;
 using Expert.LookUps;
 using Expert.Utils;
