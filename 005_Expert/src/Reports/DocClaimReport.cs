@@ -15,10 +15,6 @@ using System.Text.RegularExpressions;
 
 namespace Expert.Reports
 {
-    public interface IDocClaimReport
-    {
-        Task<List<ReportResultModel>> ExecuteAsync(DocClaimModel claim, ParametersResultModel parameters);
-    }
     public class DocClaimReport : IDocClaimReport
     {
         readonly FilesCrudService _filesCrud = new();

@@ -12,7 +12,7 @@ namespace Expert.Services
     /// Журнал — записи только добавляются; правка, удаление и копирование
     /// не поддерживаются
     /// </summary>
-    public class LogsCrudService: BaseCrudService<LogModel>
+    public class LogsCrudService: BaseCrudService<LogModel>, Interfaces.ILogsCrudService
     {
         /// <summary>
         /// Insert goes straight to Dommel, adding a journal row and returning its new id as int.

@@ -1,0 +1,11 @@
+using ExpertModels.Laboratory;
+
+namespace Expert.Services.Interfaces
+{
+    /// <summary>
+    /// Поверки оборудования.
+    /// </summary>
+    public interface IGaugeChecksService : IBaseCrudService<GaugesCheckModel>
+    {
+    }
+}

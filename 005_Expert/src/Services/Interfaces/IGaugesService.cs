@@ -1,0 +1,11 @@
+using ExpertModels.Laboratory;
+
+namespace Expert.Services.Interfaces
+{
+    /// <summary>
+    /// Оборудование лаборатории.
+    /// </summary>
+    public interface IGaugesService : IBaseCrudService<GaugeModel>
+    {
+    }
+}
