@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
+using ExpertModels;
 using Microsoft.Data.SqlClient;
 using System.IO;
 using System.Linq;

@@ -21,6 +21,7 @@ using ExpertModels;
 using ExpertModels.Attributes;
 using ExpertModels.Documents;
 using ExpertModels.Laboratory;
+using ExpertModels.Vehicle;
 using FgisLibV2;
 
 namespace Expert.Forms;

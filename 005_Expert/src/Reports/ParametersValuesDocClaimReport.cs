@@ -5,6 +5,7 @@ using DevExpress.Spreadsheet;
 using ExpertModels.Documents;
 using ExpertModels.Parameters;
 
+using Utils;
 
 /// <summary>
 /// Writes one sheet: messages block (if any), a blank row, then the parameter table; always returns

@@ -1,4 +1,6 @@
 namespace Expert.Services;
+using ExpertModels;
+using System.Data;
 
 /// <summary>
 /// Общий сервис регистра (регистр проведения): записи заводит ТОЛЬКО

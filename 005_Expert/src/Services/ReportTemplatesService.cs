@@ -1,6 +1,8 @@
 using Dapper;
+using ExpertModels;
 using Expert.Utils;
 using Microsoft.Data.SqlClient;
+using System.Data;
 using ReportLib;
 
 namespace Expert.Services;

@@ -2,7 +2,6 @@ using ExpertModels;
 using Expert.Utils;
 using System.IO;
 using System.Reflection;
-using System.Runtime.Loader;
 using Microsoft.CodeAnalysis;
 using Microsoft.CodeAnalysis.CSharp.Scripting;
 using Microsoft.CodeAnalysis.Emit;
@@ -161,22 +160,16 @@ public class RoslynCheckDocService
     }
 
     /// <summary>
-    /// Загружает код проверки из локального файла в выгружаемый AssemblyLoadContext.
+    /// Загружает код проверки из локального файла.
     /// </summary>
     public static async Task<RoslynLoadedAssembly> LoadAssemblyAsync(CheckDocModel checkDoc)
     {
         var filename = await EnsureAssemblyFileAsync(checkDoc);
         var assemblyBytes = await File.ReadAllBytesAsync(filename);
-        // Collectible, so Dispose on the result can unload it.
-        var loadContext = new AssemblyLoadContext(GetAssembyName(checkDoc), isCollectible: true);
-        // Код проверки компилируется против ExpertModels, который уже загружен в основном контексте.
-        // Выгружаемый контекст должен переадресовывать эту зависимость, иначе параметры вызова не сходятся по типу.
-        loadContext.Resolving += (_, assemblyName) =>
-            AssemblyLoadContext.Default.Assemblies.FirstOrDefault(f => AssemblyName.ReferenceMatchesDefinition(f.GetName(), assemblyName));
-        // Loading from a stream keeps the file unlocked after loading.
-        using var stream = new MemoryStream(assemblyBytes);
-        var loadedAssembly = loadContext.LoadFromStream(stream);
-        return new RoslynLoadedAssembly(loadContext, loadedAssembly);
+        // Код проверки компилируется против ExpertModels, который уже загружен в домене; сборка
+        // грузится из байтов (файл не блокируется), зависимость разрешается в загруженную сборку.
+        var loadedAssembly = Assembly.Load(assemblyBytes);
+        return new RoslynLoadedAssembly(loadedAssembly);
     }
 
     public static void CollectUnloadedAssemblies()
@@ -202,23 +195,19 @@ public class RoslynCheckDocService
 }
 
 /// <summary>
-/// Результат загрузки проверки держит AssemblyLoadContext живым до окончания проверки.
+/// Результат загрузки проверки (сборка кода проверки).
 /// </summary>
 public sealed class RoslynLoadedAssembly : IDisposable
 {
-    private readonly AssemblyLoadContext _loadContext;
-
     public Assembly Assembly { get; }
 
-    internal RoslynLoadedAssembly(AssemblyLoadContext loadContext, Assembly assembly)
+    internal RoslynLoadedAssembly(Assembly assembly)
     {
-        _loadContext = loadContext;
         Assembly = assembly;
     }
 
     /// <summary>
-    /// Unload only starts unloading; memory is freed after the Assembly and its instances are no
-    /// longer referenced.
+    /// net48 cannot unload an assembly from the application domain, so there is nothing to release.
     /// </summary>
-    public void Dispose() => _loadContext.Unload();
+    public void Dispose() { }
 }

@@ -7,7 +7,6 @@ using Microsoft.CodeAnalysis.Emit;
 using Microsoft.CodeAnalysis.Scripting;
 using System.Diagnostics;
 using System.Reflection;
-using System.Runtime.Loader;
 
 namespace Expert.Services;
 
@@ -184,17 +183,10 @@ public static class RoslynCodeService
         var assemblyFilename = await EnsureAssemblyFileAsync(parameter);
         var bytes = await File.ReadAllBytesAsync(assemblyFilename);
 
-        // A collectible context per parameter lets the assembly be unloaded once the returned
-        // handle releases it.
-        var loadContext = new AssemblyLoadContext(GetAssembyName(parameter), isCollectible: true);
-        // Dependencies such as ExpertModels resolve to assemblies already in the default context,
-        // so model types match the caller's types.
-        loadContext.Resolving += (_, assemblyName) =>
-            AssemblyLoadContext.Default.Assemblies.FirstOrDefault(c => AssemblyName.ReferenceMatchesDefinition(c.GetName(), assemblyName));
-
-        using var ms = new MemoryStream(bytes);
-        var assembly = loadContext.LoadFromStream(ms);
-        return new RoslynLoadedAssembly(loadContext, assembly);
+        // Loaded from its bytes as RoslynExecuteCode does (net48 has no collectible contexts);
+        // ExpertModels resolves to the assembly already loaded, so model types match the caller's.
+        var assembly = Assembly.Load(bytes);
+        return new RoslynLoadedAssembly(assembly);
     }
 
     public static void CollectUnloadedAssemblies()

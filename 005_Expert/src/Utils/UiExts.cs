@@ -26,7 +26,6 @@ using DevExpress.XtraBars.Docking2010.Views;
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Windows.Forms;
-using AppendableType = ExpertModels.Documents.DefectActs.AppendableType;
 using System.IO.Compression;
 
 namespace Expert.Utils;

@@ -6,6 +6,7 @@ using Expert.Services;
 using DevExpress.XtraBars;
 using DevExpress.XtraEditors;
 using DevExpress.XtraScheduler;
+using Controls;
 
 /// <summary>
 /// This is a list of calibration checks. All behaviour comes from BaseListForm, configured through

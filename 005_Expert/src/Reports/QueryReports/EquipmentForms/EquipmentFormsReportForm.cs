@@ -34,7 +34,7 @@ public class EquipmentFormsReportForm : BaseDocxReportForm<EquipmentFormsReportM
         return defaultValues;
     }
 
-    protected override async Task<(string templatePath, string documentName)> BuildDocumentAsync()
+    protected override async Task<(string FilePath, string Title)> BuildDocumentAsync()
     {
         // The rows currently loaded in Data are converted with ToItem and passed along with the
         // chosen form, address and date.

@@ -101,7 +101,7 @@ public class MetrologyPrintReportForm : BaseDocxReportForm<MetrologyPrintReportM
   /// <summary>
   /// The window caption follows the generated file name, minus extension, whenever one is returned.
   /// </summary>
-  protected override async Task<(string docxData, string fileName)> BuildDocumentAsync()
+  protected override async Task<(string FilePath, string Title)> BuildDocumentAsync()
   {
     var (data, fileName) = await BuildSelectedAsync();
     if (!string.IsNullOrWhiteSpace(fileName))
