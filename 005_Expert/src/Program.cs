@@ -200,7 +200,7 @@ namespace Expert
                     return true;
 
                 // Only an administrator may apply a pending upgrade; everyone else is stopped.
-                if (!CurrentUser.HasRight(UserType.Admin))
+                if (!CurrentUser.HasRight(UserType.Администратор))
                 {
                     XtraMessageBox.Show("Существуют обновления БД. Запустите программу с правами администратора для обновления.",
                         "Обновление", MessageBoxButtons.OK, MessageBoxIcon.Error);

@@ -124,7 +124,7 @@ namespace Expert.Controls
     public class BaseRecordFormFilesParameters
     {
         public bool HasFiles { get; set; } = false;
-        public FileType DefaultFileType { get; set; } = FileType.Other;
+        public FileType DefaultFileType { get; set; } = FileType.Прочее;
         public HashSet<FileType> AvailableFileTypeNames { get; set; } = new();
     }
 

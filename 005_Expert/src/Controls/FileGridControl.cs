@@ -61,7 +61,7 @@ public partial class FileGridControl : XtraUserControl
     }
 
     public FileGridControl(string? conditions, object? parameters, HashSet<FileType>? availableFileTypesNames = null,
-        FileType defaultFileType = FileType.Other)
+        FileType defaultFileType = FileType.Прочее)
     {
         InitializeComponent();
 
@@ -72,11 +72,11 @@ public partial class FileGridControl : XtraUserControl
 
         // The photo toggle is shown and enabled only when ForIndication is among the allowed
         // types; the Z key checks the same Enabled flag.
-        ThisIsPhotoBtn.Visibility = _availableFileTypesNames.Contains(FileType.ForIndication)
+        ThisIsPhotoBtn.Visibility = _availableFileTypesNames.Contains(FileType.Фотография)
             ? BarItemVisibility.Always
             : BarItemVisibility.Never;
         
-        ThisIsPhotoBtn.Enabled = _availableFileTypesNames.Contains(FileType.ForIndication);
+        ThisIsPhotoBtn.Enabled = _availableFileTypesNames.Contains(FileType.Фотография);
     }
 
     private GridColumn AddUnboundColumn(GridView view)
@@ -204,7 +204,7 @@ public partial class FileGridControl : XtraUserControl
         if (grid.GetRowCellValue(e.RowHandle, "Type") is not FileType fileType)
             return;
 
-        e.Appearance.BackColor = fileType == FileType.ForIndication ? Color.LightGreen : Color.White;
+        e.Appearance.BackColor = fileType == FileType.Фотография ? Color.LightGreen : Color.White;
     }
 
     private void GridVwOnCustomColumnDisplayText(object sender, CustomColumnDisplayTextEventArgs e)
@@ -580,7 +580,7 @@ public partial class FileGridControl : XtraUserControl
                 // The type is changed after the insert, so the stored row keeps the default type
                 // while the grid row shows NoiseMeter.
                 if (newFile.MimeType == "application/x-director")
-                    newFile.Type = FileType.NoiseMeter;
+                    newFile.Type = FileType.РезультатШумомер;
 
                 newFiles.Add(newFile);
                 // Rows are added to the grid before commit; after a rollback they stay visible
@@ -843,7 +843,7 @@ public partial class FileGridControl : XtraUserControl
             {
                 // Toggles between ForIndication and Other; the row is updated in memory only when
                 // the service reports success.
-                var newType = row.Type == FileType.ForIndication ? FileType.Other : FileType.ForIndication;
+                var newType = row.Type == FileType.Фотография ? FileType.Прочее : FileType.Фотография;
                 if (await _crud.ChangeFileTypeAsync(row.Id, newType))
                     row.Type = newType;
             }

@@ -239,7 +239,7 @@ public class ParametersListControl<T> : XtraUserControl, IRecordFormAddService
                              (SELECT NULL
                               FROM parameters p
                               WHERE p.Id = x.{nameof(BaseEntityParameterModel.ParameterId)} 
-                                AND p.{nameof(BaseEntityParameterModel.Source)} = {(int)SourceType.Permission})",
+                                AND p.{nameof(BaseEntityParameterModel.Source)} = {(int)SourceType.Предопределенный})",
                          new { initialRecord }, transaction))
             {
                 row.Id = 0;
@@ -336,7 +336,7 @@ public class ParametersListControl<T> : XtraUserControl, IRecordFormAddService
 
         switch (rowData.ParameterType)
         {
-            case ParameterType.Int:
+            case ParameterType.Число:
             {
                 // ParameterFraction sets the number of decimals; for example, 2 gives mask "n2"
                 // and a float editor, and 0 gives whole numbers.
@@ -346,7 +346,7 @@ public class ParametersListControl<T> : XtraUserControl, IRecordFormAddService
                     EditMask = $"n{rowData.ParameterFraction}"
                 };
 
-                if (rowData.OutputFormat == OutputFormat.Money)
+                if (rowData.OutputFormat == OutputFormat.ЧислоПлюс)
                 {
                     repo.CustomDisplayText += (_, args) =>
                     {
@@ -408,7 +408,7 @@ public class ParametersListControl<T> : XtraUserControl, IRecordFormAddService
                 e.RepositoryItem = repo;
                 break;
             }
-            case ParameterType.Combo:
+            case ParameterType.Выбор:
             {
                 // A combo attribute without choice data cannot be edited; the exception is raised
                 // from inside the grid event.
@@ -490,7 +490,7 @@ public class ParametersListControl<T> : XtraUserControl, IRecordFormAddService
                 e.RepositoryItem = repo;
                 break;
             }
-            case ParameterType.Date:
+            case ParameterType.Дата:
             {
                 var repo = new RepositoryItemDateEdit
                 {
@@ -501,7 +501,7 @@ public class ParametersListControl<T> : XtraUserControl, IRecordFormAddService
                 e.RepositoryItem = repo;
                 break;
             }
-            case ParameterType.Str:
+            case ParameterType.Число2:
             {
                 var repo = new RepositoryItemButtonEdit();
 
@@ -521,7 +521,7 @@ public class ParametersListControl<T> : XtraUserControl, IRecordFormAddService
                 e.RepositoryItem = repo;
                 break;
             }
-            case ParameterType.Timestamp:
+            case ParameterType.Число4:
             {
                 var repo = new RepositoryItemButtonEdit();
 
@@ -539,7 +539,7 @@ public class ParametersListControl<T> : XtraUserControl, IRecordFormAddService
                 e.RepositoryItem = repo;
                 break;
             }
-            case ParameterType.None:
+            case ParameterType.Строка:
                 break;
             default:
                 throw new ArgumentOutOfRangeException();

@@ -81,14 +81,14 @@ namespace Expert.Forms
 	if (Program.CurrentUser == null)
 	  throw new Exception("Пользователь с таким именем пользователя не зарегистрирован в программе");
 
-	if (Program.CurrentUser.Type != UserType.admin)
+	if (Program.CurrentUser.Type != UserType.Администратор)
 	{
 	  var urCs = UiExts.GetCrudService<UserRightModel>();
 	  Program.CurrentUser.Roles = (await urCs.GetListAsync(" UserId = @Id ", Program.CurrentUser))
 				      .Select(s => s.UserType).Distinct().ToHashSet();
 	}
 
-	if (Program.CurrentUser.Type == UserType.admin || Program.CurrentUser.Roles.Count == 0)
+	if (Program.CurrentUser.Type == UserType.Администратор || Program.CurrentUser.Roles.Count == 0)
 	  Program.CurrentUser.Roles = [Program.CurrentUser.Type];
 
 	if (!Program.CurrentUser.Roles.Contains(Program.CurrentUser.Type))
@@ -98,7 +98,7 @@ namespace Expert.Forms
 	Program.CurrentUser.Menus = (await menuVisibleS.GetListAsync()).Where(w =>
 	    w.Visible && Program.CurrentUser.HasRight(w.UserType)).ToList();
 
-	if (Program.CurrentUser.HasRight([UserType.admin, UserType.superVisor]))
+	if (Program.CurrentUser.HasRight([UserType.Администратор, UserType.Руководитель]))
 	  Program.CurrentUser.Laboratories = (await db.QueryAsync<int>("select Id from laboratories")).ToHashSet();
 	else
 	  Program.CurrentUser.Laboratories = (await db.QueryAsync<int>("select distinct LaboratoryId from users_laboratories " +
@@ -106,7 +106,7 @@ namespace Expert.Forms
 
 	Program.CurrentUser.Rights = [];
 
-	if (!Program.CurrentUser.HasRight([UserType.admin, UserType.superVisor]))
+	if (!Program.CurrentUser.HasRight([UserType.Администратор, UserType.Руководитель]))
 	{
 	  var urS = new UserRoleRightsService();
 	  var roles = Program.CurrentUser.Roles.Select(s => (int)s);

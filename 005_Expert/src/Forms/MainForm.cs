@@ -222,7 +222,7 @@ public partial class MainForm : XtraForm
 
         // Admin and Producer keep all toolbar buttons. For everyone else all buttons are hidden
         // and disabled, then re-enabled for each role the user has, so multiple roles add up.
-        if (!Program.CurrentUser.HasRight(UserType.Admin) && !Program.CurrentUser.HasRight(UserType.Producer))
+        if (!Program.CurrentUser.HasRight(UserType.Администратор) && !Program.CurrentUser.HasRight(UserType.Руководитель))
         {
             //Скрытие неразрешених кнопок тулбара
             var all = new HashSet<BarLargeButtonItem>
@@ -238,15 +238,15 @@ public partial class MainForm : XtraForm
             {
                 // менеджер
                 {
-                    UserType.Manager,
+                    UserType.Менеджер,
                     [ClaimsImportToolbarBtn, CatalogToolbarBtn, ClaimsToolbarBtn, LaboratoryConditionsToolbarBtn]
                 },
                 // эксперт
-                { UserType.Expert, [CheckListsToolbarBtn] },
+                { UserType.Эксперт, [CheckListsToolbarBtn] },
                 // лаборант
-                { UserType.Lab, [LaboratoryConditionsToolbarBtn] },
+                { UserType.Метролог, [LaboratoryConditionsToolbarBtn] },
                 // фгис
-                { UserType.FgisEmployee, [FgisToolbarBtn] }
+                { UserType.ФГИС, [FgisToolbarBtn] }
             };
 
             foreach (var b in all)
@@ -533,7 +533,7 @@ public partial class MainForm : XtraForm
             var menuPathAttr = menuPathType.GetCustomAttribute<MenuPathAttribute>();
             if (string.IsNullOrWhiteSpace(menuPathAttr?.Path)) continue;
 
-            if (menuPathAttr.FormType == MenuFormType.CustomFormType)
+            if (menuPathAttr.FormType == MenuFormType.Custom)
                 throw new NotImplementedException("Не реализовано CustomFormType");
 
             if (menuPathAttr.UserTypes != null && !Program.CurrentUser.HasRight(menuPathAttr.UserTypes))
@@ -591,12 +591,12 @@ public partial class MainForm : XtraForm
             };
             item.ItemClick += (_, _) =>
             {
-                if (menuPathAttr.FormType == MenuFormType.ListFormType)
+                if (menuPathAttr.FormType == MenuFormType.List)
                 {
                     var form = menuPathType.GetListForm();
                     OpenForm(form, menuPathType.GetTableViewName() + "_listform");
                 }
-                else if (menuPathAttr.FormType == MenuFormType.RecordFormType)
+                else if (menuPathAttr.FormType == MenuFormType.Record)
                 {
                     var serviceType = menuPathType.GetCrudServiceType();
                     var service = Activator.CreateInstance(serviceType!);
@@ -727,7 +727,7 @@ public partial class MainForm : XtraForm
         };
         var img = Properties.Resources.info_32;
         // Danger and Warning alerts get a different icon; all others use the info icon.
-        if (alert.Type is AlertType.Danger or AlertType.Warning)
+        if (alert.Type is AlertType.ОтзывПоверки or AlertType.ПоверкаОборудования)
         {
             img = Properties.Resources.checks_32;
         }

@@ -91,9 +91,9 @@ namespace Expert.ParametersControls
 			var result = await service.ExecuteAsync(false);
 			// Any error cancels the fill with nothing applied; warnings alone are shown and the
 			// fill goes on.
-			if (result.Messages.Any(a => a.MessageType == ParameterResultMessageType.Error))
+			if (result.Messages.Any(a => a.MessageType == ParameterResultMessageType.Ошибка))
 			{
-				var errText = result.Messages.Where(w => w.MessageType == ParameterResultMessageType.Error).Select(s => s.Message);
+				var errText = result.Messages.Where(w => w.MessageType == ParameterResultMessageType.Ошибка).Select(s => s.Message);
 				DevExpress.XtraEditors.XtraMessageBox.Show(string.Join("\r\n", errText), "Заполнение результатов", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
 				return;
 			}
@@ -107,7 +107,7 @@ namespace Expert.ParametersControls
 			{
 				// Only MurMetadata rows are applied, in Sort order; other rows already in the list
 				// are kept.
-				foreach (var row in result.Parameters.Where(w => w.SourceType == SourceType.MurMetadata).OrderBy(o => o.Sort))
+				foreach (var row in result.Parameters.Where(w => w.SourceType == SourceType.ДокументЗаявителя).OrderBy(o => o.Sort))
 				{
 					// A row matching by ParameterId is updated in place, so a parameter is not
 					// added twice.

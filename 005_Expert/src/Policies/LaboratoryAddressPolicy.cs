@@ -17,7 +17,7 @@ namespace Expert.Policies
 		protected override async Task<HashSet<int>?> GetPermittedId(IDbTransaction? transaction)
 		{
 			// Administrators and WebApi users get null, meaning no restriction.
-			if (Program.CurrentUser.HasRight(new HashSet<UserType> { UserType.Administrator, UserType.WebApi }))
+			if (Program.CurrentUser.HasRight(new HashSet<UserType> { UserType.Администратор, UserType.Руководитель }))
 				return null;
 
 			if (Program.CurrentUser.Laboratories.Count == 0)

@@ -13,7 +13,7 @@ namespace Expert.Policies
 	{
 		protected override async Task<HashSet<int>?> GetPermittedId(IDbTransaction? transaction)
 		{
-			if (Program.CurrentUser.HasRight(new HashSet<UserType> { UserType.Administrator, UserType.WebApi }))
+			if (Program.CurrentUser.HasRight(new HashSet<UserType> { UserType.Администратор, UserType.Руководитель }))
 				return null;
 
 			await Task.Delay(1);

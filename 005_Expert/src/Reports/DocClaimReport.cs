@@ -289,8 +289,8 @@ namespace Expert.Reports
                     SourceType? type = parameterValue.SourceType;
                     // Image parameters are resolved later through the alt text of images, not
                     // through text replacement. Their braces text is left as it is.
-                    if (type == SourceType.ClaimFile
-                        || type == SourceType.ClaimStaffSign)
+                    if (type == SourceType.Изображение
+                        || type == SourceType.Факсимиле)
                     {
                         // значения параметров ClaimFile изображения
                         // значения параметров ClaimStaffSign изображения
@@ -374,7 +374,7 @@ namespace Expert.Reports
                 document.BeginUpdate();
                 // Картинки из файла
                 List<ParameterValueModel> imagesParameters = parameters.Parameters
-                                        .Where(w => w.SourceType == SourceType.ClaimFile)
+                                        .Where(w => w.SourceType == SourceType.Изображение)
                                         .ToList();
                 foreach (DocumentImage image in document.Images)
                 {
@@ -433,7 +433,7 @@ namespace Expert.Reports
                 // подпись эксперта
                 // печати экспертной организации
                 List<ParameterValueModel> staffSignsParameters = parameters.Parameters
-                                    .Where(w => w.SourceType == SourceType.ClaimStaffSign)
+                                    .Where(w => w.SourceType == SourceType.Факсимиле)
                                     .ToList();
                 foreach (DocumentImage image in document.Images)
                 {
@@ -509,7 +509,7 @@ namespace Expert.Reports
             }
             // Any error message from parameter resolution stops generation before any template is
             // opened. All such messages are reported together, one per line.
-            List<string> mess = parameters.Messages.Where(w => w.MessageType == ParameterResultMessageType.Error).Select(s => s.Message).ToList();
+            List<string> mess = parameters.Messages.Where(w => w.MessageType == ParameterResultMessageType.Ошибка).Select(s => s.Message).ToList();
             if (mess.Any())
             {
                 throw new Exception(string.Join("\r\n", mess));

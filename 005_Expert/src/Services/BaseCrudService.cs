@@ -131,7 +131,7 @@ public class BaseCrudService<T> : IBaseCrudService<T> where T : BaseModel
             {
                 await new LogsCrudService().InsertAsync(new LogModel
                 {
-                    Operation = LogOperationType.Insert,
+                    Operation = LogOperationType.Создание,
                     Source = TableName,
                     SourceId = newId,
                     Data = null
@@ -181,7 +181,7 @@ public class BaseCrudService<T> : IBaseCrudService<T> where T : BaseModel
             {
                 await new LogsCrudService().InsertAsync(new LogModel
                 {
-                    Operation = LogOperationType.Update,
+                    Operation = LogOperationType.Изменение,
                     Source = TableName,
                     SourceId = payload.Id,
                     Data = JsonConvert.SerializeObject(old)
@@ -224,7 +224,7 @@ public class BaseCrudService<T> : IBaseCrudService<T> where T : BaseModel
             {
                 await new LogsCrudService().InsertAsync(new LogModel
                 {
-                    Operation = LogOperationType.Delete,
+                    Operation = LogOperationType.Удаление,
                     Source = TableName,
                     SourceId = id,
                     Data = JsonConvert.SerializeObject(old)
@@ -378,10 +378,10 @@ public class BaseCrudService<T> : IBaseCrudService<T> where T : BaseModel
     {
         // Администратор с единственной ролью получает право только на чтение
         if (Program.CurrentUser.Roles.Count == 1 &&
-            Program.CurrentUser.Roles.HasRight(UserType.Admin))
+            Program.CurrentUser.Roles.HasRight(UserType.Администратор))
             return new UserRoleRightModel
             {
-                UserType = UserType.Admin,
+                UserType = UserType.Администратор,
                 ObjectType = typeof(T).FullName!,
                 ObjectTypeName = typeof(T).FullName!,
                 HasRead = true,

@@ -58,7 +58,7 @@ public class BaseDocCrudService<T> : BaseCrudService<T>, IBaseDocCrudService<T> 
                 {
                     await new LogsCrudService().InsertAsync(new LogModel
                     {
-                        Operation = LogOperationType.Commit,
+                        Operation = LogOperationType.Проведение,
                         Source = TableName,
                         SourceId = id,
                         Data = null
@@ -118,7 +118,7 @@ public class BaseDocCrudService<T> : BaseCrudService<T>, IBaseDocCrudService<T> 
                 {
                     await new LogsCrudService().InsertAsync(new LogModel
                     {
-                        Operation = LogOperationType.Rollback,
+                        Operation = LogOperationType.Откат,
                         Source = TableName,
                         SourceId = id,
                         Data = null

@@ -153,7 +153,7 @@ namespace Expert.Services
       var crudDocChecks = UiExts.GetCrudService<CheckDocModel>();
       // Only active link-type checks apply, either global (null address) or for this laboratory,
       // valid on the document date; a null Expired means open-ended.
-      var where = $" {nameof(CheckDocModel.DocType)} = {(int)CheckDocType.Links} " +
+      var where = $" {nameof(CheckDocModel.DocType)} = {(int)CheckDocType.ЧекЛист} " +
           $" AND ({nameof(CheckDocModel.LaboratoryAddressId)} IS NULL OR {nameof(CheckDocModel.LaboratoryAddressId)} = @{nameof(CheckDocModel.LaboratoryAddressId)} ) " +
           $" AND {nameof(CheckDocModel.IsActive)} = 1 " +
           $" AND @{nameof(CheckDocModel.Dated)} between {nameof(CheckDocModel.Start)} AND isnull({nameof(CheckDocModel.Expired)}, @{nameof(CheckDocModel.Dated)}) ";

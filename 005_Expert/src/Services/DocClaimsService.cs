@@ -115,7 +115,7 @@ namespace Expert.Services
                 {
                     await new LogsCrudService().InsertAsync(new LogModel()
                     {
-                        Operation = LogOperationType.Change,
+                        Operation = LogOperationType.Изменение,
                         Source = TableName,
                         SourceId = claimId,
                         Data = status is null ? null : JsonConvert.SerializeObject(status)
@@ -175,7 +175,7 @@ namespace Expert.Services
                 {
                     await new LogsCrudService().InsertAsync(new LogModel()
                     {
-                        Operation = LogOperationType.Change,
+                        Operation = LogOperationType.Изменение,
                         Source = TableName,
                         SourceId = claimId,
                         Data = JsonConvert.SerializeObject(dated)
@@ -347,7 +347,7 @@ namespace Expert.Services
 
             // проверки сертификата
             List<CheckDocModel> checks = await UiExts.GetCrudService<CheckDocModel>()
-                                                     .GetListAsync(@$" {nameof(CheckDocModel.DocType)} = {(int)CheckDocType.DoForCert} " +
+                                                     .GetListAsync(@$" {nameof(CheckDocModel.DocType)} = {(int)CheckDocType.ДокументЗаявителя} " +
                                                                    @$" AND ({nameof(CheckDocModel.LaboratoryAddressId)} IS NULL OR " +
                                                                    @$" {nameof(CheckDocModel.LaboratoryAddressId)} = @{nameof(CheckDocModel.LaboratoryAddressId)} ) " +
                                                                    @$" AND {nameof(CheckDocModel.IsActive)} = 1 " +

@@ -126,10 +126,10 @@ public class EquipmentImportService
 	private static GaugeKind? ParseKind(string kind) =>
 		EquipmentImportParser.Normalize(kind)?.ToUpperInvariant() switch
 		{
-			null => GaugeKind.Gauge,
-			"СИ" => GaugeKind.Gauge,
-			"ИО" => GaugeKind.TestEquipment,
-			"ВО" => GaugeKind.Instrument,
+			null => GaugeKind.СИ,
+			"СИ" => GaugeKind.СИ,
+			"ИО" => GaugeKind.ИО,
+			"ВО" => GaugeKind.ВО,
 			_ => null
 		};
 
@@ -139,9 +139,9 @@ public class EquipmentImportService
 	/// </summary>
 	private static MetrologicalControlKind ControlByKind(GaugeKind kind) => kind switch
 	{
-		GaugeKind.Gauge => MetrologicalControlKind.Default,
-		GaugeKind.TestEquipment => MetrologicalControlKind.Attestation,
-		_ => MetrologicalControlKind.NotControlled
+		GaugeKind.СИ => MetrologicalControlKind.Поверка,
+		GaugeKind.ИО => MetrologicalControlKind.Аттестация,
+		_ => MetrologicalControlKind.НеТребуется
 	};
 
 	/// <summary>
@@ -177,7 +177,7 @@ public class EquipmentImportService
 
 				// The ?? fallback is reached only for an unknown kind. ValidateAsync has already
 				// rejected such rows, so this guards against lists that were never validated.
-				var kind = ParseKind(row.Kind) ?? GaugeKind.Gauge;
+				var kind = ParseKind(row.Kind) ?? GaugeKind.СИ;
 				// Order matters: the type and contract must exist before the gauge references
 				// them, and the gauge Id is needed for the check, owner and state rows.
 				var (typeId, control) = await EnsureTypeAsync(db, trn, row, kind, result);
@@ -350,7 +350,7 @@ public class EquipmentImportService
 			Tag = tag,
 			InvNo = row.InvNo,
 			FactoryNo = row.FactoryNo,
-			HasChecks = control != MetrologicalControlKind.NotControlled,
+			HasChecks = control != MetrologicalControlKind.НеТребуется,
 			ProducedYear = row.ProducedYear,
 			Completeness = row.Completeness
 		};
@@ -437,7 +437,7 @@ public class EquipmentImportService
 			Start = row.CheckFrom.Value,
 			Expired = row.CheckTo.Value,
 			ArshinId = row.ArshinId,
-			Delimeter = DelimeterType.Point
+			Delimeter = DelimeterType.НеМенять
 		};
 		await _checksCrud.InsertAsync(check, trn);
 		result.ChecksCreated++;
@@ -626,9 +626,9 @@ public class EquipmentImportService
 
 	private static string TagKindCode(GaugeKind kind) => kind switch
 	{
-		GaugeKind.Gauge => "SI",
-		GaugeKind.TestEquipment => "IO",
-		GaugeKind.Instrument => "VO",
+		GaugeKind.СИ => "SI",
+		GaugeKind.ИО => "IO",
+		GaugeKind.ВО => "VO",
 		_ => "SI"
 	};
 
@@ -676,7 +676,7 @@ public class EquipmentImportService
 		{
 			if (row.GaugeId != null)
 				continue;
-			var kindCode = scheme.UseKindCode ? TagKindCode(ParseKind(row.Kind) ?? GaugeKind.Gauge) : string.Empty;
+			var kindCode = scheme.UseKindCode ? TagKindCode(ParseKind(row.Kind) ?? GaugeKind.СИ) : string.Empty;
 			string tag;
 			do
 			{

@@ -121,17 +121,17 @@ public class FilesCrudService : BaseCrudService<FileModel>, IFilesCrudService
         // accepted for any format.
         var file = await GetAsync(id) ?? throw new Exception($"Файла #{id} не существует в БД");
 
-        if (type == FileType.SignedLabRegister && file.MimeType != "application/zip")
+        if (type == FileType.ПодписанноеДело && file.MimeType != "application/zip")
         {
             throw new Exception("Подписанное дело должно храниться как архив ZIP");
         }
 
-        if (type == FileType.PreparedLabRegister && file.MimeType != "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet")
+        if (type == FileType.ПодготовленноеДело && file.MimeType != "application/vnd.openxmlformats-officedocument.spreadsheetml.sheet")
         {
             throw new Exception("Подготовленное дело должно храниться как Excel (xlsx)");
         }
 
-        if ((type == FileType.PreparedTestProtocols || type == FileType.PreparedExpertiseProtocols) && file.MimeType != "application/pdf")
+        if ((type == FileType.ПротоколИспытания || type == FileType.ПротоколЭкспертизы) && file.MimeType != "application/pdf")
         {
             throw new Exception("Протокол испытания/экспертизы должен храниться как Pdf");
         }

@@ -111,7 +111,7 @@ public class GaugeApplicableService : BaseCrudService<GaugeApplicableModel>, IGa
         LogsCrudService logsService = new();
         await logsService.InsertAsync(new()
         {
-          Operation = LogOperationType.Update,
+          Operation = LogOperationType.Изменение,
           Source = TableName,
           SourceId = id,
           Data = JsonConvert.SerializeObject(startDate)

@@ -33,9 +33,9 @@ namespace Expert.Services
             var kind = await db.ExecuteScalarAsync<int?>(
                 "select GaugeType from dbo.gauge_types where Id = @gaugeTypeId", new { gaugeTypeId });
             var code = kind switch {
-                (int)GaugeKind.SI => "SI",
-                (int)GaugeKind.IO => "IO",
-                (int)GaugeKind.VO => "VO",
+                (int)GaugeKind.СИ => "SI",
+                (int)GaugeKind.ИО => "IO",
+                (int)GaugeKind.ВО => "VO",
                 _ => null
             };
             // Type kinds other than SI, IO and VO have no tag code.

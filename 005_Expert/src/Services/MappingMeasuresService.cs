@@ -137,7 +137,7 @@ public class MappingMeasuresService : BaseCrudService<MappingMeasureModel>, IMap
                 var log = new LogsCrudService() as ILogsCrudService;
                 var logData = new LogModel()
                 {
-                    Operation = LogOperationType.Update,
+                    Operation = LogOperationType.Изменение,
                     Source = TableName,
                     SourceId = id,
                     Data = JsonConvert.SerializeObject(startDate),

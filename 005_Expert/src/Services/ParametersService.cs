@@ -14,13 +14,13 @@ public class ParametersService : BaseCrudService<ParameterModel>, IParametersSer
     public override Task<int> InsertAsync(ParameterModel? payload, System.Data.IDbTransaction? transaction = null)
     {
         // Predefined and image parameters read their value through Path, so it must be set.
-        if(payload?.Source is SourceType.Internal or SourceType.Property && string.IsNullOrWhiteSpace(payload.Path))
+        if(payload?.Source is SourceType.Предопределенный or SourceType.Изображение && string.IsNullOrWhiteSpace(payload.Path))
             throw new ArgumentException($"Для предопределенного реквизита или изображения должен быть заполнен путь к данным");
         
         // User-field parameters may not be saved from here, which also blocks updates of existing
         // ones.
-        if(payload?.Source is SourceType.UserField)
-            throw new ArgumentException($"Запрещено создавать реквизиты с типом '{SourceType.UserField:G}'");
+        if(payload?.Source is SourceType.Факсимиле)
+            throw new ArgumentException($"Запрещено создавать реквизиты с типом '{SourceType.Факсимиле:G}'");
         
         CheckCalcParameter(payload);
         CheckTag(payload);
@@ -31,11 +31,11 @@ public class ParametersService : BaseCrudService<ParameterModel>, IParametersSer
 
     public override Task<bool> UpdateAsync(ParameterModel? payload, System.Data.IDbTransaction? transaction = null)
     {
-        if(payload?.Source is SourceType.Internal or SourceType.Property && string.IsNullOrWhiteSpace(payload.Path))
+        if(payload?.Source is SourceType.Предопределенный or SourceType.Изображение && string.IsNullOrWhiteSpace(payload.Path))
             throw new ArgumentException($"Для предопределенного реквизита или изображения должен быть заполнен путь к данным");
         
-        if(payload?.Source is SourceType.UserField)
-            throw new ArgumentException($"Запрещено создавать реквизиты с типом '{SourceType.UserField:G}'");
+        if(payload?.Source is SourceType.Факсимиле)
+            throw new ArgumentException($"Запрещено создавать реквизиты с типом '{SourceType.Факсимиле:G}'");
         
         CheckCalcParameter(payload);
         CheckTag(payload);
@@ -48,7 +48,7 @@ public class ParametersService : BaseCrudService<ParameterModel>, IParametersSer
     {
         // Only active calculated parameters need an expression; the expression is compiled here so
         // a bad formula fails on save rather than at report time; a null payload throws here.
-        if(payload!.Source is not SourceType.Calculated || !payload.IsActive) return;
+        if(payload!.Source is not SourceType.Вычисляемый || !payload.IsActive) return;
         
         if(string.IsNullOrWhiteSpace(payload.Expression)) throw new Exception("Не указано выражение для вычисления");
 
@@ -71,10 +71,10 @@ public class ParametersService : BaseCrudService<ParameterModel>, IParametersSer
 
     private void CheckOutputFormat(ParameterModel? payload)
     {
-        if(payload?.Type is not ParameterType.Number and not ParameterType.Date)
+        if(payload?.Type is not ParameterType.Число and not ParameterType.Дата)
             return;
         
-        if (payload.OutputFormat == OutputFormat.Parent)
+        if (payload.OutputFormat == OutputFormat.ПоУмолчанию)
             return; // Если формат вывода 'Родительский', то проверять нечего
         
         // The format family is taken from the enum member name prefix, so a member renamed away
@@ -83,7 +83,7 @@ public class ParametersService : BaseCrudService<ParameterModel>, IParametersSer
         var title = payload.OutputFormat.GetAttribute<DisplayAttribute>()?.Name;
         // The display name goes into the message when present, otherwise the member name.
         title = string.IsNullOrWhiteSpace(title) ? name : title;
-        if (name.StartsWith("Дата", StringComparison.InvariantCultureIgnoreCase) && payload.Type != ParameterType.Date) throw new Exception($"Формат вывода {title} применим только к дате");
-        if (name.StartsWith("Число", StringComparison.InvariantCultureIgnoreCase) && payload.Type != ParameterType.Number) throw new Exception($"Формат вывода {title} применим только к числу");
+        if (name.StartsWith("Дата", StringComparison.InvariantCultureIgnoreCase) && payload.Type != ParameterType.Дата) throw new Exception($"Формат вывода {title} применим только к дате");
+        if (name.StartsWith("Число", StringComparison.InvariantCultureIgnoreCase) && payload.Type != ParameterType.Число) throw new Exception($"Формат вывода {title} применим только к числу");
     }
 }

@@ -83,7 +83,7 @@ namespace Expert.Services
                 {
                     _messages.Add(new ParameterResultMessageModel
                     {
-                        MessageType = ParameterResultMessageType.Warning,
+                        MessageType = ParameterResultMessageType.Предупреждение,
                         Message = warning
                     });
                 }
@@ -258,8 +258,8 @@ namespace Expert.Services
             // разбираем путь на составляющие
             // последовательно достаем значения почти пока не достигнем tag
             // Получаем значение
-            foreach (var parameter in _allParameters.Where(w => w.Source == SourceType.ImageUserSelected 
-                                                                || w.Source == SourceType.ValueByPath))
+            foreach (var parameter in _allParameters.Where(w => w.Source == SourceType.Изображение 
+                                                                || w.Source == SourceType.Предопределенный))
             {
                 if (string.IsNullOrWhiteSpace(parameter.Path))
                 {
@@ -470,7 +470,7 @@ namespace Expert.Services
         {
             //проверяем реквизиты вычисляемого типа 
             var calcParameters = _allParameters
-                .Where(w => w.Source == SourceType.ValueByRoslynScript)
+                .Where(w => w.Source == SourceType.Вычисляемый)
                 .OrderBy(o => o.Sort)
                 .ToList();
 
@@ -487,7 +487,7 @@ namespace Expert.Services
                         {
                             _messages.Add(new ParameterResultMessageModel
                             {
-                                MessageType = ParameterResultMessageType.Information,
+                                MessageType = ParameterResultMessageType.Сообщение,
                                 Message = $"Вычисляемый реквизит {calcParameter.Name} #{calcParameter.Id} не имеет выражения"
                             });
 
@@ -500,7 +500,7 @@ namespace Expert.Services
                                 ParameterComboValues = calcParameter.ComboValues,
                                 Value = null,
                                 Sort = calcParameter.Sort,
-                                SourceType = SourceType.ValueByRoslynScript,
+                                SourceType = SourceType.Вычисляемый,
                                 Tag = calcParameter.Tag,
                                 OutputFormat = calcParameter.OutputFormat,
                                 RangeFrom = calcParameter.RangeFrom,
@@ -532,7 +532,7 @@ namespace Expert.Services
                             ParameterComboValues = calcParameter.ComboValues,
                             Value = result,
                             Sort = calcParameter.Sort,
-                            SourceType = SourceType.ValueByRoslynScript,
+                            SourceType = SourceType.Вычисляемый,
                             Tag = calcParameter.Tag,
                             OutputFormat = calcParameter.OutputFormat,
                             RangeFrom = calcParameter.RangeFrom,
@@ -555,7 +555,7 @@ namespace Expert.Services
                             ParameterComboValues = calcParameter.ComboValues,
                             Value = e.DefaultValue,
                             Sort = calcParameter.Sort,
-                            SourceType = SourceType.ValueByRoslynScript,
+                            SourceType = SourceType.Вычисляемый,
                             Tag = calcParameter.Tag,
                             OutputFormat = calcParameter.OutputFormat,
                             RangeFrom = calcParameter.RangeFrom,
@@ -565,7 +565,7 @@ namespace Expert.Services
 
                         _messages.Add(new ParameterResultMessageModel
                         {
-                            MessageType = ParameterResultMessageType.Warning,
+                            MessageType = ParameterResultMessageType.Предупреждение,
                             Message = $"Предупреждение при вычислении реквизита {calcParameter.Name} #{calcParameter.Id}: {e.Message}"
                         });
                     }
@@ -575,7 +575,7 @@ namespace Expert.Services
 
                         _messages.Add(new ParameterResultMessageModel
                         {
-                            MessageType = ParameterResultMessageType.Error,
+                            MessageType = ParameterResultMessageType.Ошибка,
                             Message = $"Ошибка при вычислении реквизита {calcParameter.Name} #{calcParameter.Id}: {e.Message}\r\n{e.StackTrace}"
                         });
 
@@ -638,26 +638,26 @@ namespace Expert.Services
             {
                 //фильтруем
                 var allDuplicatesParameters = parameters.Where(w => w.Tag == duplicate).ToList();
-                var docClaimDuplicateParameters = allDuplicatesParameters.Where(w => w.SourceType == SourceType.DocClaimsParameters).ToList();
+                var docClaimDuplicateParameters = allDuplicatesParameters.Where(w => w.SourceType == SourceType.ДокументЗаявителя).ToList();
 
                 if (docClaimDuplicateParameters.Count > 1)
                 {
                     _messages.Add(new ParameterResultMessageModel
                     {
-                        MessageType = ParameterResultMessageType.Error,
+                        MessageType = ParameterResultMessageType.Ошибка,
                         Message = $"В документах заявителя реквизит {duplicate} встречается более 1 раза"
                     });
                 }
 
                 var docClaimNeedParameter = docClaimDuplicateParameters.FirstOrDefault();
 
-                var docChecklistDuplicateParameters = allDuplicatesParameters.Where(w => w.SourceType == SourceType.DocChecklistsParameters).ToList();
+                var docChecklistDuplicateParameters = allDuplicatesParameters.Where(w => w.SourceType == SourceType.ДокументЧекЛист).ToList();
 
                 if (docChecklistDuplicateParameters.Count > 1)
                 {
                     _messages.Add(new ParameterResultMessageModel
                     {
-                        MessageType = ParameterResultMessageType.Error,
+                        MessageType = ParameterResultMessageType.Ошибка,
                         Message = $"В чеклисте реквизит {duplicate} встречается более 1 раза"
                     });
                 }
@@ -666,8 +666,8 @@ namespace Expert.Services
 
                 //the others
                 var otherDuplicatesParameters = allDuplicatesParameters
-                    .Where(w => w.SourceType != SourceType.DocChecklistsParameters
-                                && w.SourceType != SourceType.DocClaimsParameters)
+                    .Where(w => w.SourceType != SourceType.ДокументЧекЛист
+                                && w.SourceType != SourceType.ДокументЗаявителя)
                     .ToList();
 
                 ParameterValueModel needParameter = null;
@@ -685,7 +685,7 @@ namespace Expert.Services
 
                     _messages.Add(new ParameterResultMessageModel
                     {
-                        MessageType = ParameterResultMessageType.Warning,
+                        MessageType = ParameterResultMessageType.Предупреждение,
                         Message = $"Реквизит {duplicate} встречается более 1 раза. Взяли из чек-листа"
                     });
                 }
@@ -696,7 +696,7 @@ namespace Expert.Services
 
                     _messages.Add(new ParameterResultMessageModel
                     {
-                        MessageType = ParameterResultMessageType.Warning,
+                        MessageType = ParameterResultMessageType.Предупреждение,
                         Message = $"Реквизит {duplicate} встречается более 1 раза. Взяли первый попавшийся"
                     });
                 }
@@ -728,7 +728,7 @@ namespace Expert.Services
             {
                 _messages.Add(new ParameterResultMessageModel
                 {
-                    MessageType = ParameterResultMessageType.Error,
+                    MessageType = ParameterResultMessageType.Ошибка,
                     Message = $"Тэг '{duplicate}' встречается более 1 раза"
                 });
             }
@@ -738,7 +738,7 @@ namespace Expert.Services
         {
             var filesCrudService = new FilesCrudService();
 
-            foreach (var resultParameter in resultParameters.Where(w => w.SourceType == SourceType.ImageUserSelected))
+            foreach (var resultParameter in resultParameters.Where(w => w.SourceType == SourceType.Изображение))
             {
                 if (resultParameter.Value != null)
                 {
@@ -761,7 +761,7 @@ namespace Expert.Services
                                             $"{resultParameter.ParameterName} #{resultParameter.ParameterId} - проверьте путь к данным");
                     }
 
-                    if (file.Type != FileType.ImagePhoto)
+                    if (file.Type != FileType.Фотография)
                     {
                         throw new Exception("Значение " +
                                             $"{resultParameter.ParameterName} #{resultParameter.ParameterId} " +
@@ -780,7 +780,7 @@ namespace Expert.Services
         /// </summary>
         public async Task SaveCalcParameters(List<ParameterValueModel> parameters)
         {
-            var calcParameters = parameters.Where(w => w.SourceType == SourceType.ValueByRoslynScript);
+            var calcParameters = parameters.Where(w => w.SourceType == SourceType.Вычисляемый);
 
             var docClaimParametersCrud = UiExts.GetEntityService<DocClaimParameterModel>();
 
@@ -829,7 +829,7 @@ namespace Expert.Services
                 await SetDocumentsAsync(useDocClaim);
 
                 //плейсхолдеры сразу в результат
-                result.Parameters = _allParameters.Where(w => w.Source == SourceType.ValueByPlaceholder).Select(s => new ParameterValueModel
+                result.Parameters = _allParameters.Where(w => w.Source == SourceType.Константа).Select(s => new ParameterValueModel
                 {
                     ParameterId = s.Id,
                     ParameterName = s.Name,
@@ -877,7 +877,7 @@ namespace Expert.Services
 
                 _messages.AddRange(result.EmptyParameters.Select(s => new ParameterResultMessageModel
                 {
-                    MessageType = ParameterResultMessageType.Information,
+                    MessageType = ParameterResultMessageType.Сообщение,
                     Message = $"Реквизит {s.Name} #{s.Id} не используется при заполнении данных"
                 }));
 
@@ -898,7 +898,7 @@ namespace Expert.Services
                 result.Messages.Add(new ParameterResultMessageModel
                 {
                     Message = $"{e.Message}",
-                    MessageType = ParameterResultMessageType.Error
+                    MessageType = ParameterResultMessageType.Ошибка
                 });
             }
 
@@ -933,9 +933,9 @@ namespace Expert.Services
 
             var res = check.Format switch
             {
-                GaugesCheckDateFormat.StartExpired => $"{check.Document}{(check.Delimeter == DelimeterType.NewLine ? "\r\n" : " ")}" +
+                GaugesCheckDateFormat.ОтДДММГГГГДоДДММГГГГ => $"{check.Document}{(check.Delimeter == DelimeterType.ПереносНаСтроку ? "\r\n" : " ")}" +
                     $"от {check.Start:dd.MM.yyyy} до {check.Expired:dd.MM.yyyy}",
-                GaugesCheckDateFormat.Expired => $"{check.Document}{(check.Delimeter == DelimeterType.NewLine ? "\r\n" : " ")}" +
+                GaugesCheckDateFormat.ДоДДММГГГГ => $"{check.Document}{(check.Delimeter == DelimeterType.ПереносНаСтроку ? "\r\n" : " ")}" +
                     $"до {check.Expired:dd.MM.yyyy}",
                 _ => throw new ArgumentOutOfRangeException()
             };
@@ -974,7 +974,7 @@ namespace Expert.Services
                 _messages.Add(new ParameterResultMessageModel()
                 {
                     Message = "При получении оборудования используется тип исполнения",
-                    MessageType = ParameterResultMessageType.Warning
+                    MessageType = ParameterResultMessageType.Предупреждение
                 });
             }
             else
@@ -982,7 +982,7 @@ namespace Expert.Services
                 _messages.Add(new ParameterResultMessageModel()
                 {
                     Message = "Тип исполнения не учитывается при формировании списка оборудования",
-                    MessageType = ParameterResultMessageType.Warning
+                    MessageType = ParameterResultMessageType.Предупреждение
                 });
             }
 
@@ -1043,7 +1043,7 @@ namespace Expert.Services
                     {
                         _messages.Add(new ParameterResultMessageModel
                         {
-                            MessageType = ParameterResultMessageType.Warning,
+                            MessageType = ParameterResultMessageType.Предупреждение,
                             Message = $"Для оборудования {gauge.Name} существует более одной поверки на дату {_docClaim.Dated:dd.MM.yyyy}. " +
                                 $"Берем поверку начинающуюся с {gaugesChecks.FirstOrDefault()?.Start:dd.MM.yyyy}"
                         });
@@ -1064,11 +1064,11 @@ namespace Expert.Services
                         MasterId = gauge.Id,
                         MasterName = GaugeParameterName,
                         ParameterName = "Оборудование, наименование",
-                        ParameterType = ParameterType.SmallText,
+                        ParameterType = ParameterType.Строка,
                         Value = gauge.GaugeName,
                         Sort = 999,
-                        OutputFormat = OutputFormat.Void,
-                        SourceType = SourceType.ValueByPath,
+                        OutputFormat = OutputFormat.ПоУмолчанию,
+                        SourceType = SourceType.Предопределенный,
                         Tag = "g_" + gauge.Tag,
                     };
                     resultParameters.Add(staffGaugeParameter);
@@ -1078,11 +1078,11 @@ namespace Expert.Services
                         MasterId = gauge.Id,
                         MasterName = GaugeParameterName,
                         ParameterName = "Оборудование, инв. номер",
-                        ParameterType = ParameterType.SmallText,
+                        ParameterType = ParameterType.Строка,
                         Value = gauge.InvNo,
                         Sort = 999,
-                        OutputFormat = OutputFormat.Void,
-                        SourceType = SourceType.ValueByPath,
+                        OutputFormat = OutputFormat.ПоУмолчанию,
+                        SourceType = SourceType.Предопределенный,
                         Tag = "g_" + gauge.Tag + "_inv",
                     };
                     resultParameters.Add(staffGaugeInvNoParameter);
@@ -1094,11 +1094,11 @@ namespace Expert.Services
                             MasterId = gaugesCheck.Id,
                             MasterName = GaugeCheckParameterName,
                             ParameterName = "Оборудование, поверка",
-                            ParameterType = ParameterType.SmallText,
+                            ParameterType = ParameterType.Строка,
                             Value = GaugeCheckToString(gaugesCheck),
                             Sort = 999,
-                            OutputFormat = OutputFormat.Void,
-                            SourceType = SourceType.ValueByPath,
+                            OutputFormat = OutputFormat.ПоУмолчанию,
+                            SourceType = SourceType.Предопределенный,
                             Tag = "g_" + gauge.Tag + "_check",
                         };
                         resultParameters.Add(staffCheckParameter);
@@ -1159,11 +1159,11 @@ namespace Expert.Services
 
             var gr = new Dictionary<StaffPlanType, string>
             {
-                {StaffPlanType.BossCnt, "BossCnt"},
-                {StaffPlanType.ExpertCnt, "ExpertCnt"},
-                {StaffPlanType.Trainee, "Trainee"},
-                {StaffPlanType.Agent, "Agent"},
-                {StaffPlanType.Other, "Other" }
+                {StaffPlanType.Руководитель, "BossCnt"},
+                {StaffPlanType.Эксперт, "ExpertCnt"},
+                {StaffPlanType.Стажер, "Trainee"},
+                {StaffPlanType.Представитель, "Agent"},
+                {StaffPlanType.Прочие, "Other" }
             };
 
             foreach (var staff in gr)
@@ -1230,11 +1230,11 @@ namespace Expert.Services
                             MasterId = countedStaff.StaffId,
                             MasterName = SignersParameterName,
                             ParameterName = $"{staff.Key:G} {displayName}",
-                            ParameterType = ParameterType.SmallText,
+                            ParameterType = ParameterType.Строка,
                             Value = value,
                             Sort = 9999,
-                            OutputFormat = OutputFormat.Void,
-                            SourceType = SourceType.ValueByPath,
+                            OutputFormat = OutputFormat.ПоУмолчанию,
+                            SourceType = SourceType.Предопределенный,
                             Tag = $"{groupName}{staffNumber}_{tag}"
                         };
 
@@ -1252,7 +1252,7 @@ namespace Expert.Services
                                         AND fs.FileId = x.Id)
                           AND x.[Type] = @type ", new
                     {
-                        type = FileType.ImageSign,
+                        type = FileType.Факсимиле,
                         StaffId = countedStaff.StaffId
                     });
 
@@ -1284,11 +1284,11 @@ namespace Expert.Services
                         MasterId = countedStaff.StaffId,
                         MasterName = SignersSignPhotoName,
                         ParameterName = $"{staff.Key:G} Факсимиле",
-                        ParameterType = ParameterType.SmallText,
+                        ParameterType = ParameterType.Строка,
                         Value = file1?.Id,
                         Sort = 9999,
-                        OutputFormat = OutputFormat.Void,
-                        SourceType = SourceType.TdLaboratorySigners,
+                        OutputFormat = OutputFormat.ПоУмолчанию,
+                        SourceType = SourceType.Предопределенный,
                         Tag = $"{groupName}{staffNumber}_sign",
                         Filename = file1?.Filename
                     };
@@ -1343,13 +1343,13 @@ namespace Expert.Services
             string format = null;
             switch (parameter.OutputFormat)
             {
-                case OutputFormat.Void:
-                case OutputFormat.ZeroShowPlus13: break;
-                case OutputFormat.DefaultOption: format = "dd.MM.yyyy"; break;
-                case OutputFormat.DateShortYear: format = "dd.MM.yy"; break;
-                case OutputFormat.MonthCenter: format = $"{d:dd} {MonthToRuString(d)} {d:yyyy} г."; break;
-                case OutputFormat.MonthCenterShortYear: format = $"{d.ToString("dd").TrimStart('0')} {MonthToRuString(d)} {d:yyyy} г."; break;
-                case OutputFormat.MonthCenterNext: format = $"{d:dd} {MonthToRuString(d)} {d:yyyy}"; break;
+                case OutputFormat.ПоУмолчанию:
+                case OutputFormat.ЧислоПлюс: break;
+                case OutputFormat.ДатаDDMMYYYY: format = "dd.MM.yyyy"; break;
+                case OutputFormat.ДатаDDMMYY: format = "dd.MM.yy"; break;
+                case OutputFormat.ДатаDDMonYYYYg: format = $"{d:dd} {MonthToRuString(d)} {d:yyyy} г."; break;
+                case OutputFormat.ДатаDMonYYYYg: format = $"{d.ToString("dd").TrimStart('0')} {MonthToRuString(d)} {d:yyyy} г."; break;
+                case OutputFormat.ДатаDDMonYYYY: format = $"{d:dd} {MonthToRuString(d)} {d:yyyy}"; break;
                 default:
                     throw new ArgumentOutOfRangeException();
             }
@@ -1381,16 +1381,16 @@ namespace Expert.Services
 
             switch (parameter.OutputFormat)
             {
-                case OutputFormat.ZeroShowPlus13:
+                case OutputFormat.ЧислоПлюс:
                     // A plus sign is added only for positive values; zero and negatives are left
                     // as they are.
                     return d > decimal.Zero ? "+" + value : value;
-                case OutputFormat.Void:
-                case OutputFormat.DefaultOption:
-                case OutputFormat.DateShortYear:
-                case OutputFormat.MonthCenter:
-                case OutputFormat.MonthCenterShortYear:
-                case OutputFormat.MonthCenterNext:
+                case OutputFormat.ПоУмолчанию:
+                case OutputFormat.ДатаDDMMYYYY:
+                case OutputFormat.ДатаDDMMYY:
+                case OutputFormat.ДатаDDMonYYYYg:
+                case OutputFormat.ДатаDMonYYYYg:
+                case OutputFormat.ДатаDDMonYYYY:
                     return value;
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -1424,7 +1424,7 @@ namespace Expert.Services
             foreach (var resultParameter in parameters)
             {
                 // Image values hold a file id, not text, and are left for SetImagesAsync.
-                if (resultParameter.SourceType == SourceType.ImageUserSelected)
+                if (resultParameter.SourceType == SourceType.Изображение)
                 {
                     continue;
                 }
@@ -1440,20 +1440,20 @@ namespace Expert.Services
 
                 switch (parameter.Type)
                 {
-                    case ParameterType.SmallText:
-                    case ParameterType.ComboText:
+                    case ParameterType.Строка:
+                    case ParameterType.Выбор:
                         break;
-                    case ParameterType.Number:
+                    case ParameterType.Число:
                         resultParameter.Value = FormatNumber(resultParameter);
                         break;
-                    case ParameterType.LargeText:
-                    case ParameterType.Memo:
-                        if (parameter.DelimeterType == DelimeterType.NewLine)
+                    case ParameterType.Строка:
+                    case ParameterType.Строка:
+                        if (parameter.DelimeterType == DelimeterType.ПереносНаСтроку)
                         {
                             resultParameter.Value = ParameterWordWrap(resultParameter);
                         }
                         break;
-                    case ParameterType.Date:
+                    case ParameterType.Дата:
                         resultParameter.Value = FormatDateTime(resultParameter);
                         break;
                     default:

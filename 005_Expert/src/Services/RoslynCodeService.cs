@@ -167,7 +167,7 @@ public static class RoslynCodeService
             // With no list given, only active parameters whose source is Cls are compiled.
             calcParameters = await calcService.GetListAsync(
                 $" IsActive = 1 AND Source = @source ",
-                new { source = SourceType.Cls });
+                new { source = SourceType.Вычисляемый });
         }
 
         // Sequential: the first formula that fails to compile stops the loop, and later parameters

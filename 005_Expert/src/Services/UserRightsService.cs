@@ -16,14 +16,14 @@ namespace Expert.Services
         {
             // Rights rows for the Administrator user type cannot be created or changed through
             // this service, and the check runs before any database call.
-            if (payload != null && payload.UserType == UserType.Administrator)
+            if (payload != null && payload.UserType == UserType.Администратор)
                 throw new Exception("Управлять правами администратора запрещено");
             return base.InsertAsync(payload, transaction);
         }
 
         public override Task<bool> UpdateAsync(UserRightModel? payload, IDbTransaction transaction = null)
         {
-            if (payload != null && payload.UserType == UserType.Administrator)
+            if (payload != null && payload.UserType == UserType.Администратор)
                 throw new Exception("Управлять правами администратора запрещено");
             return base.UpdateAsync(payload, transaction);
         }

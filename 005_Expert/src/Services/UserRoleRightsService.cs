@@ -22,14 +22,14 @@ namespace Expert.Services
         {
             // The Administrator role is never given rights rows here, which matches
             // GetObjectsTypesRoles leaving that role out.
-            if (payload != null && payload.UserType == UserType.Administrator)
+            if (payload != null && payload.UserType == UserType.Администратор)
                 throw new Exception("Управлять ролью администратора запрещено");
             return base.InsertAsync(payload, transaction);
         }
 
         public override Task<bool> UpdateAsync(UserRoleRightModel? payload, IDbTransaction transaction = null)
         {
-            if (payload != null && payload.UserType == UserType.Administrator)
+            if (payload != null && payload.UserType == UserType.Администратор)
                 throw new Exception("Управлять ролью администратора запрещено");
             return base.UpdateAsync(payload, transaction);
         }
@@ -122,7 +122,7 @@ namespace Expert.Services
             var data = new List<UserRoleRightModel>();
             // Every UserType except Administrator gets one row per object type.
             var userTypes = Enum.GetValues(typeof(UserType)).Cast<UserType>()
-                .Where(u => u != UserType.Administrator)
+                .Where(u => u != UserType.Администратор)
                 .ToList();
             // Формируем динамический список объектов для перебора и заполнения прав. Для создания будущих, сразу разрешаем
             var objectTypes = GetObjectsTypes();

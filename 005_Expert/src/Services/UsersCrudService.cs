@@ -22,7 +22,7 @@ namespace Expert.Services
         /// <exception cref="ValidationException"></exception>
         public override async Task<int> InsertAsync(UserModel payload, IDbTransaction transaction = null) 
         {
-            if (payload.Type == UserType.Administrator)
+            if (payload.Type == UserType.Администратор)
                 throw new ValidationException("Операции над пользователями с ролью Администратор запрещены");
             if (string.IsNullOrWhiteSpace(payload.Password))
                 throw new ValidationException("Пароль - обязательное поле");
@@ -55,7 +55,7 @@ namespace Expert.Services
 
         public override async Task<bool> UpdateAsync(UserModel payload, IDbTransaction transaction = null) 
         {
-            if (payload.Type == UserType.Administrator)
+            if (payload.Type == UserType.Администратор)
                 throw new ValidationException("Операции над пользователями с ролью Администратор запрещены");
 
             var db = new SqlConnection(Program.LocalSettings.ConnectionString);
@@ -108,7 +108,7 @@ namespace Expert.Services
                 var user = await GetAsync(id, transaction);
                 if (user is null)
                     throw new ArgumentException($"Пользователь с # {id} отсутствует в БД");
-                if (user.Type == UserType.Administrator)
+                if (user.Type == UserType.Администратор)
                     throw new ValidationException("Операции над пользователями с ролью Администратор");
 
                 var res = await db.ExecuteProcedureWithRetValAsync<int>("dbo.user_disable", new {

@@ -19,7 +19,7 @@ public class UsersMenuVisibleService : BaseCrudService<UsersMenuVisibleModel>, I
     {
         // Admin menus are never managed here, so any admin payload throws before reaching the base
         // insert.
-        if (payload?.UserType == UserType.admin)
+        if (payload?.UserType == UserType.Администратор)
             throw new Exception("Управлять меню администратора запрещено");
         return base.InsertAsync(payload, transaction);
     }
@@ -27,7 +27,7 @@ public class UsersMenuVisibleService : BaseCrudService<UsersMenuVisibleModel>, I
     public override Task<bool> UpdateAsync(UsersMenuVisibleModel payload, IDbTransaction? transaction = null)
     {
         // Same admin guard as insert, so an admin row can't be created by editing an existing one.
-        if (payload?.UserType == UserType.admin)
+        if (payload?.UserType == UserType.Администратор)
             throw new Exception("Управлять меню администратора запрещено");
         return base.UpdateAsync(payload, transaction);
     }
@@ -123,7 +123,7 @@ public class UsersMenuVisibleService : BaseCrudService<UsersMenuVisibleModel>, I
         var result = new List<UsersMenuVisibleModel>();
         var menuTypes = GetMenuTypes();
 
-        var userTypes = Enum.GetValues(typeof(UserType)).Cast<UserType>().Where(u => u != UserType.admin).ToList();
+        var userTypes = Enum.GetValues(typeof(UserType)).Cast<UserType>().Where(u => u != UserType.Администратор).ToList();
         
         foreach (var menuPathType in menuTypes)
         {

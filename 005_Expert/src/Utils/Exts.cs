@@ -1083,14 +1083,14 @@ public static class Exts
             // так как типы данных в Value - ссылочные и хранятся как link
             object res = d.ParameterType switch
             {
-                ParameterType.String => JsonConvert.DeserializeObject<string>(str),
-                ParameterType.Decimal => JsonConvert.DeserializeObject<decimal?>(str),
-                ParameterType.Text => JsonConvert.DeserializeObject<string>(str),
-                ParameterType.NullableString => JsonConvert.DeserializeObject<string>(str),
-                ParameterType.PhoneNumber => JsonConvert.DeserializeObject<string>(str),
+                ParameterType.Строка => JsonConvert.DeserializeObject<string>(str),
+                ParameterType.Число => JsonConvert.DeserializeObject<decimal?>(str),
+                ParameterType.Строка => JsonConvert.DeserializeObject<string>(str),
+                ParameterType.Строка => JsonConvert.DeserializeObject<string>(str),
+                ParameterType.Строка => JsonConvert.DeserializeObject<string>(str),
                 // do not JsonConvert.DeserializeObject<DateTime>
                 // JSON date must be in yyyy-MM-ddTHH:mm:ss.FFFFFFF format: '2023-05-16T10:51:47.838'
-                ParameterType.DateTime => JsonConvert.DeserializeObject<DateTime?>(str),
+                ParameterType.Дата => JsonConvert.DeserializeObject<DateTime?>(str),
                 _ => JsonConvert.DeserializeObject<string>(str)
             };
             return res;
@@ -1114,12 +1114,12 @@ public static class Exts
             // string types.
             return d.ParameterType switch
             {
-                ParameterType.String => Convert.ToString(d.Value),
-                ParameterType.Decimal => Convert.ToDecimal(d.Value),
-                ParameterType.Text => Convert.ToString(d.Value),
-                ParameterType.NullableString => Convert.ToString(d.Value),
-                ParameterType.PhoneNumber => Convert.ToString(d.Value),
-                ParameterType.DateTime => Convert.ToDateTime(d.Value),
+                ParameterType.Строка => Convert.ToString(d.Value),
+                ParameterType.Число => Convert.ToDecimal(d.Value),
+                ParameterType.Строка => Convert.ToString(d.Value),
+                ParameterType.Строка => Convert.ToString(d.Value),
+                ParameterType.Строка => Convert.ToString(d.Value),
+                ParameterType.Дата => Convert.ToDateTime(d.Value),
                 _ => Convert.ToString(d.Value)
             };
         }
@@ -1250,24 +1250,24 @@ public static class Exts
     {
         ArgumentNullException.ThrowIfNull(claim);
         
-        if (claim.ClaimType is ClaimType.OldPersonMechanic or ClaimType.OldPersonManual)
+        if (claim.ClaimType is ClaimType.ЗаявкаФизическогоЛица or ClaimType.ЗаявкаФизическогоЛицаИспытания)
         {
-            return ConsumerBiType.Person;
+            return ConsumerBiType.ФизЛицо;
         }
         
-        if (claim.ClaimType is ClaimType.LegalEntityMechanic or ClaimType.LegalEntityManual)
+        if (claim.ClaimType is ClaimType.ЗаявкаЮридическогоЛица or ClaimType.ЗаявкаЮридическогоЛицаИспытания)
         {
             // Ogrn is trimmed and its length decides the type: 15 characters means an individual
             // entrepreneur and 13 means a legal entity. A null Ogrn throws NullReferenceException,
             // and any other length falls through to the exception below.
             if (claim.Ogrn.Trim().Length == 15)
             {
-                return ConsumerBiType.Ip;
+                return ConsumerBiType.ИП;
             }
 
             if (claim.Ogrn.Trim().Length == 13)
             {
-                return ConsumerBiType.Legal;
+                return ConsumerBiType.ЮрЛицо;
             }
         }
 

@@ -42,13 +42,13 @@ namespace Expert.Forms.Documents
             Options.FilesParameters = new BaseRecordFormFilesParameters()
             {
                 HasFiles = true,
-                AvailableFileTypeNames = [FileType.PasportTransportnogoSredstva, FileType.Photo],
+                AvailableFileTypeNames = [FileType.СканПаспорта, FileType.Фотография],
             };
             Options.ParametersOptions ??= new BaseRecordFormParametersOptions();
             Options.ParametersOptions.HasParameters = true;
             // The changeable-characteristics tab follows the form's own editability.
             Options.ParametersOptions.Editable = Options.Editable;
-            Options.ParametersOptions.SourceTypes = [SourceType.None];
+            Options.ParametersOptions.SourceTypes = [SourceType.ДокументЧекЛист];
             Options.ParametersOptions.ParametersListControlType = typeof(DocChecklistParametersControl);
             Options.ParametersOptions.HeightAdd = 0;
             Options.ParametersOptions.TabTitle = "Изменяемые характеристики";
@@ -56,12 +56,12 @@ namespace Expert.Forms.Documents
 
             // The fixed-characteristics control is built by hand on the second tab page. Its
             // LogicalName "Const" is what SetFillParametersAction uses to pick
-            // ParameterView.Const.
+            // ParameterView.УсловноПостоянныеХарактеристики.
             DocChecklistConditionsControl constRecordAdd = new(new BaseRecordFormParametersOptions()
             {
                 Editable = Options.Editable,
                 HeightAdd = 0,
-                SourceTypes = [SourceType.None],
+                SourceTypes = [SourceType.ДокументЧекЛист],
                 LogicalName = "Const"
             })
             {
@@ -95,7 +95,7 @@ namespace Expert.Forms.Documents
             foreach (var recordAdd in RecordAdds)
             {
                 // Any control whose LogicalName is not "Const" gets the Editable view.
-                ParameterView parameterView = recordAdd.LogicalName == "Const" ? ParameterView.Const : ParameterView.Editable;
+                ParameterView parameterView = recordAdd.LogicalName == "Const" ? ParameterView.УсловноПостоянныеХарактеристики : ParameterView.ИзменяемыеХарактеристики;
                 recordAdd.SetFillParametersAction(() => new ParameterFillListControlFillPayload()
                 {
                     ParameterView = parameterView

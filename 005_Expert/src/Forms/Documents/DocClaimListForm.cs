@@ -444,7 +444,7 @@ public class DocClaimListForm()
     )
     {
         formResult.Name = payload.Key.Name;
-        formResult.Result = ProcessItemResult.InProgress;
+        formResult.Result = ProcessItemResult.Обработка;
         formResult.ErrorMessage = "";
 
         try
@@ -457,30 +457,30 @@ public class DocClaimListForm()
                 // The boolean passed here differs from the one in FillResultsToDoAction; the
                 // download path uses true.
                 var parametersValues = await parametersValuesService.ExecuteAsync(true);
-                var errors = parametersValues.Messages.Where(w => w.MessageType == ParameterResultMessageType.Error)
+                var errors = parametersValues.Messages.Where(w => w.MessageType == ParameterResultMessageType.Ошибка)
                     .ToList();
                 // Any error message stops this claim before any file is written, and every error
                 // text is reported.
                 if (errors.Any())
                 {
-                    formResult.Result = ProcessItemResult.Error;
+                    formResult.Result = ProcessItemResult.Ошибка;
                     formResult.ErrorMessage = string.Join("\r\n", errors.Select(s => s.Message));
                     return;
                 }
 
-                var warnings = parametersValues.Messages.Where(w => w.MessageType == ParameterResultMessageType.Warning)
+                var warnings = parametersValues.Messages.Where(w => w.MessageType == ParameterResultMessageType.Предупреждение)
                     .ToList();
                 // Warnings are recorded in ErrorMessage, but the Result set here is overwritten by
                 // Processing and later Success. The warning text stays and is prepended to any
                 // later exception message.
                 if (warnings.Any())
                 {
-                    formResult.Result = ProcessItemResult.Warning;
+                    formResult.Result = ProcessItemResult.Предупреждение;
                     formResult.ErrorMessage = string.Join("\r\n", warnings.Select(s => s.Message));
                 }
 
 
-                formResult.Result = ProcessItemResult.Processing;
+                formResult.Result = ProcessItemResult.Обработка;
 
                 // The claim folder name pads No to five digits and appends the date. Example: No
                 // 42 dated 1 Feb 2024 gives "00042 от 01.02.2024". Numbers longer than five digits
@@ -513,7 +513,7 @@ public class DocClaimListForm()
                                 "Скачивание файлов", MessageBoxButtons.YesNo,
                                 MessageBoxIcon.Question) != DialogResult.Yes)
                         {
-                            formResult.Result = ProcessItemResult.Canceled;
+                            formResult.Result = ProcessItemResult.Отмена;
                             return;
                         }
                     }
@@ -622,7 +622,7 @@ public class DocClaimListForm()
                     }
                 }
 
-                formResult.Result = ProcessItemResult.Success;
+                formResult.Result = ProcessItemResult.Успешно;
             }
             else
                 throw new Exception($"Необработанная команда {payload.Value:G}");
@@ -633,7 +633,7 @@ public class DocClaimListForm()
             // The exception text is placed before any earlier warnings, and the trim removes the
             // separator when there were none.
             formResult.ErrorMessage = (ex.Message + "\r\n" + formResult.ErrorMessage).Trim('\r', '\n');
-            formResult.Result = ProcessItemResult.Error;
+            formResult.Result = ProcessItemResult.Ошибка;
         }
     }
 
@@ -710,7 +710,7 @@ public class DocClaimListForm()
         ProcessFormParametersModel notUsed, ProcessItemModel formResult)
     {
         formResult.Name = payload.Key.Name;
-        formResult.Result = ProcessItemResult.InProgress;
+        formResult.Result = ProcessItemResult.Обработка;
         formResult.ErrorMessage = "";
 
         // Each claim gets its own connection and transaction, so a failure rolls back only that
@@ -722,13 +722,13 @@ public class DocClaimListForm()
         {
             var parametersValuesService = new ParametersValuesService(payload.Key.Id);
             var parametersValues = await parametersValuesService.ExecuteAsync(false);
-            var errors = parametersValues.Messages.Where(a => a.MessageType == ParameterResultMessageType.Error)
+            var errors = parametersValues.Messages.Where(a => a.MessageType == ParameterResultMessageType.Ошибка)
                 .ToList();
             if (errors.Any())
             {
                 var message = errors.Select(s => s.Message);
                 formResult.ErrorMessage = string.Join("\r\n", message);
-                formResult.Result = ProcessItemResult.Error;
+                formResult.Result = ProcessItemResult.Ошибка;
                 await trn.RollbackAsync();
                 return;
             }
@@ -739,14 +739,14 @@ public class DocClaimListForm()
             {
                 var message = parametersValues.Messages.Select(s => s.Message);
                 formResult.ErrorMessage = string.Join("\r\n", message);
-                formResult.Result = ProcessItemResult.Warning;
+                formResult.Result = ProcessItemResult.Предупреждение;
             }
 
             if (parametersValues.Parameters is not null)
             {
                 // Only parameters whose source is the claim itself are saved, in Sort order.
                 var rows = parametersValues.Parameters
-                    .Where(w => w.SourceType == SourceType.DocClaims)
+                    .Where(w => w.SourceType == SourceType.ДокументЗаявителя)
                     .OrderBy(o => o.Sort);
                     
                 var parametersCrud = UiExts.GetEntityService<DocClaimParameterModel>();
@@ -779,7 +779,7 @@ public class DocClaimListForm()
 
             // Success is set before commit. If the commit throws, the catch block overwrites it
             // with Error.
-            formResult.Result = ProcessItemResult.Success;
+            formResult.Result = ProcessItemResult.Успешно;
             await trn.CommitAsync();
         }
         catch (Exception ex)
@@ -787,7 +787,7 @@ public class DocClaimListForm()
             await trn.RollbackAsync();
             Program.Log.Error(ex);
             formResult.ErrorMessage = (ex.Message + "\r\n" + formResult.ErrorMessage).Trim('\r', '\n');
-            formResult.Result = ProcessItemResult.Error;
+            formResult.Result = ProcessItemResult.Ошибка;
         }
     }
 }

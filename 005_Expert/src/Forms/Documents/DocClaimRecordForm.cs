@@ -64,8 +64,8 @@ public class DocClaimRecordForm : BaseRecordForm<DocClaimModel>
             AvailableFileTypeNames =
             [
                 FileType.Фотография,
-                FileType.Снегоболотоходы,
-                FileType.Шаблон
+                FileType.СканПаспорта,
+                FileType.Макет
             ]
         };
 

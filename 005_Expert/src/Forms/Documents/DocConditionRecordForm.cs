@@ -36,7 +36,7 @@ public class DocConditionRecordForm : BaseRecordForm<DocConditionModel>
             HeightAdd = Utils.UiExts.ZoomToHeight(0, 10, 20),
             SourceTypes =
             [
-                SourceType.DocCondition
+                SourceType.ДокументИзменениеДанныхОкружения
             ]
         };
         return base.BeforeFormOnLoadAsync();

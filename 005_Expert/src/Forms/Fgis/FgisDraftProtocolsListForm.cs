@@ -278,7 +278,7 @@ public class FgisDraftProtocolsListForm : BaseListForm<FgisDraftProtocolModel>
             // for the next.
             Program.FgisBiApi.ClearSkippedLaboratoryRegNumbers();
             formResult.Name = payload.Key.Name;
-            formResult.Result = ProcessItemResult.InProgress;
+            formResult.Result = ProcessItemResult.Обработка;
             formResult.ProtocolTypeName = payload.Key.ProtocolType.GetDisplayName();
             formResult.ErrorMessage = "";
 
@@ -296,20 +296,20 @@ public class FgisDraftProtocolsListForm : BaseListForm<FgisDraftProtocolModel>
                     _claimsParametersCache.Add(payload.Key.Id, claimParameters);
                 }
 
-                var errorParameters = claimParameters.Messages.Where(w => w.MessageType == ParameterResultMessageType.Error).ToList();
+                var errorParameters = claimParameters.Messages.Where(w => w.MessageType == ParameterResultMessageType.Ошибка).ToList();
                 // Any error message from parameter calculation stops this claim before any file or
                 // registry work. Info messages are added to the row text and the export goes on.
                 if (errorParameters.Any())
                 {
-                    formResult.Result = ProcessItemResult.Error;
+                    formResult.Result = ProcessItemResult.Ошибка;
                     formResult.ErrorMessage = string.Join("\r\n", errorParameters.Select(s => s.Message));
                     return;
                 }
 
-                var infoParameters = claimParameters.Messages.Where(w => w.MessageType == ParameterResultMessageType.Info).ToList();
+                var infoParameters = claimParameters.Messages.Where(w => w.MessageType == ParameterResultMessageType.Сообщение).ToList();
                 if (infoParameters.Any())
                 {
-                    formResult.Result = ProcessItemResult.Info;
+                    formResult.Result = ProcessItemResult.Предупреждение;
                     formResult.ErrorMessage += string.Join("\r\n", infoParameters.Select(s => s.Message));
                 }
 
@@ -321,12 +321,12 @@ public class FgisDraftProtocolsListForm : BaseListForm<FgisDraftProtocolModel>
                 {
                     Program.Log.Info($"Протокол {protocolBi.ProtocolNumber} #{protocolBi.Id} пропускаем, так как нет токена");
 
-                    formResult.Result = ProcessItemResult.Warning;
+                    formResult.Result = ProcessItemResult.Предупреждение;
                     formResult.ErrorMessage += $"Пропущен - не указан токен";
                     return;
                 }
 
-                formResult.Result = ProcessItemResult.InProgress8;
+                formResult.Result = ProcessItemResult.Выгрузка;
                 var protocolResult = await protocolResponse.Item1.Api.Protocols.CreateAsync(protocolResponse.Item2);
                 // The draft counts as created only once the registry returns an id. Without one,
                 // no local record is written.
@@ -344,14 +344,14 @@ public class FgisDraftProtocolsListForm : BaseListForm<FgisDraftProtocolModel>
                 // still recorded and asked about as a duplicate on the next run.
                 fgisProtocol.Id = await _fgisProtocolsService.InsertAsync(fgisProtocol);
 
-                formResult.Result = ProcessItemResult.Success;
+                formResult.Result = ProcessItemResult.Успешно;
                 formResult.ErrorMessage += $"Создан черновик протокола во ФГИС #{protocolBi.Id}";
 
                 if (isSend)
                 {
-                    formResult.Result = ProcessItemResult.Success8;
+                    formResult.Result = ProcessItemResult.Отправка;
                     var protocolSent = await protocolResponse.Item1.Api.Protocols.SendAsync(protocolBi.Id);
-                    formResult.Result = ProcessItemResult.Success;
+                    formResult.Result = ProcessItemResult.Успешно;
                     // The message is added even when protocolSent is null. In that case the time
                     // prints empty and SendDate is not saved.
                     formResult.ErrorMessage += $"Отправлен протокол во ФГИС. Время: {protocolSent?.SendDate:dd.MM.yyyy HH:mm:ss}";
@@ -374,7 +374,7 @@ public class FgisDraftProtocolsListForm : BaseListForm<FgisDraftProtocolModel>
                 // The exception text goes first and any earlier info text follows it. Trimming
                 // stops a blank line appearing when there was no earlier text.
                 formResult.ErrorMessage = $"{exception.Message}\r\n{formResult.ErrorMessage}".Trim('\r', '\n');
-                formResult.Result = ProcessItemResult.Error;
+                formResult.Result = ProcessItemResult.Ошибка;
             }
         }
     }
@@ -396,7 +396,7 @@ public class FgisDraftProtocolsListForm : BaseListForm<FgisDraftProtocolModel>
         var scanFilenames = Directory.GetFiles(claim.PathToScanProtocols, "*.pdf", SearchOption.AllDirectories)
             .ToList();
         // File names use the claim number padded to five digits, for example 42 becomes "00042".
-        var filenames = GetProtocolFilenames(scanFilenames, claim.No.ToString().PadLeft(5, '0'), claim.ProtocolType == FgisProtocolType.Tek);
+        var filenames = GetProtocolFilenames(scanFilenames, claim.No.ToString().PadLeft(5, '0'), claim.ProtocolType == FgisProtocolType.ПротоколТехническойЭкспертизы);
         if (filenames.Count == 0)
             throw new Exception("Скан.протокола не найден");
 
@@ -440,7 +440,7 @@ public class FgisDraftProtocolsListForm : BaseListForm<FgisDraftProtocolModel>
         // Default number is the padded number, with a "ПТЭ " prefix for Tek. A non-blank mask
         // replaces it fully, with {{No}} set to the padded number. For example "A-{{No}}" becomes
         // "A-00042".
-        var protocolNo = claim.ProtocolType == FgisProtocolType.Tek ? "ПТЭ " + claim.No.ToString().PadLeft(5, '0') : claim.No.ToString().PadLeft(5, '0');
+        var protocolNo = claim.ProtocolType == FgisProtocolType.ПротоколТехническойЭкспертизы ? "ПТЭ " + claim.No.ToString().PadLeft(5, '0') : claim.No.ToString().PadLeft(5, '0');
         if (!string.IsNullOrWhiteSpace(claim.NumberMask)) 
             protocolNo = claim.NumberMask.Replace("{{No}}", claim.No.ToString().PadLeft(5, '0'));
 
@@ -477,7 +477,7 @@ public class FgisDraftProtocolsListForm : BaseListForm<FgisDraftProtocolModel>
         };
         // Equipment is sent only for Pi protocols. Other types get an empty list and skip the
         // equipment checks.
-        protocol.Equipments = claim.ProtocolType == FgisProtocolType.Pi ? await GetEquipmentsAsync(claim, parameters) : new List<IdNameBiModel>();
+        protocol.Equipments = claim.ProtocolType == FgisProtocolType.ПротоколИспытаний ? await GetEquipmentsAsync(claim, parameters) : new List<IdNameBiModel>();
         protocol.ApprovedUsers = await GetApprovedUsersAsync(claim, parameters);
         protocol.ResearchObjInfo = await GetResearchObjInfoAsync(claim, parameters);
 
@@ -546,7 +546,7 @@ public class FgisDraftProtocolsListForm : BaseListForm<FgisDraftProtocolModel>
                 FROM fgis_address a
                 WHERE a.LaboratoryId = @labId AND isnull (a.FgisId, 0) > 0
                 AND (a.LaboratoryAddressId is null or isnull(@labAddressId, 0) = 0 or (isnull(@labAddressId, 0) <> 0 AND a.LaboratoryAddressId = @labAddressId))
-                and a.{(protocolType == FgisProtocolType.Pi ? nameof(FgisAddressModel.UsePi) : nameof(FgisAddressModel.UsePte))} = 1"
+                and a.{(protocolType == FgisProtocolType.ПротоколИспытаний ? nameof(FgisAddressModel.UsePi) : nameof(FgisAddressModel.UsePte))} = 1"
             , new
             {
                 labId,
@@ -562,7 +562,7 @@ public class FgisDraftProtocolsListForm : BaseListForm<FgisDraftProtocolModel>
     private async Task<List<IdNameBiModel>> GetEquipmentsAsync(FgisDocClaimModel claim, ParametersResultModel parameters)
     {
         var gaugesIds = parameters.Parameters
-            .Where(w => w.SourceType == SourceType.Directory && w.MasterName == "Оборудование")
+            .Where(w => w.SourceType == SourceType.Предопределенный && w.MasterName == "Оборудование")
             .Select(ss => ss.MasterId)
             .Distinct().ToList();
 
@@ -595,7 +595,7 @@ public class FgisDraftProtocolsListForm : BaseListForm<FgisDraftProtocolModel>
         // Staff come from the "Штатное расписание" parameters. An empty list makes "IN ()", which
         // SQL Server rejects, so a claim with no staff fails with a SQL error.
         var staffIds = parameters.Parameters
-            .Where(w => w.SourceType == SourceType.Directory && w.MasterName == "Штатное расписание")
+            .Where(w => w.SourceType == SourceType.Предопределенный && w.MasterName == "Штатное расписание")
             .Select(ss => ss.MasterId)
             .Distinct().ToList();
 
@@ -678,7 +678,7 @@ public class FgisDraftProtocolsListForm : BaseListForm<FgisDraftProtocolModel>
         // config anyway.
         var configModel = configs.FirstOrDefault()!;
         // Pi uses Single rows and every other type uses Multiple. Rows marked All apply to both.
-        var configType = claim.ProtocolType == FgisProtocolType.Pi ? MeasureProtocolType.Single : MeasureProtocolType.Multiple;
+        var configType = claim.ProtocolType == FgisProtocolType.ПротоколИспытаний ? MeasureProtocolType.ПИ : MeasureProtocolType.ПТЭ;
         var sql = $@"SELECT 
                            mm.Id,
                            fm.FgisId AS MeasuredPropertyId,
@@ -709,7 +709,7 @@ public class FgisDraftProtocolsListForm : BaseListForm<FgisDraftProtocolModel>
                           AND (nd.Id IS NULL OR (nd.Id IS NOT NULL AND isnull (nd.FgisId, 0) > 0))
                           AND (md.Id IS NULL OR (md.Id IS NOT NULL AND isnull (md.FgisId, 0) > 0))
                           AND mm.{nameof(MeasureMapModel.LaboratoryAddressId)} = @{nameof(DocChecklistModel.LaboratoryAddressId)}                          
-                          AND mm.{nameof(MeasureMapModel.ProtocolType)} IN ({(int)MeasureProtocolType.All}, {(int)configType})
+                          AND mm.{nameof(MeasureMapModel.ProtocolType)} IN ({(int)MeasureProtocolType.Все}, {(int)configType})
                           AND @{nameof(FgisDocClaimModel.Dated)} BETWEEN mm.{nameof(MeasureMapModel.StartDate)}
                                          AND isnull
                                              (mm.{nameof(MeasureMapModel.EndDate)}, CONVERT (DATE, '9999-12-31', 120))

@@ -100,7 +100,7 @@ public class FgisProtocolListForm : BaseListForm<FgisProtocolModel>
     private async Task ToDoAction(KeyValuePair<FgisProtocolModel, ToDoActionEnum> payload, ProcessFormParametersModel parameters, ProcessItemModel formResult)
     {
         formResult.Name = $"Протокол ФГИС # {payload.Key.Id}, идентификатор во ФГИС {payload.Key.FgisId}";
-        formResult.Result = ProcessItemResult.Waiting;
+        formResult.Result = ProcessItemResult.Ожидание;
         formResult.ProtocolTypeName = payload.Key.Type.GetDisplayName();
         formResult.ErrorMessage = "";
         try
@@ -109,7 +109,7 @@ public class FgisProtocolListForm : BaseListForm<FgisProtocolModel>
             // the same rows does not submit them twice.
             if (payload.Key.SendDate != null)
             {
-                formResult.Result = ProcessItemResult.ResultNotFound;
+                formResult.Result = ProcessItemResult.Предупреждение;
                 formResult.ErrorMessage += "Дата отправки проставлена. Протокол отправлен.";
                 return;
             }
@@ -146,16 +146,16 @@ public class FgisProtocolListForm : BaseListForm<FgisProtocolModel>
 
             // Every check is done before this point, so InProcess is set only when the request is
             // really about to go out.
-            formResult.Result = ProcessItemResult.InProcess;
+            formResult.Result = ProcessItemResult.Обработка;
             var res = await Program.FgisBiApi.SendProtocolAsync(lab.LicenseNo, payload.Key.FgisId);
             if (res is null)
             {
-                formResult.Result = ProcessItemResult.ResultNotFound;
+                formResult.Result = ProcessItemResult.Предупреждение;
                 formResult.ErrorMessage += $"Отправка во ФГИС не вернула результата";
                 return;
             }
 
-            formResult.Result = ProcessItemResult.Success;
+            formResult.Result = ProcessItemResult.Успешно;
             formResult.ErrorMessage += $"Отправлен протокол во ФГИС. Время: {res.SendDate:dd.MM.yyyy HH:mm:ss}";
             // The send date is stored only after a non-null result. That value is what later runs
             // use to skip this protocol.
@@ -168,7 +168,7 @@ public class FgisProtocolListForm : BaseListForm<FgisProtocolModel>
             // The exception text is placed ahead of any earlier progress text, and the Trim
             // removes the separator when either part is empty.
             formResult.ErrorMessage = (ex.Message + "\r\n" + formResult.ErrorMessage).Trim('\r', '\n');
-            formResult.Result = ProcessItemResult.Fail;
+            formResult.Result = ProcessItemResult.Ошибка;
         }
     }
 }

@@ -42,10 +42,10 @@ namespace Expert.Forms.Refs
 				HasFiles = true,
 				AvailableFileTypeNames =
 				[
-					FileType.Inn,
-					FileType.ExtractUl,
-					FileType.RegCertificateUl,
-					FileType.Undefined
+					FileType.Доверенность,
+					FileType.ДоговорОказаниеУслуг,
+					FileType.ДокументСобственности,
+					FileType.Прочее
 				]
 			};
 
@@ -58,7 +58,7 @@ namespace Expert.Forms.Refs
 				HeightAdd = UiExts.ZoomToHeight(0, 10, 20),
 				SourceTypes =
 				[
-					SourceType.Commerce
+					SourceType.СправочникБрокеры
 				]
 			};
 

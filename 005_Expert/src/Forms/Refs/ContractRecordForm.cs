@@ -33,12 +33,12 @@ namespace Expert.Forms.Refs
 			Options.FilesParameters = new BaseRecordFormFilesParameters
 			{
 				HasFiles = true,
-				DefaultFileType = FileType.ContractCustomer,
+				DefaultFileType = FileType.ДоговорОказаниеУслуг,
 				AvailableFileTypeNames =
 				[
-					FileType.ContractCustomer,
-					FileType.ContractIssuer,
-					FileType.Undefined
+					FileType.ДоговорОказаниеУслуг,
+					FileType.ДоговорАренды,
+					FileType.Прочее
 				]
 			};
 

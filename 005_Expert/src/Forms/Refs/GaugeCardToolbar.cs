@@ -24,13 +24,13 @@ internal static class GaugeCardToolbar
     /// Forms produced as one file per selected card. Forms listed in SheetForms instead produce a
     /// single document covering every selected card.
     /// </summary>
-    private static readonly FileType[] MetrologyForms = [FileType.Gauge];
-    private static readonly FileType[] SheetForms = [FileType.GaugeLabel];
+    private static readonly FileType[] MetrologyForms = [FileType.БланкКарточкиОборудования];
+    private static readonly FileType[] SheetForms = [FileType.БланкБирок];
 
     // имя кнопки: отображаемое имя формы без префикса "Бланк ", с заглавной буквы
     private static string FormCaption(FileType form)
     {
-        if (form == FileType.GaugeLabel)
+        if (form == FileType.БланкБирок)
         {
             return "Бирки на оборудование";
         }

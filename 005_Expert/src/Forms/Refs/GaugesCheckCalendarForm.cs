@@ -346,8 +346,8 @@ public class GaugesCheckCalendarForm : XtraForm
         // only the rows that have an event.
         _statusLabel.Text = $"  Выбрано адресов: {addressIds.Count} из {_addressFilter.ItemCount}. " +
                             $"Сроков в календаре: {shownAppointments}. " +
-                            $"Просрочено: {rows.Count(c => c.Zone == CheckZone.Violated)}, " +
-                            $"без поверки: {rows.Count(c => c.Zone == CheckZone.Unchecked)}.";
+                            $"Просрочено: {rows.Count(c => c.Zone == CheckZone.Запрещено)}, " +
+                            $"без поверки: {rows.Count(c => c.Zone == CheckZone.ПоверкиНет)}.";
     }
 
     private void SchedulerOnMouseDoubleClick(object? sender, MouseEventArgs e)
@@ -449,10 +449,10 @@ public class GaugesCheckCalendarForm : XtraForm
     /// </summary>
     private static int LabelOf(CheckZone zone) => zone switch
     {
-        CheckZone.Violated => 0,
-        CheckZone.Urgent => 1,
-        CheckZone.Warning => 2,
-        CheckZone.Planning => 3,
+        CheckZone.Запрещено => 0,
+        CheckZone.Срочно => 1,
+        CheckZone.Внимание => 2,
+        CheckZone.Планирование => 3,
         _ => 4,
     };
 }

@@ -48,8 +48,8 @@ public class GaugesRecordForm : BaseMasterDetailRecordForm<GaugeModel>
         Options.FilesParameters = new BaseRecordFormFilesParameters()
         {
             HasFiles = true,
-            DefaultFileType = FileType.GaugeCatalog,
-            AvailableFileTypeNames = new HashSet<FileType>([FileType.GaugeCatalog, FileType.GaugeManual, FileType.GaugeProcedure, FileType.GaugeTheorigin, FileType.Other]),
+            DefaultFileType = FileType.ФотоОборудования,
+            AvailableFileTypeNames = new HashSet<FileType>([FileType.ФотоОборудования, FileType.РуководствоПоЭксплуатации, FileType.ПаспортОборудования, FileType.ДокументСобственности, FileType.Прочее]),
         };
 
         // Only the checks tab is editable in place; placement and ownership rows come from

@@ -43,17 +43,17 @@ public class GaugesUpcomingListForm : BaseListForm<GaugeUpcomingModel>
         // Zones without a case keep the default grid colours.
         switch (row.Zone)
         {
-            case CheckZone.Overdue:
+            case CheckZone.Запрещено:
                 e.Appearance.BackColor = Color.MistyRose;
                 e.Appearance.ForeColor = Color.Firebrick;
                 break;
-            case CheckZone.Week:
+            case CheckZone.Срочно:
                 e.Appearance.BackColor = Color.PeachPuff;
                 break;
-            case CheckZone.Month:
+            case CheckZone.Внимание:
                 e.Appearance.BackColor = Color.LemonChiffon;
                 break;
-            case CheckZone.Unknown:
+            case CheckZone.ПоверкиНет:
                 e.Appearance.BackColor = Color.Gainsboro;
                 e.Appearance.ForeColor = Color.DimGray;
                 break;

@@ -34,7 +34,7 @@ public class LaboratoryBrokerRecordForm : BaseRecordForm<LaboratoryBrokerModel>
         Options.FilesParameters = new BaseRecordFormFilesParameters
         {
             HasFiles = true,
-            AvailableFileTypeNames = new HashSet<FileType>([FileType.BrokerReport, FileType.BrokerRegistry, FileType.BrokerCertificate, FileType.Other])
+            AvailableFileTypeNames = new HashSet<FileType>([FileType.ДоговорОказаниеУслуг, FileType.Доверенность, FileType.ДокументСобственности, FileType.Прочее])
         };
 
         return base.BeforeFormOnLoadAsync();

@@ -109,28 +109,28 @@ public class ParameterRecordForm : BaseRecordForm<ParameterModel>
         if (sourceType != null)
             switch ((SourceType)sourceType)
             {
-                case SourceType.User:
-                case SourceType.Sample:
-                case SourceType.Action:
-                case SourceType.Client:
-                case SourceType.Laboratory:
-                case SourceType.Organization:
-                case SourceType.Executor:
-                case SourceType.Object:
-                case SourceType.Protocol:
+                case SourceType.СправочникМарки:
+                case SourceType.СправочникМодели:
+                case SourceType.СправочникКузова:
+                case SourceType.СправочникДвигатели:
+                case SourceType.ДокументИзменениеДанныхОкружения:
+                case SourceType.ДокументЧекЛист:
+                case SourceType.СправочникБрокеры:
+                case SourceType.СправочникКатегорииТС:
+                case SourceType.ДокументЗаявителя:
                     ctrlPath.Enabled = false;
                     ctrlDesc.Enabled = false;
                     ctrlParameterView.Enabled = true;
                     break;
-                case SourceType.Fixed:
-                case SourceType.SpecialCommand:
+                case SourceType.Константа:
+                case SourceType.Вычисляемый:
                     ctrlPath.Enabled = false;
                     ctrlDesc.Enabled = true;
                     ctrlParameterView.Enabled = false;
                     break;
-                case SourceType.DynamicParameter:
-                case SourceType.StaticParameter:
-                case SourceType.Code:
+                case SourceType.Предопределенный:
+                case SourceType.Изображение:
+                case SourceType.Факсимиле:
                     ctrlPath.Enabled = true;
                     ctrlDesc.Enabled = false;
                     ctrlParameterView.Enabled = false;
@@ -145,30 +145,30 @@ public class ParameterRecordForm : BaseRecordForm<ParameterModel>
         if (parameterType != null)
             switch ((ParameterType)parameterType)
             {
-                case ParameterType.Type:
+                case ParameterType.Строка:
                     ctrlFraction.Enabled = false;
                     ctrlFormat.Enabled = false;
                     ctrlFormatDelNum.Enabled = false;
                     break;
-                case ParameterType.Number:
+                case ParameterType.Число:
                     ctrlFraction.Enabled = true;
                     ctrlFormat.Enabled = true;
                     ctrlFormatDelNum.Enabled = false;
                     ctrlRangeFrom.Enabled = true;
                     ctrlRangeTo.Enabled = true;
                     break;
-                case ParameterType.Method:
+                case ParameterType.Выбор:
                     ctrlFraction.Enabled = false;
                     ctrlFormat.Enabled = false;
                     ctrlFormatDelNum.Enabled = false;
                     break;
-                case ParameterType.UuType:
-                case ParameterType.TiType:
+                case ParameterType.Число2:
+                case ParameterType.Число4:
                     ctrlFraction.Enabled = false;
                     ctrlFormat.Enabled = false;
                     ctrlFormatDelNum.Enabled = true;
                     break;
-                case ParameterType.State:
+                case ParameterType.Дата:
                     ctrlFraction.Enabled = false;
                     ctrlFormat.Enabled = true;
                     ctrlFormatDelNum.Enabled = false;

@@ -21,18 +21,18 @@ public class ReportTemplateRecordForm : BaseRecordForm<ReportTemplateModel>
     /// </summary>
     private static readonly FileType[] BlankTypes =
     [
-        FileType.DocxTemplate,
-        FileType.PdfTemplate,
-        FileType.DocxReport,
-        FileType.PdfReport,
-        FileType.JpegScan,
-        FileType.Link,
-        FileType.DocxManual,
-        FileType.DocxTemplateNonAccSample,
-        FileType.ExcelTemplate,
-        FileType.PdfBlank,
-        FileType.DocxBlank,
-        FileType.XlsxBlank
+        FileType.БланкКарточкиОборудования,
+        FileType.БланкФормы2,
+        FileType.БланкФормы3,
+        FileType.БланкФормы4,
+        FileType.БланкГрафикаПоверок,
+        FileType.БланкЖурналаТо,
+        FileType.БланкЖурналаДвижения,
+        FileType.БланкЖурналаСреды,
+        FileType.БланкЖурналаЭлектросети,
+        FileType.БланкБирок,
+        FileType.БланкГрафикаАттестации,
+        FileType.БланкГрафикаТо
     ];
 
     public ReportTemplateRecordForm(BaseRecordFormOptions? parameters = null) :
@@ -64,7 +64,7 @@ public class ReportTemplateRecordForm : BaseRecordForm<ReportTemplateModel>
         // list.
         Options.FilesParameters = new BaseRecordFormFilesParameters
         {
-            HasFiles = true, DefaultFileType = FileType.DocxTemplate,
+            HasFiles = true, DefaultFileType = FileType.БланкКарточкиОборудования,
             AvailableFileTypeNames = new HashSet<FileType>(BlankTypes)
         };
 

@@ -43,8 +43,8 @@ public class StaffRecordForm : BaseRecordForm<StaffModel>
             HasFiles = true,
             AvailableFileTypeNames =
             [
-                FileType.Certificate,
-                FileType.CertificatePhoto
+                FileType.Фотография,
+                FileType.Факсимиле
             ]
         };
 

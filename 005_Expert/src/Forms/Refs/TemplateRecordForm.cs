@@ -39,12 +39,12 @@ public class TemplateRecordForm : BaseRecordForm<TemplateModel>
 
         Options.FilesParameters = new BaseRecordFormFilesParameters
         {
-            HasFiles = true, DefaultFileType = FileType.DocumentTemplate,
+            HasFiles = true, DefaultFileType = FileType.ШаблонДокумента,
             AvailableFileTypeNames =
             [
-                FileType.SampleTemplate, FileType.ActTemplate, FileType.Conformity,
-                FileType.Process, FileType.Manual, FileType.Audit, FileType.AreaDesc, FileType.AreaConformity,
-                FileType.PatternDesc, FileType.PatternConformity, FileType.DocumentTemplate
+                FileType.ШаблонЗаявка, FileType.ШаблонРешение, FileType.ШаблонЛистОсмотра,
+                FileType.ШаблонТО, FileType.ШаблонСБКТС, FileType.ШаблонОпись, FileType.ШаблонПИ, FileType.ШаблонПТЭ,
+                FileType.ШаблонЧекЛист, FileType.ШаблонКУТС, FileType.ШаблонДокумента
             ]
         };
 

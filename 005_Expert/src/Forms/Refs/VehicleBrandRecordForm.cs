@@ -53,7 +53,7 @@ public class VehicleBrandRecordForm : BaseRecordForm<VehicleBrandModel>
         // Parameter editing follows the form's own editable flag, so a read-only brand form also
         // shows read-only parameters.
         Options.ParametersOptions.Editable = Options.Editable;
-        Options.ParametersOptions.SourceTypes = [ExpertModels.Parameters.SourceType.VehicleBrand];
+        Options.ParametersOptions.SourceTypes = [ExpertModels.Parameters.SourceType.СправочникМарки];
         Options.ParametersOptions.ParametersListControlType = typeof(ParametersControls.VehicleBrandParametersControl);
         Options.ParametersOptions.HeightAdd = UiExts.ZoomToHeight(80, 80, 100);
 

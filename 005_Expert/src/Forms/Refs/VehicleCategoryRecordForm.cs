@@ -33,7 +33,7 @@ public class VehicleCategoryRecordForm : BaseRecordForm<VehicleCategoryModel>
         Options.ParametersOptions ??= new BaseRecordFormParametersOptions();
         Options.ParametersOptions.HasParameters = true;
         Options.ParametersOptions.Editable = Options.Editable;
-        Options.ParametersOptions.SourceTypes = [SourceType.VehicleCategory];
+        Options.ParametersOptions.SourceTypes = [SourceType.СправочникКатегорииТС];
         Options.ParametersOptions.ParametersListControlType = typeof(VehicleCategoryParametersControl);
         Options.ParametersOptions.HeightAdd = UiExts.ZoomToHeight(80, 100, 120);
         Options.ParametersOptions.TabTitle = "Изменяемые характеристики";
@@ -44,7 +44,7 @@ public class VehicleCategoryRecordForm : BaseRecordForm<VehicleCategoryModel>
         var conditionsParamsControl = new VehicleCategoryConditionsControl(new BaseRecordFormParametersOptions
         {
             Editable = Options.Editable,
-            SourceTypes = [SourceType.VehicleCategory],
+            SourceTypes = [SourceType.СправочникКатегорииТС],
             LogicalName = "Const"
         })
         {
@@ -76,7 +76,7 @@ public class VehicleCategoryRecordForm : BaseRecordForm<VehicleCategoryModel>
         {
             // Only the control named "Const" gets the permanent parameter view; every other added
             // control, including any the base form registers, uses the default view.
-            var view = c.LogicalName == "Const" ? ParameterView.PermanentParams : ParameterView.Default;
+            var view = c.LogicalName == "Const" ? ParameterView.УсловноПостоянныеХарактеристики : ParameterView.ИзменяемыеХарактеристики;
             c.SetFillParametersAction(() => new ParameterFillListControlFillPayload
             {
                 ParameterView = view,

@@ -31,7 +31,7 @@ public class VehicleEngineRecordForm : BaseRecordForm<VehicleEngineModel>
         Options.ParametersOptions.HasParameters = true;
         // Parameter editability follows the form's editable flag.
         Options.ParametersOptions.Editable = Options.Editable;
-        Options.ParametersOptions.SourceTypes = [SourceType.EngineType];
+        Options.ParametersOptions.SourceTypes = [SourceType.СправочникДвигатели];
         Options.ParametersOptions.ParametersListControlType = typeof(VehicleEngineParametersControl);
         // Extra height added to the form for the parameters area, scaled by UiExts.ZoomToHeight.
         Options.ParametersOptions.HeightAdd = UiExts.ZoomToHeight(80, 100, 120);

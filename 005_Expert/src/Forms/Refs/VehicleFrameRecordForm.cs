@@ -43,7 +43,7 @@ public class VehicleFrameRecordForm : BaseRecordForm<VehicleFrameModel>
         Options.ParametersOptions ??= new BaseRecordFormParametersOptions();
         Options.ParametersOptions.HasParameters = true;
         Options.ParametersOptions.Editable = Options.Editable;
-        Options.ParametersOptions.SourceTypes = [SourceType.VehicleFrame];
+        Options.ParametersOptions.SourceTypes = [SourceType.СправочникКузова];
         Options.ParametersOptions.ParametersListControlType = typeof(VehicleFrameParametersControl);
         // Frame parameters need a taller area than the other vehicle forms, so the height values
         // passed here are larger.

@@ -41,7 +41,7 @@ public class VehicleModelRecordForm : BaseRecordForm<VehicleModelModel>
         Options.ParametersOptions ??= new BaseRecordFormParametersOptions();
         Options.ParametersOptions.HasParameters = true;
         Options.ParametersOptions.Editable = Options.Editable;
-        Options.ParametersOptions.SourceTypes = [SourceType.VehicleModel];
+        Options.ParametersOptions.SourceTypes = [SourceType.СправочникМодели];
         Options.ParametersOptions.ParametersListControlType = typeof(VehicleModelParametersControl);
         Options.ParametersOptions.HeightAdd = UiExts.ZoomToHeight(80, 100, 120);
 

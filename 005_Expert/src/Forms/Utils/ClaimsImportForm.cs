@@ -160,13 +160,13 @@ public partial class ClaimsImportForm : XtraForm
     {
         switch (input)
         {
-            case ClaimType.Individual:
+            case ClaimType.ЗаявкаФизическогоЛица:
                 return "от физ.лица";
-            case ClaimType.Legal:
+            case ClaimType.ЗаявкаЮридическогоЛица:
                 return "от юр.лица";
-            case ClaimType.IndividualWithTest:
+            case ClaimType.ЗаявкаФизическогоЛицаИспытания:
                 return "от физ.лица (с испыт.)";
-            case ClaimType.LegalWithTest:
+            case ClaimType.ЗаявкаЮридическогоЛицаИспытания:
                 return "от юр.лица (с испыт.)";
             default:
                 throw new ArgumentOutOfRangeException(nameof(input), input, null);
@@ -762,7 +762,7 @@ public partial class ClaimsImportForm : XtraForm
         
         // For Ats, fewer mapped columns than header cells asks for confirmation. Excel mappings
         // are never checked this way.
-        if (mappingType == ClaimExcelMappingType.Ats && _mapping.Count != fileHeadersCount && 
+        if (mappingType == ClaimExcelMappingType.КУТС && _mapping.Count != fileHeadersCount && 
             XtraMessageBox.Show($"Не все колонки данных размечены. Продолжить загрузку?", "Разметка файла",
                 buttons: MessageBoxButtons.OKCancel) != DialogResult.OK)
         {
@@ -800,7 +800,7 @@ public partial class ClaimsImportForm : XtraForm
                 Data = await File.ReadAllBytesAsync(_filename),
                 Filename = Path.GetFileName(_filename),
                 MimeType = MimeUtility.GetMimeMapping(_filename),
-                Type = FileType.ExcelRestricted,
+                Type = FileType.Заявка,
             };
             file.Id = await filesCrud.InsertAsync(file);
 
@@ -1014,7 +1014,7 @@ public partial class ClaimsImportForm : XtraForm
         if (type == null)
             return;
 
-        if (type == ClaimExcelMappingType.Ats)
+        if (type == ClaimExcelMappingType.КУТС)
         {
             var dataBeginsRow = new SpreadsheetMenuItem("Заголовок данных", SetDataBeginsRow); 
             e.Menu.Items.Add(dataBeginsRow);
@@ -1024,7 +1024,7 @@ public partial class ClaimsImportForm : XtraForm
         }
         
         
-        var dataColMenu = new DevExpress.Utils.Menu.DXSubMenuItem(type == ClaimExcelMappingType.Ats ? "Колонка данных" : "Ячейка данных"); 
+        var dataColMenu = new DevExpress.Utils.Menu.DXSubMenuItem(type == ClaimExcelMappingType.КУТС ? "Колонка данных" : "Ячейка данных"); 
         e.Menu.Items.Add(dataColMenu);
         
         var skip = new SpreadsheetMenuItem(SkipName);
@@ -1100,7 +1100,7 @@ public partial class ClaimsImportForm : XtraForm
         
         // Ats maps whole columns, so the row is fixed at 0. Excel maps individual cells, so the
         // selected row is kept.
-        var rowIndex = type == ClaimExcelMappingType.Ats ? 0 : range.TopRowIndex;
+        var rowIndex = type == ClaimExcelMappingType.КУТС ? 0 : range.TopRowIndex;
         
         SetCellMapping(range.LeftColumnIndex, rowIndex, mi.Caption);
     }
@@ -1133,7 +1133,7 @@ public partial class ClaimsImportForm : XtraForm
         // that its highlight can be cleared and the old entry removed. SkipName is exempt, so it
         // can mark several columns.
         var oldMappingKey = _mapping.Where(map => map.Value.Item2 == name).Select(map => map.Key).FirstOrDefault();
-        if (type == ClaimExcelMappingType.Ats)
+        if (type == ClaimExcelMappingType.КУТС)
         {
             // In Ats mode the colour goes on the first data row under the header, not on the
             // header itself. If no header was found, _dataBeginsRowIndex is -1 and this is row 0.
@@ -1150,7 +1150,7 @@ public partial class ClaimsImportForm : XtraForm
             SpreadsheetCtrl.ActiveWorksheet.Cells[toColor, colIndex].Font.Color = Color.White;
             SpreadsheetCtrl.ActiveWorksheet.Cells[toColor, colIndex].AutoFitRows();
         }
-        else if (type == ClaimExcelMappingType.Excel)
+        else if (type == ClaimExcelMappingType.Таблица)
         {
             if (!string.IsNullOrWhiteSpace(oldMappingKey) && name != SkipName)
             {
@@ -1233,8 +1233,8 @@ public partial class ClaimsImportForm : XtraForm
         // "Карточка транспортного средства", ignoring case, marks the single-card Excel layout.
         // Anything else is treated as an Ats table.
         var type = SpreadsheetCtrl.ActiveWorksheet.Cells.GetMergedRanges().FirstOrDefault(f => f.Value is { IsText: true } && f.Value.TextValue.ToLowerInvariant() == "Карточка транспортного средства".ToLowerInvariant()) != null
-            ? ClaimExcelMappingType.Excel
-            : ClaimExcelMappingType.Ats;
+            ? ClaimExcelMappingType.Таблица
+            : ClaimExcelMappingType.КУТС;
         
         SetMappingType(type);
     }
@@ -1263,7 +1263,7 @@ public partial class ClaimsImportForm : XtraForm
     private void ParseDataTable()
     {
         var type = GetMappingType();
-        if (type == null || type == ClaimExcelMappingType.Excel)
+        if (type == null || type == ClaimExcelMappingType.Таблица)
             return;
         
         _dataBeginsRowIndex = FindTableDataHeader();
@@ -1299,7 +1299,7 @@ public partial class ClaimsImportForm : XtraForm
             GridVw.ShowLoadingPanel();
             _data.Clear();
             
-            if (type == ClaimExcelMappingType.Ats)
+            if (type == ClaimExcelMappingType.КУТС)
             {
                 // A return inside the try still runs the finally block, so the loading panel is
                 // hidden even on this path.
@@ -1327,7 +1327,7 @@ public partial class ClaimsImportForm : XtraForm
                     _data.Add(add);    
                 }
             }
-            else if (type == ClaimExcelMappingType.Excel)
+            else if (type == ClaimExcelMappingType.Таблица)
             {
                 // The Excel layout produces exactly one claim from individually mapped cells.
                 // RowIndex ends up as the row of the last mapped cell that was read.
@@ -1370,7 +1370,7 @@ public partial class ClaimsImportForm : XtraForm
         if (type == null)
             return null;
         
-        if (type == ClaimExcelMappingType.Ats)
+        if (type == ClaimExcelMappingType.КУТС)
         {
             if(_dataBeginsRowIndex < 0)
                 return null;
@@ -1433,7 +1433,7 @@ public partial class ClaimsImportForm : XtraForm
             if (parsed == null)
                 continue;
             
-            if (type == ClaimExcelMappingType.Excel)
+            if (type == ClaimExcelMappingType.Таблица)
             {
                 if (parsed.Item1 >= range.LeftColumnIndex
                     && parsed.Item1 <= range.RightColumnIndex
@@ -2172,7 +2172,7 @@ public partial class ClaimsImportForm : XtraForm
 
                 // Client names on legal claim types are stored as parsed. On individual types the
                 // name goes through RuInitcap.
-                claim.Client = claimType == ClaimType.Legal || claimType == ClaimType.LegalWithTest ? row.ClientFound : row.ClientFound.RuInitcap();
+                claim.Client = claimType == ClaimType.ЗаявкаЮридическогоЛица || claimType == ClaimType.ЗаявкаЮридическогоЛицаИспытания ? row.ClientFound : row.ClientFound.RuInitcap();
                 claim.ClientDocument = row.ClientDocumentFound;
                 claim.ClientAddress = row.AddressFound;
                 claim.Ogrn = row.OgrnFound;

@@ -131,8 +131,8 @@ public partial class ProcessForm<T> : XtraForm
             {
                 args.Appearance.BackColor = r switch
                 {
-                    ProcessItemResult.Warning => Color.Yellow,
-                    ProcessItemResult.Error => Color.Red,
+                    ProcessItemResult.Предупреждение => Color.Yellow,
+                    ProcessItemResult.Ошибка => Color.Red,
                     _ => args.Appearance.BackColor
                 };
             }
@@ -214,7 +214,7 @@ public partial class ProcessForm<T> : XtraForm
                 ProcessItemModel row = new()
                 {
                     Name = o.Key.GetValue(nameof(ProcessItemModel.Name)) as string,
-                    Result = ProcessItemResult.Processing
+                    Result = ProcessItemResult.Обработка
                 };
 
                 // The row is added before the callback so it shows as Processing while the

@@ -33,7 +33,7 @@ namespace Expert.Forms.Utils
 
             switch (command)
             {
-                case SplashScreenCommand.ChangeText:
+                case SplashScreenCommand.Message:
                     if (arg is string s)
                         labelStatus.Text = s;
                     break;

@@ -105,10 +105,10 @@ public class EquipmentFormReport
     /// </summary>
     public static FileType BlankOf(GaugeKind kind) => kind switch
     {
-        GaugeKind.Gauge => FileType.ReportsMetrologyEquipmentStateFormTemplate_Gauge,
-        GaugeKind.TestEquipment => FileType.ReportsMetrologyEquipmentStateFormTemplate_TestingEquipment,
-        GaugeKind.AuxiliaryEquipment => FileType.ReportsMetrologyEquipmentStateFormTemplate_AuxiliaryEquipment,
-        _ => FileType.ReportsMetrologyEquipmentStateFormTemplate_Gauge
+        GaugeKind.СИ => FileType.БланкФормы2,
+        GaugeKind.ИО => FileType.БланкФормы3,
+        GaugeKind.ВО => FileType.БланкФормы4,
+        _ => FileType.БланкФормы2
     };
 
     /// <summary>

@@ -42,7 +42,7 @@ public class GaugeCardReport
 
         // бланк ищется по лаборатории, адресу и на дату печати
         var (template, file) = await _templates
-            .RequireAsync(FileType.GaugeCard, address.LaboratoryId, gauge.LaboratoryAddressId, printedOn);
+            .RequireAsync(FileType.БланкКарточкиОборудования, address.LaboratoryId, gauge.LaboratoryAddressId, printedOn);
         // Only the tags the template declares are produced, so tags are built after the template
         // is read, not before.
         var declared = DocxTemplateFiller.ReadTags(file, template.Name);
@@ -81,7 +81,7 @@ public class GaugeCardReport
             // FindAsync rather than RequireAsync: a missing template is not an error here, the
             // full tag list is built instead.
             var (poured, file) = await _templates
-                .FindAsync(FileType.GaugeCard, address.LaboratoryId, gauge.LaboratoryAddressId, printedOn);
+                .FindAsync(FileType.БланкКарточкиОборудования, address.LaboratoryId, gauge.LaboratoryAddressId, printedOn);
             // Template is kept only when its data was read, so the workbook header never names a
             // template whose tags were not used.
             if (poured != null && file?.Data != null)

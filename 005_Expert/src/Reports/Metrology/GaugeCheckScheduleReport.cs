@@ -59,8 +59,8 @@ public class GaugeCheckScheduleReport(GaugeScheduleKind kind)
         var signers = await LaboratorySigners.ReadAsync(address.LaboratoryId, laboratoryAddressId, printedOn);
         // The head signer is required before the blank is fetched, so a missing signer fails
         // before any template work is done.
-        var head = LaboratorySigners.Require(signers, StaffPlanType.Boss, kind.Of);
-        var metrologist = LaboratorySigners.Require(signers, StaffPlanType.Specialist, kind.Of);
+        var head = LaboratorySigners.Require(signers, StaffPlanType.Руководитель, kind.Of);
+        var metrologist = LaboratorySigners.Require(signers, StaffPlanType.Эксперт, kind.Of);
 
         var (values, sets) = GaugeCheckScheduleTags.Build(new GaugeCheckScheduleTags.Source
         {

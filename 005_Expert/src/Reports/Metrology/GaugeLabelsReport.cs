@@ -82,7 +82,7 @@ public class GaugeLabelsReport
         var address = await new BaseCrudService<LaboratoryAddressModel>().GetAsync(addresses[0])
                       ?? throw new Exception($"Адрес лаборатории #{addresses[0]} не найден");
 
-        var (template, data) = await _templates.RequireAsync(FileType.GaugeLabels, address.LaboratoryId, address.Id, printedOn);
+        var (template, data) = await _templates.RequireAsync(FileType.БланкБирок, address.LaboratoryId, address.Id, printedOn);
 
         var tags = DocxTemplateFiller.ReadTags(data, template.Name);
 

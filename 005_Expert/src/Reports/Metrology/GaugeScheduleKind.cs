@@ -47,11 +47,11 @@ public sealed class GaugeScheduleKind
     /// Check schedules pair the check template with check-type control; the two must stay in step
     /// or the wrong equipment fills the wrong template.
     /// </summary>
-    public static readonly GaugeScheduleKind Checks = new(FileType.GaugeScheduleChecks, MetrologicalControlKind.Checks,
+    public static readonly GaugeScheduleKind Checks = new(FileType.БланкГрафикаПоверок, MetrologicalControlKind.Поверка,
         "графика поверок", "средств измерений с плановой датой поверки", "График поверки");
 
-    public static readonly GaugeScheduleKind Attestations = new(FileType.GaugeScheduleAttestations,
-        MetrologicalControlKind.Attestations, "графика аттестации",
+    public static readonly GaugeScheduleKind Attestations = new(FileType.БланкГрафикаАттестации,
+        MetrologicalControlKind.Аттестация, "графика аттестации",
         "испытательного оборудования с плановой датой аттестации", "График аттестации");
 
     #endregion Static members

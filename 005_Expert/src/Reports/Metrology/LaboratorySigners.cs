@@ -42,8 +42,8 @@ internal static class LaboratorySigners
             laboratoryId,
             laboratoryAddressId,
             dated,
-            boss = StaffPlanType.Boss,
-            metrologist = StaffPlanType.Specialist
+            boss = StaffPlanType.Руководитель,
+            metrologist = StaffPlanType.Эксперт
         });
 
         return rows.ToList();

@@ -124,8 +124,8 @@ public class MaintenanceScheduleReport
                                             $". Без вида не понять, в какой раздел графика их ставить.");
 
         var signers = await LaboratorySigners.ReadAsync(address.LaboratoryId, laboratoryAddressId, printedOn);
-        var head = LaboratorySigners.Require(signers, StaffPlanType.Boss, Of);
-        var metrologist = LaboratorySigners.Require(signers, StaffPlanType.Specialist, Of);
+        var head = LaboratorySigners.Require(signers, StaffPlanType.Руководитель, Of);
+        var metrologist = LaboratorySigners.Require(signers, StaffPlanType.Эксперт, Of);
 
         // This step is reached only when every item has a Kind, so the later Kind.Value cannot
         // throw.
@@ -154,7 +154,7 @@ public class MaintenanceScheduleReport
             }).ToList()
         };
 
-        var (template, data) = await _templates.RequireAsync(FileType.GaugeMaintenanceSchedule, address.LaboratoryId, laboratoryAddressId, printedOn);
+        var (template, data) = await _templates.RequireAsync(FileType.БланкГрафикаТо, address.LaboratoryId, laboratoryAddressId, printedOn);
 
         // The tags actually present in the blank are passed on, and the set of sections filled
         // depends on them. This is why this report, unlike the calibration schedule, passes

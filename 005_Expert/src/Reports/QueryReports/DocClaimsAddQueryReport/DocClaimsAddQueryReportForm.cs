@@ -349,18 +349,18 @@ namespace Expert.Reports.QueryReports.DocClaimsAddQueryReport
                     // types are shown as strings.
                     switch (parameter.Type)
                     {
-                        case ParameterType.Text:
-                        case ParameterType.Numeric:
-                        case ParameterType.DictionaryLookUp:
-                        case ParameterType.DictionarySearch:
+                        case ParameterType.Строка:
+                        case ParameterType.Число2:
+                        case ParameterType.Выбор:
+                        case ParameterType.Число4:
                             column.UnboundType = DevExpress.Data.UnboundColumnType.String;
                             break;
 
-                        case ParameterType.Number:
+                        case ParameterType.Число:
                             column.UnboundType = DevExpress.Data.UnboundColumnType.Decimal;
                             break;
 
-                        case ParameterType.Date:
+                        case ParameterType.Дата:
                             column.UnboundType = DevExpress.Data.UnboundColumnType.DateTime;
                             break;
 

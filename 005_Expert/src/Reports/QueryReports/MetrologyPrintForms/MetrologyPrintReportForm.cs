@@ -73,8 +73,8 @@ public class MetrologyPrintReportForm : BaseDocxReportForm<MetrologyPrintReportM
   }
 
   private static bool IsEquipmentForm(MetrologyPrintKind kind) =>
-    kind is MetrologyPrintKind.ПаспортРазработка or MetrologyPrintKind.ПаспортПродление or
-      MetrologyPrintKind.ПаспортАрхив;
+    kind is MetrologyPrintKind.Форма2 or MetrologyPrintKind.Форма3 or
+      MetrologyPrintKind.Форма4;
 
   /// <summary>
   /// Passports use a single Dated field, schedules use the PeriodFrom–PeriodTo range, and only the
