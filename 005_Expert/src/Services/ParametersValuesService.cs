@@ -1440,13 +1440,13 @@ namespace Expert.Services
 
                 switch (parameter.Type)
                 {
-                    case ParameterType.Строка:
+                    case ParameterType.Число2:
+                    case ParameterType.Число4:
                     case ParameterType.Выбор:
                         break;
                     case ParameterType.Число:
                         resultParameter.Value = FormatNumber(resultParameter);
                         break;
-                    case ParameterType.Строка:
                     case ParameterType.Строка:
                         if (parameter.DelimeterType == DelimeterType.ПереносНаСтроку)
                         {

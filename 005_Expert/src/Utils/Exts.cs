@@ -1085,9 +1085,6 @@ public static class Exts
             {
                 ParameterType.Строка => JsonConvert.DeserializeObject<string>(str),
                 ParameterType.Число => JsonConvert.DeserializeObject<decimal?>(str),
-                ParameterType.Строка => JsonConvert.DeserializeObject<string>(str),
-                ParameterType.Строка => JsonConvert.DeserializeObject<string>(str),
-                ParameterType.Строка => JsonConvert.DeserializeObject<string>(str),
                 // do not JsonConvert.DeserializeObject<DateTime>
                 // JSON date must be in yyyy-MM-ddTHH:mm:ss.FFFFFFF format: '2023-05-16T10:51:47.838'
                 ParameterType.Дата => JsonConvert.DeserializeObject<DateTime?>(str),
@@ -1116,9 +1113,6 @@ public static class Exts
             {
                 ParameterType.Строка => Convert.ToString(d.Value),
                 ParameterType.Число => Convert.ToDecimal(d.Value),
-                ParameterType.Строка => Convert.ToString(d.Value),
-                ParameterType.Строка => Convert.ToString(d.Value),
-                ParameterType.Строка => Convert.ToString(d.Value),
                 ParameterType.Дата => Convert.ToDateTime(d.Value),
                 _ => Convert.ToString(d.Value)
             };
