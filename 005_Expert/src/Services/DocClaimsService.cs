@@ -1,13 +1,8 @@
 using Dapper;
 using DevExpress.XtraEditors;
-using Expert.Laboratory;
 using Expert.Models;
-using Expert.NetClients;
 using Expert.Services.Interfaces;
 using Expert.Utils;
-using Expert.Utils.DevGrid;
-using Expert.Utils.DevGrid.Validation;
-using Expert.Utils.DevGrid.Validation.Interfaces;
 using ExpertModels;
 using ExpertModels.Documents;
 using ExpertModels.Laboratory;
@@ -120,7 +115,7 @@ namespace Expert.Services
                 {
                     await new LogsCrudService().InsertAsync(new LogModel()
                     {
-                        Operation = LogOperationType.Change,
+                        Operation = LogOperationType.Изменение,
                         Source = TableName,
                         SourceId = claimId,
                         Data = status is null ? null : JsonConvert.SerializeObject(status)
@@ -180,7 +175,7 @@ namespace Expert.Services
                 {
                     await new LogsCrudService().InsertAsync(new LogModel()
                     {
-                        Operation = LogOperationType.Change,
+                        Operation = LogOperationType.Изменение,
                         Source = TableName,
                         SourceId = claimId,
                         Data = JsonConvert.SerializeObject(dated)
@@ -352,7 +347,7 @@ namespace Expert.Services
 
             // проверки сертификата
             List<CheckDocModel> checks = await UiExts.GetCrudService<CheckDocModel>()
-                                                     .GetListAsync(@$" {nameof(CheckDocModel.DocType)} = {(int)CheckDocType.DoForCert} " +
+                                                     .GetListAsync(@$" {nameof(CheckDocModel.DocType)} = {(int)CheckDocType.ДокументЗаявителя} " +
                                                                    @$" AND ({nameof(CheckDocModel.LaboratoryAddressId)} IS NULL OR " +
                                                                    @$" {nameof(CheckDocModel.LaboratoryAddressId)} = @{nameof(CheckDocModel.LaboratoryAddressId)} ) " +
                                                                    @$" AND {nameof(CheckDocModel.IsActive)} = 1 " +

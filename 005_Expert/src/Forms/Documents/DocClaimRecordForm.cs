@@ -14,7 +14,6 @@ using DevExpress.XtraSpreadsheet.DocumentFormats;
 using DevExpress.XtraSplashScreen;
 using DevExpress.XtraTab;
 using Expert.Controls;
-using Expert.Exceptions;
 using Expert.Forms.Utils;
 using Expert.Models;
 using Expert.ParametersControls;
@@ -65,8 +64,8 @@ public class DocClaimRecordForm : BaseRecordForm<DocClaimModel>
             AvailableFileTypeNames =
             [
                 FileType.Фотография,
-                FileType.Снегоболотоходы,
-                FileType.Шаблон
+                FileType.СканПаспорта,
+                FileType.Макет
             ]
         };
 

@@ -2,7 +2,6 @@ namespace Expert.Forms.Refs;
 
 using ExpertModels;
 using ExpertModels.Laboratory;
-using Expert.Reports.System;
 using Expert.Services;
 using DevExpress.XtraBars;
 using DevExpress.XtraEditors;

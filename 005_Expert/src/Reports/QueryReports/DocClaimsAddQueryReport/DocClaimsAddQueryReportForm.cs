@@ -15,7 +15,6 @@ using Expert.Utils;
 using ExpertModels;
 using ExpertModels.Laboratory;
 using ExpertModels.Parameters;
-using ExpertModels.Parameters.Reports;
 
 #nullable enable
 namespace Expert.Reports.QueryReports.DocClaimsAddQueryReport
@@ -350,18 +349,18 @@ namespace Expert.Reports.QueryReports.DocClaimsAddQueryReport
                     // types are shown as strings.
                     switch (parameter.Type)
                     {
-                        case ParameterType.Text:
-                        case ParameterType.Numeric:
-                        case ParameterType.DictionaryLookUp:
-                        case ParameterType.DictionarySearch:
+                        case ParameterType.Строка:
+                        case ParameterType.Число2:
+                        case ParameterType.Выбор:
+                        case ParameterType.Число4:
                             column.UnboundType = DevExpress.Data.UnboundColumnType.String;
                             break;
 
-                        case ParameterType.Number:
+                        case ParameterType.Число:
                             column.UnboundType = DevExpress.Data.UnboundColumnType.Decimal;
                             break;
 
-                        case ParameterType.Date:
+                        case ParameterType.Дата:
                             column.UnboundType = DevExpress.Data.UnboundColumnType.DateTime;
                             break;
 

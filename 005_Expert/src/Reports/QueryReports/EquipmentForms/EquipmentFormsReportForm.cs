@@ -7,7 +7,6 @@ using Expert.Controls;
 using Expert.Controls.QueryReport;
 using Expert.Services;
 using ExpertModels;
-using ExpertModels.Models.QueryReport;
 using ReportLib;
 
 namespace Expert.Reports.QueryReports.EquipmentForms;
@@ -35,7 +34,7 @@ public class EquipmentFormsReportForm : BaseDocxReportForm<EquipmentFormsReportM
         return defaultValues;
     }
 
-    protected override async Task<(string templatePath, string documentName)> BuildDocumentAsync()
+    protected override async Task<(string FilePath, string Title)> BuildDocumentAsync()
     {
         // The rows currently loaded in Data are converted with ToItem and passed along with the
         // chosen form, address and date.

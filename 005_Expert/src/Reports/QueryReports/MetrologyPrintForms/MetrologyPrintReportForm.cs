@@ -73,8 +73,8 @@ public class MetrologyPrintReportForm : BaseDocxReportForm<MetrologyPrintReportM
   }
 
   private static bool IsEquipmentForm(MetrologyPrintKind kind) =>
-    kind is MetrologyPrintKind.ПаспортРазработка or MetrologyPrintKind.ПаспортПродление or
-      MetrologyPrintKind.ПаспортАрхив;
+    kind is MetrologyPrintKind.Форма2 or MetrologyPrintKind.Форма3 or
+      MetrologyPrintKind.Форма4;
 
   /// <summary>
   /// Passports use a single Dated field, schedules use the PeriodFrom–PeriodTo range, and only the
@@ -101,7 +101,7 @@ public class MetrologyPrintReportForm : BaseDocxReportForm<MetrologyPrintReportM
   /// <summary>
   /// The window caption follows the generated file name, minus extension, whenever one is returned.
   /// </summary>
-  protected override async Task<(string docxData, string fileName)> BuildDocumentAsync()
+  protected override async Task<(string FilePath, string Title)> BuildDocumentAsync()
   {
     var (data, fileName) = await BuildSelectedAsync();
     if (!string.IsNullOrWhiteSpace(fileName))
