@@ -1,4 +1,4 @@
-// Stand-in for DevExpress.Utils basics (appearance, alignment enums, shortcuts, tool tips) and DevExpress.Images, over System.Drawing/Windows.Forms.
+// Stand-in for DevExpress.Utils basics (appearance, alignment enums, shortcuts, tool tips), DevExpress.Images, DevExpress.Drawing.DXFont and Xpo LockingException.
 using System.ComponentModel;
 
 namespace DevExpress.Utils
@@ -166,5 +166,19 @@ namespace DevExpress.Xpo.DB.Exceptions
         public LockingException() : base("The record was modified by another user.") { }
         public LockingException(string message) : base(message) { }
         public LockingException(string message, Exception inner) : base(message, inner) { }
+    }
+}
+
+namespace DevExpress.Drawing
+{
+    /// <summary>A font description (name, size, style, unit), as reports use it.</summary>
+    public class DXFont
+    {
+        public DXFont(string name, float size, FontStyle style = FontStyle.Regular, GraphicsUnit unit = GraphicsUnit.Point) { Name = name; Size = size; Style = style; Unit = unit; }
+        public string Name { get; }
+        public float Size { get; }
+        public FontStyle Style { get; }
+        public GraphicsUnit Unit { get; }
+        public Font ToFont() => new(Name, Size, Style, Unit);
     }
 }
