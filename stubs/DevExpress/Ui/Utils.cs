@@ -179,6 +179,5 @@ namespace DevExpress.Drawing
         public float Size { get; }
         public FontStyle Style { get; }
         public GraphicsUnit Unit { get; }
-        public Font ToFont() => new(Name, Size, Style, Unit);
     }
 }

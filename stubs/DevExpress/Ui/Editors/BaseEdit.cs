@@ -19,6 +19,31 @@ namespace DevExpress.XtraEditors
         {
             SetStyle(ControlStyles.Selectable, false);
             Size = new Size(100, 20);
+            DataBindings.CollectionChanged += OnBindingsChanged;
+        }
+
+        private readonly Dictionary<Binding, PropertyChangedEventHandler> _sourceHooks = new();
+
+        /// <summary>A binding to a plain object follows its INotifyPropertyChanged, so a value set in code shows in the editor.</summary>
+        private void OnBindingsChanged(object sender, CollectionChangeEventArgs e)
+        {
+            foreach (var pair in _sourceHooks.Where(p => !DataBindings.Cast<Binding>().Contains(p.Key)).ToList())
+            {
+                ((INotifyPropertyChanged)pair.Key.DataSource).PropertyChanged -= pair.Value;
+                _sourceHooks.Remove(pair.Key);
+            }
+            foreach (Binding b in DataBindings)
+            {
+                if (_sourceHooks.ContainsKey(b) || b.DataSource is not INotifyPropertyChanged npc || b.DataSource is System.Collections.IList || b.DataSource is BindingSource) continue;
+                var binding = b;
+                PropertyChangedEventHandler h = (_, a) =>
+                {
+                    if (string.IsNullOrEmpty(a.PropertyName) || a.PropertyName == binding.BindingMemberInfo.BindingField)
+                        if (!IsDisposed) binding.ReadValue();
+                };
+                npc.PropertyChanged += h;
+                _sourceHooks[b] = h;
+            }
         }
 
         protected virtual RepositoryItem CreateProperties() => new RepositoryItem();
@@ -159,7 +184,13 @@ namespace DevExpress.XtraEditors
 
         protected override void Dispose(bool disposing)
         {
-            if (disposing) { _buffer?.Dispose(); if (_properties != null) _properties.PropertiesChanged -= OnPropertiesChanged; }
+            if (disposing)
+            {
+                _buffer?.Dispose();
+                if (_properties != null) _properties.PropertiesChanged -= OnPropertiesChanged;
+                foreach (var pair in _sourceHooks) ((INotifyPropertyChanged)pair.Key.DataSource).PropertyChanged -= pair.Value;
+                _sourceHooks.Clear();
+            }
             base.Dispose(disposing);
         }
     }
