@@ -170,6 +170,13 @@ namespace DevExpress.XtraEditors
             Controls.Add(inner);
         }
 
+        /// <summary>Settings given after creation (plain properties) take effect when the editor is shown.</summary>
+        protected override void OnCreateControl()
+        {
+            base.OnCreateControl();
+            OnPropertiesChanged(Properties, EventArgs.Empty);
+        }
+
         protected override void OnGotFocus(EventArgs e)
         {
             base.OnGotFocus(e);
@@ -256,10 +263,11 @@ namespace DevExpress.XtraEditors
             _buttons.Controls.Clear();
             foreach (var b in Properties.Buttons.Where(x => x.Visible))
             {
+                var arrow = b.Kind is ButtonPredefines.Combo or ButtonPredefines.DropDown && b.ImageOptions?.Image == null && string.IsNullOrEmpty(b.Caption);
                 var btn = new Button
                 {
-                    Text = b.Caption is { Length: > 0 } c ? c : b.ImageOptions?.Image != null ? "" : Glyph(b.Kind),
-                    Image = b.ImageOptions?.Image, Enabled = b.Enabled && Enabled, Margin = Padding.Empty, FlatStyle = FlatStyle.System,
+                    Text = b.Caption is { Length: > 0 } c ? c : b.ImageOptions?.Image != null || arrow ? "" : Glyph(b.Kind),
+                    Image = arrow ? Arrow : b.ImageOptions?.Image, Enabled = b.Enabled && Enabled, Margin = Padding.Empty,
                     Width = b.Width > 0 ? b.Width : 22, Height = 20, TabStop = false,
                 };
                 if (!string.IsNullOrEmpty(b.ToolTip)) _tips.SetToolTip(btn, b.ToolTip);
@@ -271,9 +279,22 @@ namespace DevExpress.XtraEditors
 
         private static string Glyph(ButtonPredefines kind) => kind switch
         {
-            ButtonPredefines.Combo or ButtonPredefines.DropDown => "▾", ButtonPredefines.Ellipsis => "…", ButtonPredefines.Close or ButtonPredefines.Delete or ButtonPredefines.Clear => "✕",
-            ButtonPredefines.Plus => "+", ButtonPredefines.Minus => "−", ButtonPredefines.Search => "⌕", ButtonPredefines.OK => "✓", _ => "",
+            ButtonPredefines.Ellipsis => "...", ButtonPredefines.Close or ButtonPredefines.Delete or ButtonPredefines.Clear => "x",
+            ButtonPredefines.Plus => "+", ButtonPredefines.Minus => "-", ButtonPredefines.Search => "?", ButtonPredefines.OK => "OK", _ => "",
         };
+
+        private static Bitmap _arrow;
+        /// <summary>A small down arrow for drop-down buttons.</summary>
+        private static Bitmap Arrow
+        {
+            get
+            {
+                if (_arrow != null) return _arrow;
+                var bmp = new Bitmap(9, 5);
+                using (var g = Graphics.FromImage(bmp)) g.FillPolygon(Brushes.Black, new[] { new Point(0, 0), new Point(8, 0), new Point(4, 4) });
+                return _arrow = bmp;
+            }
+        }
 
         /// <summary>Presses the button: ButtonPressed, the button's Click, then ButtonClick.</summary>
         public virtual void PerformClick(EditorButton button)
