@@ -85,7 +85,8 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
         {
             _parent = mdiParent;
             _client = mdiParent.Controls.OfType<MdiClient>().FirstOrDefault();
-            if (!mdiParent.Controls.Contains(_header)) { mdiParent.Controls.Add(_header); _client?.SendToBack(); }
+            // The last in z-order docks first: the header goes just in front of the bars, the MDI area in front of all (it fills what is left).
+            if (!mdiParent.Controls.Contains(_header)) { mdiParent.Controls.Add(_header); _header.BringToFront(); _client?.BringToFront(); }
             _header.Visible = false;
             if (_client != null) _client.Resize += (_, _) => Arrange();
         }
