@@ -271,7 +271,7 @@ namespace DevExpress.XtraLayout
         public LayoutGroupItemCollection Items { get; }
         public override bool IsGroup => true;
         public bool GroupBordersVisible { get => _borders; set { _borders = value; Changed(); } }
-        public bool EnableIndentsWithoutBorders { get; set; }
+        public DefaultBoolean EnableIndentsWithoutBorders { get; set; }
         public DevExpress.XtraLayout.Utils.Padding Padding { get; set; }
         public OptionsTableLayoutGroup OptionsTableLayoutGroup { get; } = new();
         public LayoutMode LayoutMode
