@@ -9,12 +9,7 @@ namespace DevExpress.XtraEditors
         private readonly Form _form;
         internal FormIconOptions(Form form) { _form = form; }
         public Icon Icon { get => _form.Icon; set => _form.Icon = value; }
-        public Image Image
-        {
-            get => _image;
-            set { _image = value; if (value is Bitmap b) _form.Icon = System.Drawing.Icon.FromHandle(b.GetHicon()); }
-        }
-        private Image _image;
+        public Image Image { get; set; }
         public bool ShowIcon { get => _form.ShowIcon; set => _form.ShowIcon = value; }
     }
 
