@@ -483,6 +483,7 @@ namespace DevExpress.XtraGrid
             var editor = item.CreateEditor();
             _editHandle = handle;
             _editColumn = col;
+            view.FocusedColumn = col;
             var rect = Table.GetCellDisplayRectangle(colIndex, line, false);
             editor.Bounds = new Rectangle(rect.X, rect.Y, Math.Max(rect.Width, 60), Math.Max(rect.Height, editor.Height > 0 && item is not RepositoryItemMemoEdit ? Math.Min(editor.Height, 24) : rect.Height));
             editor.EditValue = view.GetRowCellValue(handle, col);

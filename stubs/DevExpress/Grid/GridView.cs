@@ -193,6 +193,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         private void Invalidate()
         {
             _dirty = true;
+            _editors.Clear();
             if (_updateLock == 0) Grid?.ScheduleSync(this);
         }
 
@@ -210,6 +211,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         {
             ReadSource();
             _unbound.Clear();
+            _editors.Clear();
             _dirty = true;
             EnsureRows();
             Grid?.SyncNow(this);
@@ -220,7 +222,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             EnsureRows();
             if (rowHandle >= 0 && rowHandle < _rows.Count)
             {
-                foreach (var c in Columns.Where(c => c.IsUnbound)) _unbound.Remove((_rows[rowHandle], c));
+                foreach (var c in Columns) { _unbound.Remove((_rows[rowHandle], c)); _editors.Remove((_rows[rowHandle], c)); }
                 Grid?.InvalidateRowOf(this, _rows[rowHandle]);
             }
         }
@@ -396,11 +398,15 @@ namespace DevExpress.XtraGrid.Views.Grid
         internal RepositoryItem GetCellEditor(int handle, GridColumn column)
         {
             var item = column?.ColumnEdit;
-            if (CustomRowCellEdit == null || handle < 0) return item;
+            if (CustomRowCellEdit == null || handle < 0 || !IsDataRow(handle)) return item;
+            var key = (_rows[handle], column);
+            if (_editors.TryGetValue(key, out var cached)) return cached;
             var e = new CustomRowCellEditEventArgs(handle, column, item);
             CustomRowCellEdit(this, e);
-            return e.RepositoryItem;
+            return _editors[key] = e.RepositoryItem;
         }
+
+        private readonly Dictionary<(int, GridColumn), RepositoryItem> _editors = new();
 
         internal string GetDisplayTextByList(int listIndex, GridColumn column, RepositoryItem item = null)
         {
