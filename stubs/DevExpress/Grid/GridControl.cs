@@ -155,7 +155,7 @@ namespace DevExpress.XtraGrid
                 if (_columnsDirty || select != _selectColumn || !cols.SequenceEqual(_shownColumns)) BuildColumns(view, cols, select);
                 Table.MultiSelect = view.OptionsSelection.MultiSelect && !select;
                 Table.ReadOnly = !view.OptionsBehavior.Editable || view.OptionsBehavior.ReadOnly;
-                if (view.RowHeight > 0) Table.RowTemplate.Height = view.RowHeight;
+                if (view.RowHeight > 0 && Table.RowTemplate.Height != view.RowHeight) { Table.RowTemplate.Height = view.RowHeight; Table.RowCount = 0; }
                 var lines = view.LineCount;
                 if (Table.RowCount != lines)
                 {
