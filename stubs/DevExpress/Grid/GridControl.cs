@@ -126,7 +126,7 @@ namespace DevExpress.XtraGrid
         {
             if (view != View || _syncPosted || !IsHandleCreated) return;
             _syncPosted = true;
-            BeginInvoke(new Action(() => { _syncPosted = false; if (View != null) SyncNow(View); }));
+            BeginInvoke(new Action(() => { _syncPosted = false; if (View != null && !IsDisposed) SyncNow(View); }));
         }
 
         internal void ColumnsChanged(GridView view) { if (view != View) return; _columnsDirty = true; ScheduleSync(view); }
