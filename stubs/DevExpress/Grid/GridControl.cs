@@ -126,7 +126,7 @@ namespace DevExpress.XtraGrid
         {
             if (view != View || _syncPosted || !IsHandleCreated) return;
             _syncPosted = true;
-            BeginInvoke(new Action(() => { _syncPosted = false; if (View != null) SyncNow(View); }));
+            BeginInvoke(new Action(() => { _syncPosted = false; if (View != null && !IsDisposed) SyncNow(View); }));
         }
 
         internal void ColumnsChanged(GridView view) { if (view != View) return; _columnsDirty = true; ScheduleSync(view); }
@@ -155,7 +155,7 @@ namespace DevExpress.XtraGrid
                 if (_columnsDirty || select != _selectColumn || !cols.SequenceEqual(_shownColumns)) BuildColumns(view, cols, select);
                 Table.MultiSelect = view.OptionsSelection.MultiSelect && !select;
                 Table.ReadOnly = !view.OptionsBehavior.Editable || view.OptionsBehavior.ReadOnly;
-                if (view.RowHeight > 0) Table.RowTemplate.Height = view.RowHeight;
+                if (view.RowHeight > 0 && Table.RowTemplate.Height != view.RowHeight) { Table.RowTemplate.Height = view.RowHeight; Table.RowCount = 0; }
                 var lines = view.LineCount;
                 if (Table.RowCount != lines)
                 {
@@ -483,6 +483,7 @@ namespace DevExpress.XtraGrid
             var editor = item.CreateEditor();
             _editHandle = handle;
             _editColumn = col;
+            view.FocusedColumn = col;
             var rect = Table.GetCellDisplayRectangle(colIndex, line, false);
             editor.Bounds = new Rectangle(rect.X, rect.Y, Math.Max(rect.Width, 60), Math.Max(rect.Height, editor.Height > 0 && item is not RepositoryItemMemoEdit ? Math.Min(editor.Height, 24) : rect.Height));
             editor.EditValue = view.GetRowCellValue(handle, col);
