@@ -265,6 +265,14 @@ namespace Microsoft.Data.SqlClient
         "iif" => $"(case when {Expr(a[0])} then {Expr(a[1])} else {Expr(a[2])} end)",
         "charindex" => $"strpos({Expr(a[1])}, {Expr(a[0])})",
         "object_id" => $"cast(to_regclass({Expr(a[0])}) as oid)",
+        "string_agg" when Is(s, c + 1, "within") && Is(s, c + 2, "group") => WithinGroup(s, ref c, a),
+        "dateadd" => $"(cast({Expr(a[2])} as timestamp) + ({Expr(a[1])}) * interval '1 {Unit(a[0])}')",
+        "datediff" => Unit(a[0]) switch
+        {
+          "day" => $"(cast({Expr(a[2])} as date) - cast({Expr(a[1])} as date))",
+          "month" => $"cast((date_part('year', {Expr(a[2])}) - date_part('year', {Expr(a[1])})) * 12 + date_part('month', {Expr(a[2])}) - date_part('month', {Expr(a[1])}) as int)",
+          var u => $"cast(date_part('year', {Expr(a[2])}) - date_part('year', {Expr(a[1])}) as int)"
+        },
         "quotename" when a.Count == 2 => $"('''' || replace({Expr(a[0])}, '''', '''''') || '''')",
         "quotename" => $"('[' || replace({Expr(a[0])}, ']', ']]') || ']')",
         _ => null
@@ -275,10 +283,60 @@ namespace Microsoft.Data.SqlClient
       return true;
     }
 
+    private static string Unit(List<T> u) => u[0].S.ToLowerInvariant() switch
+    {
+      "dd" or "d" or "day" => "day", "mm" or "m" or "month" => "month", "yy" or "yyyy" or "year" => "year",
+      "wk" or "ww" or "week" => "week", "hh" or "hour" => "hour", "mi" or "n" or "minute" => "minute", _ => "second"
+    };
+
+    /// <summary>STRING_AGG(x, sep) WITHIN GROUP (ORDER BY …) → string_agg(x, sep ORDER BY …).</summary>
+    private string WithinGroup(List<T> s, ref int c, List<List<T>> a)
+    {
+      int open = c + 3, close = Close(s, open);
+      var order = Expr(s.GetRange(open + 1, close - open - 1));
+      c = close;
+      return $"string_agg(cast({Expr(a[0])} as text), {Expr(a[1])} {order})";
+    }
+
+    /// <summary>(SELECT a, b … ORDER BY … FOR JSON PATH) → (SELECT json_agg(json_build_object('a', a, …) ORDER BY …)::text …).</summary>
+    private static List<T> ForJson(List<T> s)
+    {
+      for (int f = s.FindIndex(x => x.Is("for")); f >= 0; f = s.FindIndex(f + 1, x => x.Is("for")))
+      {
+        if (!Is(s, f + 1, "json") || !Is(s, f + 2, "path")) continue;
+        int open = f, d = 0;
+        for (; open >= 0; open--)
+        {
+          if (s[open].Op(")")) d++;
+          else if (s[open].Op("(") && d-- == 0) break;
+        }
+        int sel = open + 1, from = -1, order = -1;
+        for (int k = sel + 1, dd = 0; k < f; k++)
+        {
+          if (s[k].Op("(")) dd++;
+          else if (s[k].Op(")")) dd--;
+          else if (dd == 0 && from < 0 && s[k].Is("from")) from = k;
+          else if (dd == 0 && s[k].Is("order") && Is(s, k + 1, "by")) order = k;
+        }
+        var items = Args(s, sel + 1, from).Select(i =>
+        {
+          var key = Is(i, i.Count - 2, "as") ? i[i.Count - 1].S : i[i.Count - 1].S;
+          var expr = Is(i, i.Count - 2, "as") ? i.GetRange(0, i.Count - 2) : i;
+          return $"'{key}', {Join(expr)}";
+        });
+        var orderBy = order < 0 ? "" : " " + Join(s.GetRange(order, f - order));
+        var repl = L($"select cast(json_agg(json_build_object({string.Join(", ", items)}){orderBy}) as text) {Join(s.GetRange(from, (order < 0 ? f : order) - from))}");
+        s.RemoveRange(sel, f + 3 - sel);
+        s.InsertRange(sel, repl);
+        f = sel;
+      }
+      return s;
+    }
+
     /// <summary>Token rewrites that need no expression context: APPLY, hints, storage clauses, MERGE … BY TARGET.</summary>
     private static List<T> Pre(List<T> src)
     {
-      var s = new List<T>(src);
+      var s = ForJson(new List<T>(src));
       for (int i = 0; i < s.Count; i++)
       {
         var x = s[i];

@@ -18,7 +18,7 @@ create or replace view sys.objects as
 create or replace view sys.tables as select * from sys.objects where type = 'U';
 create or replace view sys.indexes as
   select i.indrelid as object_id, i.indexrelid as index_id, c.relname::text collate ci as name,
-         i.indisunique as is_unique, i.indisprimary as is_primary_key
+         i.indisunique::int::smallint as is_unique, i.indisprimary::int::smallint as is_primary_key
     from pg_index i join pg_class c on c.oid = i.indexrelid;
 create or replace view sys.index_columns as
   select i.indrelid as object_id, i.indexrelid as index_id, k.attnum::int as column_id, k.ord::int as key_ordinal
@@ -31,7 +31,7 @@ create or replace view sys.columns as
       on d.objoid = a.attrelid and d.objsubid = a.attnum and d.classoid = 'pg_class'::regclass
    where a.attnum > 0 and not a.attisdropped;
 create or replace view sys.server_principals as
-  select rolname::text collate ci as name, oid as principal_id, 'S'::text as type, not rolcanlogin as is_disabled from pg_roles;
+  select rolname::text collate ci as name, oid as principal_id, 'S'::text as type, (case when rolcanlogin then 0 else 1 end)::smallint as is_disabled from pg_roles;
 create or replace view sys.sql_logins as select * from sys.server_principals;
 create or replace view sys.database_principals as select * from sys.server_principals;
 
