@@ -239,7 +239,7 @@ namespace Microsoft.Data.SqlClient
       return o;
     }
 
-    private static readonly string[] StrFns = { "quotename", "concat", "upper", "lower", "ltrim", "rtrim", "trim", "replace", "left", "right", "substring", "char", "nchar", "format", "isnull", "coalesce" };
+    private static readonly string[] StrFns = { "quotename", "concat", "upper", "lower", "ltrim", "rtrim", "trim", "replace", "left", "right", "substring", "char", "nchar", "format" };
 
     /// <summary>Rewrites a T-SQL function call at s[i]; false leaves it as written.</summary>
     private bool Function(List<T> s, ref int i, List<T> o, out bool str)
