@@ -341,6 +341,8 @@ namespace Microsoft.Data.SqlClient
       {
         var x = s[i];
         if (x.Is("clustered", "nonclustered", "rowguidcol")) s.RemoveAt(i--);
+        else if (x.Is("select") && At(s, i + 1)?.K == K.V && Join(s.GetRange(i + 2, Math.Min(4, s.Count - i - 2))).Equals("where 1 = 0", StringComparison.OrdinalIgnoreCase))
+          s[i + 1] = W("null::int"); // Dapper's expansion of an empty list (the program's lists hold ints)
         else if (x.Is("on") && (At(s, i + 1) is { K: K.Q, S: var p } && p.Equals("primary", StringComparison.OrdinalIgnoreCase)
                                 || (Is(s, i + 1, "primary") && !Is(s, i + 2, "key")))) s.RemoveRange(i--, 2);
         else if (x.Is("textimage_on")) s.RemoveRange(i--, 2);
