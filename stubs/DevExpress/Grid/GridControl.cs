@@ -305,6 +305,12 @@ namespace DevExpress.XtraGrid
             Table.CurrentCellChanged += (_, _) =>
             {
                 if (_syncing || View == null || Table.CurrentCell == null) return;
+                if (!Table.ContainsFocus && MouseButtons == MouseButtons.None)
+                {
+                    // the table moved its current cell by itself (on being shown): keep the view's focused row
+                    if (IsHandleCreated) BeginInvoke(new Action(() => { if (View != null) SyncFocus(View); }));
+                    return;
+                }
                 CloseEditor(View, true);
                 View.FocusedColumn = ColumnAt(Table.CurrentCell.ColumnIndex) ?? View.FocusedColumn;
                 _syncing = true;
@@ -477,6 +483,7 @@ namespace DevExpress.XtraGrid
             var editor = item.CreateEditor();
             _editHandle = handle;
             _editColumn = col;
+            view.FocusedColumn = col;
             var rect = Table.GetCellDisplayRectangle(colIndex, line, false);
             editor.Bounds = new Rectangle(rect.X, rect.Y, Math.Max(rect.Width, 60), Math.Max(rect.Height, editor.Height > 0 && item is not RepositoryItemMemoEdit ? Math.Min(editor.Height, 24) : rect.Height));
             editor.EditValue = view.GetRowCellValue(handle, col);
