@@ -9,7 +9,7 @@ namespace Microsoft.Data.SqlClient
     private readonly Dictionary<string, List<T>> _vars = new(StringComparer.OrdinalIgnoreCase); // DECLAREd batch values
     private readonly HashSet<string> _strVars = new(StringComparer.OrdinalIgnoreCase);
     private readonly List<string> _decl = new();
-    private bool _proc;                                                                           // plpgsql body: @x → _x
+    private bool _proc, _do;                                                                           // plpgsql body: @x → _x
 
     private static T W(string s) => new(K.W, s);
     private static T O(string s) => new(K.O, s);
@@ -65,7 +65,7 @@ namespace Microsoft.Data.SqlClient
         var x = Simple(s);
         if (!string.IsNullOrWhiteSpace(x)) r.Add(x.TrimEnd(';'));
       }
-      return string.Join(";\n", r);
+      return r.Count == 0 ? "select" : string.Join(";\n", r);
     }
 
     private static bool IsControl(List<T> s) => s[0].Is("if", "while", "print", "raiserror", "throw", "exec", "execute", "return")
@@ -231,7 +231,7 @@ namespace Microsoft.Data.SqlClient
           };
         }
         else if (x.K == K.S) str = true;
-        else if (_proc && x.Op("+") && (prevStr || nx?.K == K.S || (nx?.K == K.V && _strVars.Contains(nx.S)) || nx?.Is(StrFns) == true)) x = O("||");
+        else if (x.Op("+") && (prevStr || nx?.K == K.S || (nx?.K == K.V && _strVars.Contains(nx.S)) || nx?.Is(StrFns) == true)) x = O("||");
         o.Add(x);
         prevStr = str;
       }
@@ -252,7 +252,7 @@ namespace Microsoft.Data.SqlClient
         "isnull" => $"coalesce({string.Join(", ", a.Select(Expr))})",
         "getdate" or "sysdatetime" => "localtimestamp",
         "getutcdate" => "(now() at time zone 'utc')",
-        "suser_sname" or "suser_name" or "original_login" => "(session_user::text)",
+        "suser_sname" or "suser_name" or "original_login" => "(session_user::text collate ci)",
         "scope_identity" => "lastval()",
         "newid" => "gen_random_uuid()",
         "convert" => $"cast({Expr(a[1])} as {MapType(a[0], false)})",
@@ -265,6 +265,14 @@ namespace Microsoft.Data.SqlClient
         "iif" => $"(case when {Expr(a[0])} then {Expr(a[1])} else {Expr(a[2])} end)",
         "charindex" => $"strpos({Expr(a[1])}, {Expr(a[0])})",
         "object_id" => $"cast(to_regclass({Expr(a[0])}) as oid)",
+        "string_agg" when Is(s, c + 1, "within") && Is(s, c + 2, "group") => WithinGroup(s, ref c, a),
+        "dateadd" => $"(cast({Expr(a[2])} as timestamp) + ({Expr(a[1])}) * interval '1 {Unit(a[0])}')",
+        "datediff" => Unit(a[0]) switch
+        {
+          "day" => $"(cast({Expr(a[2])} as date) - cast({Expr(a[1])} as date))",
+          "month" => $"cast((date_part('year', {Expr(a[2])}) - date_part('year', {Expr(a[1])})) * 12 + date_part('month', {Expr(a[2])}) - date_part('month', {Expr(a[1])}) as int)",
+          var u => $"cast(date_part('year', {Expr(a[2])}) - date_part('year', {Expr(a[1])}) as int)"
+        },
         "quotename" when a.Count == 2 => $"('''' || replace({Expr(a[0])}, '''', '''''') || '''')",
         "quotename" => $"('[' || replace({Expr(a[0])}, ']', ']]') || ']')",
         _ => null
@@ -275,10 +283,60 @@ namespace Microsoft.Data.SqlClient
       return true;
     }
 
+    private static string Unit(List<T> u) => u[0].S.ToLowerInvariant() switch
+    {
+      "dd" or "d" or "day" => "day", "mm" or "m" or "month" => "month", "yy" or "yyyy" or "year" => "year",
+      "wk" or "ww" or "week" => "week", "hh" or "hour" => "hour", "mi" or "n" or "minute" => "minute", _ => "second"
+    };
+
+    /// <summary>STRING_AGG(x, sep) WITHIN GROUP (ORDER BY …) → string_agg(x, sep ORDER BY …).</summary>
+    private string WithinGroup(List<T> s, ref int c, List<List<T>> a)
+    {
+      int open = c + 3, close = Close(s, open);
+      var order = Expr(s.GetRange(open + 1, close - open - 1));
+      c = close;
+      return $"string_agg(cast({Expr(a[0])} as text), {Expr(a[1])} {order})";
+    }
+
+    /// <summary>(SELECT a, b … ORDER BY … FOR JSON PATH) → (SELECT json_agg(json_build_object('a', a, …) ORDER BY …)::text …).</summary>
+    private static List<T> ForJson(List<T> s)
+    {
+      for (int f = s.FindIndex(x => x.Is("for")); f >= 0; f = s.FindIndex(f + 1, x => x.Is("for")))
+      {
+        if (!Is(s, f + 1, "json") || !Is(s, f + 2, "path")) continue;
+        int open = f, d = 0;
+        for (; open >= 0; open--)
+        {
+          if (s[open].Op(")")) d++;
+          else if (s[open].Op("(") && d-- == 0) break;
+        }
+        int sel = open + 1, from = -1, order = -1;
+        for (int k = sel + 1, dd = 0; k < f; k++)
+        {
+          if (s[k].Op("(")) dd++;
+          else if (s[k].Op(")")) dd--;
+          else if (dd == 0 && from < 0 && s[k].Is("from")) from = k;
+          else if (dd == 0 && s[k].Is("order") && Is(s, k + 1, "by")) order = k;
+        }
+        var items = Args(s, sel + 1, from).Select(i =>
+        {
+          var key = Is(i, i.Count - 2, "as") ? i[i.Count - 1].S : i[i.Count - 1].S;
+          var expr = Is(i, i.Count - 2, "as") ? i.GetRange(0, i.Count - 2) : i;
+          return $"'{key}', {Join(expr)}";
+        });
+        var orderBy = order < 0 ? "" : " " + Join(s.GetRange(order, f - order));
+        var repl = L($"select cast(json_agg(json_build_object({string.Join(", ", items)}){orderBy}) as text) {Join(s.GetRange(from, (order < 0 ? f : order) - from))}");
+        s.RemoveRange(sel, f + 3 - sel);
+        s.InsertRange(sel, repl);
+        f = sel;
+      }
+      return s;
+    }
+
     /// <summary>Token rewrites that need no expression context: APPLY, hints, storage clauses, MERGE … BY TARGET.</summary>
     private static List<T> Pre(List<T> src)
     {
-      var s = new List<T>(src);
+      var s = ForJson(new List<T>(src));
       for (int i = 0; i < s.Count; i++)
       {
         var x = s[i];
@@ -286,7 +344,7 @@ namespace Microsoft.Data.SqlClient
         else if (x.Is("on") && (At(s, i + 1) is { K: K.Q, S: var p } && p.Equals("primary", StringComparison.OrdinalIgnoreCase)
                                 || (Is(s, i + 1, "primary") && !Is(s, i + 2, "key")))) s.RemoveRange(i--, 2);
         else if (x.Is("textimage_on")) s.RemoveRange(i--, 2);
-        else if (x.Is("with") && At(s, i + 1)?.Op("(") == true) s.RemoveRange(i--, Close(s, i + 1) - i + 1);
+        else if (x.Is("with") && At(s, i + 1)?.Op("(") == true) { s.RemoveRange(i, Close(s, i + 1) - i + 1); i--; }
         else if (x.Is("with") && Is(s, i + 1, "check", "nocheck")) s.RemoveRange(i--, 2);
         else if (x.Is("by") && Is(s, i + 1, "target") && Is(s, i - 1, "matched")) s.RemoveRange(i--, 2);
         else if (x.Is("outer", "cross") && Is(s, i + 1, "apply"))
@@ -496,7 +554,7 @@ end", "tvf");
 
     private string Do(List<T> t)
     {
-      _proc = true;
+      _proc = _do = true;
       return "do " + Dollar(Body(t, 0, t.Count), "batch");
     }
 
@@ -505,7 +563,7 @@ end", "tvf");
       _body = new StringBuilder();
       int i = from;
       Block(t, ref i, to, _ => false);
-      return $"declare __rc bigint;\n{string.Join("\n", _decl)}\nbegin\n{_body}return 0;\nend";
+      return $"declare __rc bigint;\n{string.Join("\n", _decl)}\nbegin\n{_body}return{(_do ? "" : " 0")};\nend";
     }
 
     private void Block(List<T> t, ref int i, int to, Func<int, bool> stop)
@@ -587,7 +645,7 @@ end", "tvf");
         var call = $"{Expr(s.GetRange(n, e - n))}({string.Join(", ", args)})";
         return n == 3 ? $"{Var(s[1])} := {call};" : $"perform {call};";
       }
-      if (f.Is("return")) return s.Count == 1 ? "return 0;" : $"return {Expr(s.GetRange(1, s.Count - 1))};";
+      if (f.Is("return")) return s.Count == 1 || _do ? (_do ? "return;" : "return 0;") : $"return {Expr(s.GetRange(1, s.Count - 1))};";
       if (f.Is("print")) return $"raise notice '%', {Expr(s.GetRange(1, s.Count - 1))};";
       if (f.Is("raiserror")) return $"raise exception '%', {Expr(Args(s, 2, Close(s, 1))[0])};";
       if (f.Is("throw"))
