@@ -13,7 +13,6 @@ using System.Windows.Forms;
 using DevExpress.Data;
 using DevExpress.Images;
 using DevExpress.Utils;
-using DevExpress.Utils.Layout;
 using DevExpress.XtraBars;
 using DevExpress.XtraEditors;
 using DevExpress.XtraEditors.DXErrorProvider;

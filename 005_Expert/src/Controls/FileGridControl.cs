@@ -11,7 +11,6 @@ using System.Net.Mime;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using DevExpress.Data;
-using DevExpress.LookAndFeel;
 using DevExpress.Utils;
 using DevExpress.XtraBars;
 using DevExpress.XtraEditors;

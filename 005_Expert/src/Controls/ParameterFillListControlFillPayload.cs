@@ -6,7 +6,6 @@ using Expert;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraEditors;
 using DevExpress.Utils;
-using DevExpress.Utils.Extensions;
 
 namespace Expert.Controls;
 /// <summary>

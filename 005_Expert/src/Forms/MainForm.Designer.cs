@@ -1,5 +1,4 @@
 using DevExpress.Utils;
-using DevExpress.Utils.Animation;
 using DevExpress.XtraBars;
 using DevExpress.XtraBars.Alerter;
 using DevExpress.XtraEditors.DXErrorProvider;

@@ -9,7 +9,6 @@ using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.XtraLayout;
 using DevExpress.XtraLayout.Utils;
 using DevExpress.XtraScheduler.Drawing;
-using DevExpress.XtraScheduler.Native;
 using DevExpress.XtraSpreadsheet.DocumentFormats;
 using DevExpress.XtraSplashScreen;
 using DevExpress.XtraTab;

@@ -8,7 +8,6 @@ using Expert.Utils;
 using ExpertModels.Fgis.Mapping;
 using System.Drawing;
 using System.Windows.Forms;
-using DevExpress.XtraLayout.Helpers;
 using Expert.Services.Interfaces;
 
 

@@ -1,4 +1,3 @@
-using DevExpress.XtraGrid.Views.Layout;
 using Expert.Controls;
 using ExpertModels;
 using ExpertModels.Laboratory;
