@@ -1,4 +1,4 @@
-namespace Expert.Resources {
+namespace Expert.Properties {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>

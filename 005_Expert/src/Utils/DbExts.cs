@@ -113,7 +113,7 @@ public static class DbExts
         return result;
     }
 
-    public static async Task<UserModel> GetUserByLogin(string login, IDbTransaction transaction = null)
+    public static async Task<UserModel> GetUserByLogin(this string login, IDbTransaction transaction = null)
     {
         var db = new SqlConnection(Program.LocalSettings.ConnectionString);
         await using var _ = db.ConfigureAwait(false);
@@ -149,7 +149,7 @@ public static class DbExts
     /// <param name="message"></param>
     /// <typeparam name="T"></typeparam>
     /// <returns></returns>
-    public static async Task<string> GetSqlUniqueIndexExceptionDescription<T>(string message)
+    public static async Task<string> GetSqlUniqueIndexExceptionDescription<T>(this string message)
     {
         // Returns the original message unchanged whenever the index, table or columns cannot be
         // resolved, so callers can always show the result.

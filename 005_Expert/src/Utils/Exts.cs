@@ -34,7 +34,7 @@ public static class Exts
     /// Создаёт папку если её не существует
     /// </summary>
     /// <param name="appName"></param>
-    public static string GetAppDataFolder(string appName)
+    public static string GetAppDataFolder(this string appName)
     {
         var path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), appName);
         if (!Directory.Exists(path))
@@ -87,7 +87,7 @@ public static class Exts
         return null;
     }
 
-    public static string NormalizeString(string str)
+    public static string NormalizeString(this string str)
     {
         // Lower-cases and then keeps only letters and digits, so "Ab-1 c" becomes "ab1c". A null
         // str throws.
@@ -152,7 +152,7 @@ public static class Exts
         return new DateTime(value.Year, value.Month, value.Day, 0, 0, 0);
     }
 
-    public static async Task<byte[]> CompressAsync(byte[] bytes)
+    public static async Task<byte[]> CompressAsync(this byte[] bytes)
     {
         using var ms = new MemoryStream();
         // The gzip stream must be disposed before ToArray, because the footer is written only on
@@ -164,7 +164,7 @@ public static class Exts
         return ms.ToArray();
     }
 
-    public static byte[] Compress(byte[] bytes)
+    public static byte[] Compress(this byte[] bytes)
     {
         using var ms = new MemoryStream();
         using (var gz = new GZipStream(ms, CompressionLevel.Optimal))
@@ -196,7 +196,7 @@ public static class Exts
         return string.Concat(chars).Trim();
     }
 
-    public static async Task<byte[]> DecompressAsync(byte[] bytes)
+    public static async Task<byte[]> DecompressAsync(this byte[] bytes)
     {
         using var ms = new MemoryStream(bytes);
         using var outputStream = new MemoryStream();
@@ -480,7 +480,7 @@ public static class Exts
         return recordFormType.CreateRecordFormInstance<T>(null);
     }
     
-    public static Type TableNameToType(string tableName)
+    public static Type TableNameToType(this string tableName)
     {
         if (string.IsNullOrWhiteSpace(tableName))
         {
@@ -518,7 +518,7 @@ public static class Exts
     /// <param name="personName"></param>
     /// <param name="gender"></param>
     /// <returns></returns>
-    public static string PersonNameDeclensionRod(string personName, NCL.Gender gender)
+    public static string PersonNameDeclensionRod(this string personName, NCL.Gender gender)
     {
         if (string.IsNullOrWhiteSpace(personName))
         {
@@ -535,7 +535,7 @@ public static class Exts
     /// </summary>
     /// <param name="personName">Полное ФИО</param>
     /// <returns></returns>
-    public static NCL.Gender GetGenderByPersonName(string personName)
+    public static NCL.Gender GetGenderByPersonName(this string personName)
     {
         if (string.IsNullOrWhiteSpace(personName))
         {
@@ -566,7 +566,7 @@ public static class Exts
     /// <summary>
     /// Получить сокращенное ФИО
     /// </summary>
-    public static string GetShortPersonName(string name, bool familyFirst = false)
+    public static string GetShortPersonName(this string name, bool familyFirst = false)
     {
         if (string.IsNullOrWhiteSpace(name))
         {
@@ -743,7 +743,7 @@ public static class Exts
     /// <summary>
     /// Повернуть изображение на заданный угол. Перезапись в формате JPEG.
     /// </summary>
-    public static void RotateImage(string filename, double angle)
+    public static void RotateImage(this string filename, double angle)
     {
         // Загружаем исходное изображение
         using var inputStream = new MemoryStream(File.ReadAllBytes(filename));
@@ -961,7 +961,7 @@ public static class Exts
     /// </summary>
     /// <param name="ogrn">ОГРН</param>
     /// <returns></returns>
-    public static bool ValidateOgrn(string ogrn)
+    public static bool ValidateOgrn(this string ogrn)
     {
         // Проверяем что ОГРН состоит только из цифр и имеет 13 (ОГРН) или 15 (ОГРНИП) символов
         if ((ogrn.Length != 13 && ogrn.Length != 15) || !long.TryParse(ogrn, out _)) return false;
@@ -981,7 +981,7 @@ public static class Exts
     /// Валидация ИНН
     /// </summary>
     /// <param name="inn"></param>
-    public static bool ValidateInn(string inn)
+    public static bool ValidateInn(this string inn)
     {
         // Only the length picks the branch, so a 10-character string goes to the legal-entity
         // rule, a 12-character string goes to the individual rule, and any other length, including

@@ -22,7 +22,7 @@ public static class ResourceManagerHack
                 .GetType("System.ComponentModel.DataAnnotations.Resources.DataAnnotationsResources");
             var field = resourcesType?.GetFields(BindingFlags.NonPublic | BindingFlags.Static)
                 .FirstOrDefault(f => f.FieldType == typeof(ResourceManager));
-            field?.SetValue(null, Resources.DataAnnotationsResources.ResourceManager);
+            field?.SetValue(null, Properties.DataAnnotationsResources.ResourceManager);
         }
         catch (Exception e)
         {

@@ -5,14 +5,14 @@ using NLog;
 
 namespace Expert.Utils;
 
-public class StringEncryptionExts
+public static class StringEncryptionExts
 {
     /// <summary>
     /// Must match between Encrypt and Decrypt; changing it makes stored values undecryptable.
     /// </summary>
     static readonly byte[] Entropy = Encoding.Unicode.GetBytes("<ENTROPY_PLACEHOLDER>");
 
-    public static string Encrypt(string input)
+    public static string Encrypt(this string input)
     {
         if (string.IsNullOrWhiteSpace(input))
             return null;
@@ -21,7 +21,7 @@ public class StringEncryptionExts
         return Convert.ToBase64String(encryptedBytes);
     }
 
-    public static string Decrypt(string encryptedDataBase64)
+    public static string Decrypt(this string encryptedDataBase64)
     {
         if (string.IsNullOrWhiteSpace(encryptedDataBase64))
             return null;

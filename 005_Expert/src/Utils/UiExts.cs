@@ -173,7 +173,7 @@ public static class UiExts
 		return openType.MakeGenericType(t);
 	}
 
-	public static XtraForm GetListForm(Type t)
+	public static XtraForm GetListForm(this Type t)
 	{
 		XtraForm result;
 		Type formType;
@@ -233,7 +233,7 @@ public static class UiExts
 	/// A given predefinedType skips both the lookup and the cache. Only automatic lookups are
 	/// cached.
 	/// </summary>
-	public static ABaseRecordForm<T> GetRecordForm<T>(Type? predefinedType, params object[] args) where T : BaseModel
+	public static ABaseRecordForm<T> GetRecordForm<T>(this Type? predefinedType, params object[] args) where T : BaseModel
 	{
 		var type = typeof(T);
 		Type formType;
@@ -414,7 +414,7 @@ public static class UiExts
 	/// used, and more than one throws. The result is cached, so the assembly is scanned once per
 	/// model.
 	/// </summary>
-	public static Type GetCrudServiceType(Type t)
+	public static Type GetCrudServiceType(this Type t)
 	{
 		if (BaseCrudServiceCache.TryGetValue(t, out var value))
 			return value;
@@ -446,7 +446,7 @@ public static class UiExts
 	/// skipped. The Created and CreatedBy columns then follow local settings unless the caller opts
 	/// out.
 	/// </summary>
-	public static void SetGridColumns(GridView gridVw, Type rowType, bool ignoreShowCreatedCreatedBySettings = false)
+	public static void SetGridColumns(this GridView gridVw, Type rowType, bool ignoreShowCreatedCreatedBySettings = false)
 	{
 		var properties = rowType.GetProperties();
 		foreach (var propertyInfo in properties)
@@ -668,7 +668,7 @@ public static class UiExts
 	/// <summary>
 	/// Открытие акта к заявкам
 	/// </summary>
-	public static async Task OpenDocCheckListsFormFromDocClaimAsync(List<int>? docClaimIds)
+	public static async Task OpenDocCheckListsFormFromDocClaimAsync(this List<int>? docClaimIds)
 	{
 		if (docClaimIds == null)
 			return;
@@ -691,7 +691,7 @@ public static class UiExts
 	/// <summary>
 	/// Открытие отчета к заявкам
 	/// </summary>
-	public static async Task OpenDocClaimsReportsAsync(List<DocClaimModel> rows, List<IDocClaimReport> reports)
+	public static async Task OpenDocClaimsReportsAsync(this List<DocClaimModel> rows, List<IDocClaimReport> reports)
 	{
 		// Reports for all rows run in parallel, one task per row, while within a row the reports
 		// run one after another. The flattened results keep row order, then report order.
