@@ -13,8 +13,6 @@ namespace Expert
             Application.EnableVisualStyles();
             // Измените способ отображения текста в элементах управления по умолчанию.
             Application.SetCompatibleTextRenderingDefault(false);
-            // Измените уровень, на котором ведется оценка DPI приложения.
-            Application.SetHighDpiMode(HighDpiMode.SystemAware);
         }
     }
 }

@@ -259,7 +259,6 @@ namespace Expert
             WindowsFormsSettings.SetDPIAware();
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(true);
-            Application.SetHighDpiMode(HighDpiMode.PerMonitorV2);
 
             #region Zoom
 

@@ -868,8 +868,6 @@ public partial class FileGridControl : XtraUserControl
         var chooseFolderDialog = new FolderBrowserDialog
         {
             Description = "Выберите папку для выгрузки",
-            AddToRecent = true,
-            AutoUpgradeEnabled = true,
             ShowNewFolderButton = true
         };
         if (chooseFolderDialog.ShowDialog() != DialogResult.OK)

@@ -82,7 +82,6 @@ public class LocalSettingsForm : XtraForm
     private void FileToPathOnButtonClick(object sender, ButtonPressedEventArgs e)
     {
         var fb = new System.Windows.Forms.FolderBrowserDialog();
-        fb.AddToRecent = true;
         fb.RootFolder = Environment.SpecialFolder.Desktop;
         // A blank stored path leaves SelectedPath unset, so the dialog opens at its Desktop root.
         if (!string.IsNullOrWhiteSpace(Program.LocalSettings.PathToFiles))

@@ -491,14 +491,14 @@ public partial class MainForm : XtraForm
         if (part.Contains('#'))
         {
             var parts = part.Split('#', 
-                StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+                StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray();
             if (parts.Length != 2) throw new ArgumentException("Неправильно указан путь к меню " + typeName + " в части доп. параметров");
             var orderSortStr = "999";
             var beginGroupStr = "false";
             if (parts[1].Contains(','))
             {
                 var parts2 = parts[1].Split(',', 
-                    StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+                    StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray();
                 if (parts2.Length != 2) throw new ArgumentException("Неправильно указан путь к меню " + typeName + " в части доп. параметров");
                 orderSortStr = parts2[0];
                 beginGroupStr = parts2[1];
@@ -540,7 +540,7 @@ public partial class MainForm : XtraForm
                 continue;
 
             var pathParts = menuPathAttr.Path.Split("|",
-                StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+                StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray();
 
             if (pathParts.Length == 0) continue;
             if (BarMng!.Items.FirstOrDefault(f => f.Name == pathParts[0]) is not BarSubItem root)
@@ -553,7 +553,7 @@ public partial class MainForm : XtraForm
             {
                 var pathPart = pathParts[index];
                 var orderSortByPath = GetOrderSortByPath(menuPathType.Name, pathPart);
-                var partName = pathPart.Split('#', StringSplitOptions.TrimEntries)[0];
+                var partName = pathPart.Split('#').Select(entry => entry.Trim()).ToArray()[0];
                 // An existing submenu is matched by caption anywhere in BarMng, not only under the
                 // current root. An order suffix on a later path overrides its Tag.
                 if (BarMng.Items.FirstOrDefault(f => f.Caption == partName) is BarSubItem sub)

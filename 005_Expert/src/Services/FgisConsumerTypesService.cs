@@ -38,7 +38,7 @@ public class FgisConsumerTypesService : BaseCrudService<FgisConsumerTypeModel>, 
 
         // Convert.ToInt32 throws on a non-numeric code; codes matching no enum value are dropped
         // silently.
-        var codes = claimTypes.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+        var codes = claimTypes.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray();
 
         // Names come out in enum order, not input order, and duplicate codes give one name.
         return string.Join(',', _claimTypes

@@ -29,7 +29,7 @@ public class GaugeApplicableService : BaseCrudService<GaugeApplicableModel>, IGa
     if (data != null && !string.IsNullOrWhiteSpace(data.ConfigTypes))
     {
       // Blank and non-numeric parts are dropped, so " 3,,x,7" gives Ids 3 and 7.
-      var ids = data.ConfigTypes.Split(',', System.StringSplitOptions.RemoveEmptyEntries | System.StringSplitOptions.TrimEntries)
+      var ids = data.ConfigTypes.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray()
         .Where(v => int.TryParse(v, out _))
         .Select(v => int.Parse(v))
         .ToArray();
@@ -58,7 +58,7 @@ public class GaugeApplicableService : BaseCrudService<GaugeApplicableModel>, IGa
         if (!string.IsNullOrWhiteSpace(item.ConfigTypes))
         {
           List<string> types = new();
-          var values = item.ConfigTypes.Split(',', System.StringSplitOptions.RemoveEmptyEntries | System.StringSplitOptions.TrimEntries);
+          var values = item.ConfigTypes.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray();
           foreach (var v in values)
           {
             if (int.TryParse(v, out int configTypeId))

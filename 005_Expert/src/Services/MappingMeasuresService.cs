@@ -49,7 +49,7 @@ public class MappingMeasuresService : BaseCrudService<MappingMeasureModel>, IMap
         if (string.IsNullOrWhiteSpace(claimTypes))
             return string.Empty;
 
-        var arr = claimTypes.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+        var arr = claimTypes.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray();
         // Names come out in enum declaration order, not stored order, and a duplicated code yields
         // one name; a non-numeric entry makes Convert.ToInt32 throw a FormatException.
         return string.Join(',', _claimTypes.Where(w => arr.Any(a => Convert.ToInt32(a) == w.Id)).Select(s => s.Name));
@@ -61,7 +61,7 @@ public class MappingMeasuresService : BaseCrudService<MappingMeasureModel>, IMap
         if (string.IsNullOrWhiteSpace(transmissionTypes))
             return string.Empty;
         
-        var arr = transmissionTypes.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+        var arr = transmissionTypes.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray();
         return string.Join(',', _transmissionTypes.Where(w => arr.Any(a => Convert.ToInt32(a) == w.Id)).Select(s => s.Name));
     }
 
@@ -71,7 +71,7 @@ public class MappingMeasuresService : BaseCrudService<MappingMeasureModel>, IMap
     /// </summary>
     private static string GetIdList(string ids)
     {
-        return string.Join(",", ids.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
+        return string.Join(",", ids.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray()
             .Select(s => int.TryParse(s, out var id) ? (int?)id : null)
             .Where(w => w.HasValue));
     }
@@ -204,7 +204,7 @@ public class MappingMeasuresService : BaseCrudService<MappingMeasureModel>, IMap
                 if (!string.IsNullOrWhiteSpace(row.ConfigTypes))
                 {
                     var arr = new List<string>();
-                    foreach (var nId in row.ConfigTypes.Split(',', System.StringSplitOptions.RemoveEmptyEntries | System.StringSplitOptions.TrimEntries))
+                    foreach (var nId in row.ConfigTypes.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray())
                     {
                         // Entries that are not numbers or have no matching id are skipped
                         // silently, so the shown names may be fewer than the stored codes.
@@ -221,7 +221,7 @@ public class MappingMeasuresService : BaseCrudService<MappingMeasureModel>, IMap
                 if (!string.IsNullOrWhiteSpace(row.Categories))
                 {
                     var arr = new List<string>();
-                    foreach (var nId in row.Categories.Split(',', System.StringSplitOptions.RemoveEmptyEntries | System.StringSplitOptions.TrimEntries))
+                    foreach (var nId in row.Categories.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray())
                     {
                         if (int.TryParse(nId, out var categoryId))
                         {

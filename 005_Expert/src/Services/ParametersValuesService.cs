@@ -267,7 +267,7 @@ namespace Expert.Services
                 }
 
                 //путь
-                var path = parameter.Path.Split("|", StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+                var path = parameter.Path.Split("|", StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray();
 
                 //корневой элемент указывает на начальный источник данных для поиска
                 var rootSource = path[0];
@@ -1412,7 +1412,7 @@ namespace Expert.Services
             }
 
             // A semicolon-separated list becomes one item per line; e.g. "a; b" becomes "a\r\nb".
-            var keyWords = val.Split(';', StringSplitOptions.TrimEntries);
+            var keyWords = val.Split(';').Select(entry => entry.Trim()).ToArray();
 
             var res = string.Join("\r\n", keyWords);
 

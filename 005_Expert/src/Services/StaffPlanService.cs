@@ -43,7 +43,7 @@ public class StaffPlanService : BaseCrudService<StaffPlanModel>, IStaffPlanServi
             return string.Empty;
 
         var claimTypeArray = claimTypes.Split(',',
-            StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray();
         // Convert.ToInt32 throws on a non-numeric entry. Names follow enum order, not stored
         // order; unknown ids are dropped. Example: "3,1" gives the names for 1 then 3.
         return string.Join(',',
@@ -98,7 +98,7 @@ public class StaffPlanService : BaseCrudService<StaffPlanModel>, IStaffPlanServi
                 // Non-numeric entries are dropped and the rest are re-parsed as ints, so only
                 // digits reach the IN list built by string concatenation.
                 var configTypeIds = string.Join(",", data.ConfigTypes
-                    .Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
+                    .Split(',', StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray()
                     .Where(w => int.TryParse(w, out _))
                     .Select(int.Parse));
                 // When every entry was invalid the list is empty and no query runs, which would
@@ -134,7 +134,7 @@ public class StaffPlanService : BaseCrudService<StaffPlanModel>, IStaffPlanServi
                 {
                     var configTypeNames = new List<string>();
                     foreach (var configTypeString in item.ConfigTypes.Split(',',
-                        StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries))
+                        StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray())
                     {
                         if (int.TryParse(configTypeString, out var configTypeId))
                         {

@@ -81,7 +81,7 @@ namespace Expert.Services
             {
                 // Only entries that parse as integers go into the IN list, e.g. "3, x,5,," becomes
                 // "3,5".
-                var categoryIds = string.Join(",", data.Categories.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).Where(x => int.TryParse(x, out _)));
+                var categoryIds = string.Join(",", data.Categories.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray().Where(x => int.TryParse(x, out _)));
                 // If no entry parses, the list is empty and the condition reads "Id in ()".
                 var categories = await VehicleCategoriesService.GetListAsync($" {nameof(VehicleCategoryModel.Id)} in ({categoryIds}) ");
                 // Names follow the order the category service returns them in, not the order of
@@ -90,7 +90,7 @@ namespace Expert.Services
             }
             if (data != null && !string.IsNullOrWhiteSpace(data.Configs))
             {
-                var configIds = string.Join(",", data.Configs.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).Where(x => int.TryParse(x, out _)));
+                var configIds = string.Join(",", data.Configs.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray().Where(x => int.TryParse(x, out _)));
                 var configs = await VehicleConfigTypesService.GetListAsync($" {nameof(VehicleConfigTypeModel.Id)} in ({configIds}) ");
                 data.ConfigsName = string.Join(", ", configs.Select(s => s.Name));
             }
@@ -108,7 +108,7 @@ namespace Expert.Services
                 foreach (var item in data.Where(w => !string.IsNullOrWhiteSpace(w.Categories)))
                 {
                     var list = new List<string>();
-                    var ids = item.Categories!.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+                    var ids = item.Categories!.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray();
                     foreach (var x in ids)
                     {
                         // Entries that don't parse or have no matching category are skipped, e.g.
@@ -126,7 +126,7 @@ namespace Expert.Services
                 foreach (var item in data.Where(w => !string.IsNullOrWhiteSpace(w.Configs)))
                 {
                     var list = new List<string>();
-                    var ids = item.Configs!.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+                    var ids = item.Configs!.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray();
                     foreach (var x in ids)
                     {
                         if (int.TryParse(x, out var configId))

@@ -99,8 +99,8 @@ public class UsersMenuVisibleService : BaseCrudService<UsersMenuVisibleModel>, I
 
         // (пункт)#Иконка|(путь)#Иконка
         var path = string.Join("|",(menuPathAttribute.Path ?? "")
-            .Split('|', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
-            .Select(s => s.Split('#', StringSplitOptions.TrimEntries)[0]));
+            .Split('|', StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray()
+            .Select(s => s.Split('#').Select(entry => entry.Trim()).ToArray()[0]));
         // Example: Caption "Brands" with Path "Directories#icon1|Vehicles#icon2" gives "Brands
         // (Directories|Vehicles)".
         return pathName + (string.IsNullOrWhiteSpace(path) ? "" : $" ({path})");

@@ -575,7 +575,7 @@ public static class Exts
 
         var res = new List<string>();
         // Разделяем имя по пробелам
-        var tmp = name.Split(' ', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+        var tmp = name.Split(' ', StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray();
 
         for (var i = 1; i < tmp.Length; i++)
         {

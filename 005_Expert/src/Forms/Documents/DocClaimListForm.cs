@@ -378,8 +378,6 @@ public class DocClaimListForm()
         var folderBrowserDialog = new FolderBrowserDialog()
         {
             Description = "Выберите папку для выгрузки",
-            AddToRecent = true,
-            AutoUpgradeEnabled = true,
             ShowNewFolderButton = true
         };
         if (folderBrowserDialog.ShowDialog() != DialogResult.OK) return;

@@ -642,8 +642,6 @@ public class DocClaimRecordForm : BaseRecordForm<DocClaimModel>
         var folderBrowserDialog = new FolderBrowserDialog
         {
             Description = "Выберите папку для выгрузки",
-            AddToRecent = true,
-            AutoUpgradeEnabled = true,
             ShowNewFolderButton = true
         };
         if (folderBrowserDialog.ShowDialog() != DialogResult.OK) return;

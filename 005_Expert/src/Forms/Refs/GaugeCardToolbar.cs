@@ -199,8 +199,6 @@ internal static class GaugeCardToolbar
             using var dlg = new FolderBrowserDialog
             {
                 Description = "Выберите папку для выгрузки",
-                AddToRecent = true,
-                AutoUpgradeEnabled = true,
                 ShowNewFolderButton = true
             };
             if (dlg.ShowDialog() != DialogResult.OK) return;

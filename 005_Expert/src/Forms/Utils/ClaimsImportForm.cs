@@ -712,7 +712,7 @@ public partial class ClaimsImportForm : XtraForm
         
         if (str.Contains('|'))
         {
-            var splitted = str.Split('|', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            var splitted = str.Split('|', StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray();
             col = splitted[0];
             row = splitted.Length > 1 ? splitted[1] : "0";
         }
@@ -1521,7 +1521,7 @@ public partial class ClaimsImportForm : XtraForm
 
         if (vin.Contains('-'))
         {
-            return vin.Split('-', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)[0];
+            return vin.Split('-', StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray()[0];
         }
 
         return null;
@@ -1554,7 +1554,7 @@ public partial class ClaimsImportForm : XtraForm
         
         if (payload.Contains("-", StringComparison.InvariantCultureIgnoreCase))
         {
-            return payload.Split("-", StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)[0].Transliterate(false, false); 
+            return payload.Split("-", StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray()[0].Transliterate(false, false); 
         }
         return payload.Transliterate(false, false).Trim();
     }
@@ -1761,7 +1761,7 @@ public partial class ClaimsImportForm : XtraForm
         } 
         if(s.Contains('.'))
         {
-            var splitted = s.Split('.', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries );
+            var splitted = s.Split('.', StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray();
             switch (splitted.Length)
             {
                 case 2:
@@ -1865,7 +1865,7 @@ public partial class ClaimsImportForm : XtraForm
     
     private ClaimsImportClientModel GetClientInfoCommas(ClaimExcelModel payload)
     {
-        var splitted = payload.Client.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+        var splitted = payload.Client.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray();
         var clientInfo = new ClaimsImportClientModel();
         
         if (!string.IsNullOrWhiteSpace(payload.Passport))
@@ -2075,7 +2075,7 @@ public partial class ClaimsImportForm : XtraForm
         clientInfo.Ogrn = clientInfo.Ogrn?.Trim(toTrim);
         if (!string.IsNullOrWhiteSpace(clientInfo.Ogrn) && clientInfo.Ogrn.Contains(" "))
         {
-            var splittedOgrn = clientInfo.Ogrn.Split(" ", StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+            var splittedOgrn = clientInfo.Ogrn.Split(" ", StringSplitOptions.RemoveEmptyEntries).Select(entry => entry.Trim()).Where(entry => entry.Length > 0).ToArray();
             clientInfo.Ogrn = splittedOgrn[0];
         }
         
