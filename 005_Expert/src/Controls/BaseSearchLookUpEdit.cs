@@ -356,12 +356,9 @@ namespace Expert.Controls
             if (Options.CrudService == null) return;
             try
             {
-                // The list is read with useCache true, so a refresh may return cached rows rather
-                // than fresh ones.
                 var items = await Options.CrudService.GetListAsync(
                      conditions: Options.QueryConditions,
-                     parameters: Options.QueryParameters,
-                     useCache: true
+                     parameters: Options.QueryParameters
                     );
                 // A new BindingList replaces the data source, so records added earlier with
                 // AddNewRecordToSource are dropped by each reload.

@@ -1,4 +1,4 @@
-namespace Expert.Models
+namespace Expert
 {
     /// <summary>
     /// Учетные данные входа; имена полей формы входа (LocalSettings хранит те же поля).

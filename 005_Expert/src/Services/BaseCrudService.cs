@@ -66,7 +66,7 @@ public class BaseCrudService<T> : IBaseCrudService<T> where T : BaseModel
 
             var data = (await db.QueryAsync<T>(
                     $"select * from {(useView ? TableViewName : TableName)} x {where} {order} {pageRows}",
-                    parameters: parameters, transaction: transaction))
+                    param: parameters, transaction: transaction))
                 .ToList();
             // The policy may remove or blank rows the user may not see.
             await PolicyClearAsync(data, transaction);

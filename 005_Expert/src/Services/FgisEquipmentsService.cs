@@ -60,7 +60,7 @@ namespace Expert.Services
             await using var trn = await conn.BeginTransactionAsync();
             try
             {
-                var gauges = await UiExts.GetCrudService<GaugeModel>().GetListAsync(transaction: trn, usePaging: true);
+                var gauges = await UiExts.GetCrudService<GaugeModel>().GetListAsync(transaction: trn);
                 // Ids of gauges whose latest state dated today or earlier has an operational kind;
                 // ties on the same date go to the higher state Id. Gauges with no such state are
                 // left out.
@@ -74,12 +74,12 @@ namespace Expert.Services
                          inner join dbo.gauge_state_kinds k on k.Id = now_state.StateKindId
                    where k.IsOperational = 1", transaction: trn)).ToHashSet();
 
-                var labAdresses = await UiExts.GetCrudService<LaboratoryAddressModel>().GetListAsync(transaction: trn, usePaging: true);
+                var labAdresses = await UiExts.GetCrudService<LaboratoryAddressModel>().GetListAsync(transaction: trn);
                 var labAddressesMap = labAdresses.ToDictionary(k => k.Id, v => v.LaboratoryId);
 
                 // Only unlinked records are loaded, so links already set are never overwritten by
                 // a rerun.
-                var equipments = await GetListAsync(" GaugeId IS NULL ", transaction: trn, usePaging: true);
+                var equipments = await GetListAsync(" GaugeId IS NULL ", transaction: trn);
                 var toUpdate = new List<FgisEquipmentModel>();
                 foreach (var equipment in equipments)
                 {

@@ -395,7 +395,7 @@ public class DocClaimRecordForm : BaseRecordForm<DocClaimModel>
                     AND x.[Type] = 18 ", new
             {
                 recordCheckListId
-            }, orderby: " x.Id asc ");
+            }, orderBy: " x.Id asc ");
             // At most MaxPhotoCount photos are used, taken in ascending Id order. For example, 11
             // photos fill slots 1..8 with the 8 lowest Ids, while 3 photos fill slots 1..3 and set
             // 4..8 to null.
@@ -749,7 +749,7 @@ public class DocClaimRecordForm : BaseRecordForm<DocClaimModel>
 
             // Record is the parameter object, so @CheckListId comes from Record.CheckListId. The
             // filter matches the photo lookup options.
-            var photos = await crud.GetListAsync(queryConditions, Record, orderby: " x.Id asc ");
+            var photos = await crud.GetListAsync(queryConditions, Record, orderBy: " x.Id asc ");
             var max = Math.Min(photos.Count, MaxPhotoCount);
             for (var i = 1; i <= MaxPhotoCount; i++)
             {

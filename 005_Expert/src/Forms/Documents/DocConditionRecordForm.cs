@@ -25,7 +25,7 @@ public class DocConditionRecordForm : BaseRecordForm<DocConditionModel>
         Options.DefaultValues ??= new Dictionary<string, object>();
         // Dated defaults to the current time truncated by Trunc, and any Dated already in the
         // default values is overwritten.
-        Utils.Exts.AddOrUpdate(Options.DefaultValues, "Dated", DateTime.Now.Trunc());
+        Expert.Utils.Exts.AddOrUpdate(Options.DefaultValues, "Dated", DateTime.Now.Trunc());
 
         // This replaces any parameter options the caller supplied, so this form always shows
         // condition parameters.
@@ -33,7 +33,7 @@ public class DocConditionRecordForm : BaseRecordForm<DocConditionModel>
         {
             HasParameters = true,
             ParametersListControlType = typeof(DocConditionsParametersControl),
-            HeightAdd = Utils.UiExts.ZoomToHeight(0, 10, 20),
+            HeightAdd = Expert.Utils.UiExts.ZoomToHeight(0, 10, 20),
             SourceTypes =
             [
                 SourceType.ДокументИзменениеДанныхОкружения

@@ -708,35 +708,35 @@ public class FgisDraftProtocolsListForm : BaseListForm<FgisDraftProtocolModel>
                           AND (u.Id IS NULL OR (u.Id IS NOT NULL AND isnull (u.FgisId, 0) > 0))
                           AND (nd.Id IS NULL OR (nd.Id IS NOT NULL AND isnull (nd.FgisId, 0) > 0))
                           AND (md.Id IS NULL OR (md.Id IS NOT NULL AND isnull (md.FgisId, 0) > 0))
-                          AND mm.{nameof(MeasureMapModel.LaboratoryAddressId)} = @{nameof(DocChecklistModel.LaboratoryAddressId)}                          
-                          AND mm.{nameof(MeasureMapModel.ProtocolType)} IN ({(int)MeasureProtocolType.Все}, {(int)configType})
-                          AND @{nameof(FgisDocClaimModel.Dated)} BETWEEN mm.{nameof(MeasureMapModel.StartDate)}
+                          AND mm.{nameof(MappingMeasureModel.LaboratoryAddressId)} = @{nameof(DocChecklistModel.LaboratoryAddressId)}                          
+                          AND mm.{nameof(MappingMeasureModel.ProtocolType)} IN ({(int)MeasureProtocolType.Все}, {(int)configType})
+                          AND @{nameof(FgisDocClaimModel.Dated)} BETWEEN mm.{nameof(MappingMeasureModel.StartDate)}
                                          AND isnull
-                                             (mm.{nameof(MeasureMapModel.EndDate)}, CONVERT (DATE, '9999-12-31', 120))
-                          AND (isnull(trim(mm.{nameof(MeasureMapModel.ConfigTypes)}), '') = '' OR (isnull(trim(mm.{nameof(MeasureMapModel.ConfigTypes)}), '') <> '' 
+                                             (mm.{nameof(MappingMeasureModel.EndDate)}, CONVERT (DATE, '9999-12-31', 120))
+                          AND (isnull(trim(mm.{nameof(MappingMeasureModel.ConfigTypes)}), '') = '' OR (isnull(trim(mm.{nameof(MappingMeasureModel.ConfigTypes)}), '') <> '' 
                             AND EXISTS (
                                 SELECT null
-                                FROM OPENJSON(concat('[',mm.{nameof(MeasureMapModel.ConfigTypes)}, ']')) 
+                                FROM OPENJSON(concat('[',mm.{nameof(MappingMeasureModel.ConfigTypes)}, ']')) 
                                 WHERE CAST([value] AS INT) = @{nameof(VehicleConfigModel.ConfigTypeId)}
                             )))
 /* -- */
-                          AND (isnull(trim(mm.{nameof(MeasureMapModel.Categories)}), '') = '' OR (isnull(trim(mm.{nameof(MeasureMapModel.Categories)}), '') <> '' 
+                          AND (isnull(trim(mm.{nameof(MappingMeasureModel.Categories)}), '') = '' OR (isnull(trim(mm.{nameof(MappingMeasureModel.Categories)}), '') <> '' 
                             AND EXISTS (
                                 SELECT null
-                                FROM OPENJSON(concat('[',mm.{nameof(MeasureMapModel.Categories)}, ']')) 
+                                FROM OPENJSON(concat('[',mm.{nameof(MappingMeasureModel.Categories)}, ']')) 
                                 WHERE CAST([value] AS INT) = @{nameof(FgisDocClaimModel.CategoryId)}
                             )))
-                          AND (isnull(trim(mm.{nameof(MeasureMapModel.Transmissions)}), '') = '' OR (isnull(trim(mm.{nameof(MeasureMapModel.Transmissions)}), '') <> '' 
+                          AND (isnull(trim(mm.{nameof(MappingMeasureModel.Transmissions)}), '') = '' OR (isnull(trim(mm.{nameof(MappingMeasureModel.Transmissions)}), '') <> '' 
                             AND EXISTS (
                                 SELECT null
-                                FROM OPENJSON(concat('[',mm.{nameof(MeasureMapModel.Transmissions)}, ']')) 
+                                FROM OPENJSON(concat('[',mm.{nameof(MappingMeasureModel.Transmissions)}, ']')) 
                                 WHERE CAST([value] AS INT) = @{nameof(FgisDocClaimModel.TransmissionType)}
                             )))
 /* -- */
-                          AND (isnull(trim(mm.{nameof(MeasureMapModel.ClaimTypes)}), '') = '' OR (isnull(trim(mm.{nameof(MeasureMapModel.ClaimTypes)}), '') <> '' 
+                          AND (isnull(trim(mm.{nameof(MappingMeasureModel.ClaimTypes)}), '') = '' OR (isnull(trim(mm.{nameof(MappingMeasureModel.ClaimTypes)}), '') <> '' 
                             AND EXISTS (
                                 SELECT null
-                                FROM OPENJSON(concat('[',mm.{nameof(MeasureMapModel.ClaimTypes)}, ']')) 
+                                FROM OPENJSON(concat('[',mm.{nameof(MappingMeasureModel.ClaimTypes)}, ']')) 
                                 WHERE CAST([value] AS INT) = @{nameof(FgisDocClaimModel.ClaimType)}
                             )))";
 

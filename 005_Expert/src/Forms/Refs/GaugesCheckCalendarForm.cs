@@ -202,7 +202,7 @@ public class GaugesCheckCalendarForm : XtraForm
         try
         {
             Cursor = Cursors.WaitCursor;
-            var rows = await UiExts.GetCrudService<GaugeUpcomingModel>().GetListAsync(includeService: true);
+            var rows = await UiExts.GetCrudService<GaugeUpcomingModel>().GetListAsync();
             if (IsDisposed)
             {
                 return;

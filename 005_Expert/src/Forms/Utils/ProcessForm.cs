@@ -69,7 +69,7 @@ public partial class ProcessForm<T> : XtraForm
 
         if (!_showProtocolTypeName)
         {
-            GridColumn? col2 = GridVw.Columns.ColumnByFieldName(nameof(ProtocolModel.ProtocolTypeName));
+            GridColumn? col2 = GridVw.Columns.ColumnByFieldName(nameof(ProcessItemModel.ProtocolTypeName));
             if (col2 != null)
             {
                 col2.Visible = false;

@@ -281,7 +281,7 @@ public class RecordsLinksListForm : XtraForm
             if (serviceInstance == null)
                 return;
 
-            var mi = serviceType.GetMethod(nameof(BaseCrudService<object, object>.DeleteAsync));
+            var mi = serviceType.GetMethod(nameof(BaseCrudService<ExpertModels.BaseModel>.DeleteAsync));
             if (mi == null)
                 return;
 

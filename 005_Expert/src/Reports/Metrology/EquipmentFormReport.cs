@@ -4,6 +4,7 @@ using ExpertModels;
 using ExpertModels.Laboratory;
 using Microsoft.Data.SqlClient;
 using ReportLib;
+using static Expert.Utils.Exts;
 
 namespace Expert.Reports.Metrology;
 

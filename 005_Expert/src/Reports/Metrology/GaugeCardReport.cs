@@ -142,11 +142,11 @@ public class GaugeCardReport
             Gauge = gauge,
             Type = await new BaseCrudService<GaugeTypeModel>().GetAsync(gauge.GaugeTypeId),
             Ranges = await new BaseCrudService<GaugeRangeModel>().GetListAsync(
-                " x.GaugeTypeId = @GaugeTypeId ", new { gauge.GaugeTypeId }, sort: " x.Sort, x.Id "),
+                " x.GaugeTypeId = @GaugeTypeId ", new { gauge.GaugeTypeId }, orderBy: " x.Sort, x.Id "),
             Conditions = await new BaseCrudService<GaugeConditionModel>().GetListAsync(
-                " x.GaugeTypeId = @GaugeTypeId ", new { gauge.GaugeTypeId }, sort: " x.Sort, x.Id "),
+                " x.GaugeTypeId = @GaugeTypeId ", new { gauge.GaugeTypeId }, orderBy: " x.Sort, x.Id "),
             Checks = await new GaugeChecksService().GetListAsync(
-                " x.GaugeId = @gaugeId ", new { gaugeId }, sort: " x.Start, x.Id "),
+                " x.GaugeId = @gaugeId ", new { gaugeId }, orderBy: " x.Start, x.Id "),
 
             Owner = await _register.OwnerAtAsync(loader, null, gaugeId, printedOn),
             State = await _register.StateAtAsync(loader, null, gaugeId, printedOn),

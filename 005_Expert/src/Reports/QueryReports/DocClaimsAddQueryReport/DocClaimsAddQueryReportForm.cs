@@ -10,6 +10,7 @@ using Expert.Controls.QueryReport.Attributes;
 using Expert.Forms.Documents;
 using Expert.LookUps;
 using Expert.Services;
+using ExpertModels.Documents;
 using Expert.Services.Interfaces;
 using Expert.Utils;
 using ExpertModels;

@@ -9,6 +9,7 @@ using Expert.Controls.QueryReport;
 using Expert.Controls.QueryReport.Attributes;
 using Expert.Forms.Documents;
 using Expert.Services;
+using ExpertModels.Documents;
 using Expert.Utils;
 using ExpertModels;
 using ExpertModels.Laboratory;
@@ -41,7 +42,7 @@ public class DocClaimsQueryReportForm : BaseQueryReportForm<DocClaimsQueryReport
         var valueService = new UsersDefaultValuesService();
         // Only the first default-values record for the current user is used; with none, no default
         // address is set and the result stays empty.
-        var usersDefaultValueModel = (await valueService.GetListAsync("UserId = @Id",Program.CurrentUser,includedNestedEntities: true)).FirstOrDefault();
+        var usersDefaultValueModel = (await valueService.GetListAsync("UserId = @Id",Program.CurrentUser)).FirstOrDefault();
         if (usersDefaultValueModel?.LaboratoryAddressId is not null)
         {
             //Получаем модель адреса лаборатории
