@@ -243,7 +243,7 @@ public partial class BaseListControl<T> : XtraUserControl where T: BaseModel
 
                 if(Options?.CrudService == null) return;
 
-                var form = UiExts.GetRecordForm(Options.EditForm, Options.CrudService, new BaseRecordFormOptions
+                var form = UiExts.GetRecordForm<T>(Options.EditForm, Options.CrudService, new BaseRecordFormOptions
                 {
                     Editable = Options.Editable,
                     DefaultValues = Options.RecordDefaultValues,
@@ -304,7 +304,7 @@ public partial class BaseListControl<T> : XtraUserControl where T: BaseModel
             
             var recordCopy = await Options.CrudService.GetCopyAsync(focusedRowData.Id);
             
-            var form = UiExts.GetRecordForm(Options.EditForm, Options.CrudService, recordCopy, new BaseRecordFormOptions
+            var form = UiExts.GetRecordForm<T>(Options.EditForm, Options.CrudService, recordCopy, new BaseRecordFormOptions
             {
                 Editable = Options.Editable,
                 InitialRecord = focusedRowData.Id,
@@ -430,7 +430,7 @@ public partial class BaseListControl<T> : XtraUserControl where T: BaseModel
     {
         // The focused Id is saved before the reload, so the same record is focused again
         // afterwards if it still exists.
-        int? recordId = GridVw.GetFocusedRowDataId();
+        int? recordId = GridVw.GetFocusedRowDataId<T>();
         await LoadDataAsync(recordId);
     }
 
@@ -441,7 +441,7 @@ public partial class BaseListControl<T> : XtraUserControl where T: BaseModel
             var focusedRowData = (rowData ?? GridVw.GetFocusedRowData<T>());
             if (focusedRowData == null) return;
 
-            var form = UiExts.GetRecordForm(Options.EditForm, Options.CrudService!, focusedRowData, new BaseRecordFormOptions{ Editable = Options.Editable });
+            var form = UiExts.GetRecordForm<T>(Options.EditForm, Options.CrudService!, focusedRowData, new BaseRecordFormOptions{ Editable = Options.Editable });
 
             if(Options.ShowRecordFormAsDialog)
             {
@@ -490,8 +490,8 @@ public partial class BaseListControl<T> : XtraUserControl where T: BaseModel
 
                 var formOptions = new BaseRecordFormOptions { Editable = Options.Editable };
                 var form = Options.ViewForm == null
-                    ? UiExts.GetRecordForm(Options.EditForm, Options.CrudService!, focusedRowData, formOptions)
-                    : UiExts.GetRecordForm(Options.ViewForm, Options.CrudService!, focusedRowData, formOptions);
+                    ? UiExts.GetRecordForm<T>(Options.EditForm, Options.CrudService!, focusedRowData, formOptions)
+                    : UiExts.GetRecordForm<T>(Options.ViewForm, Options.CrudService!, focusedRowData, formOptions);
 
                 // View mode is forced read-only after the form is created, whatever the Editable
                 // option says.

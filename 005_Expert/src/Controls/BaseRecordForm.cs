@@ -400,9 +400,9 @@ public partial class BaseRecordForm<T> : ABaseRecordForm<T> where T : BaseModel
 
                                                        MoreMenu,
 
-                                                       sourceType: typeof(T),
+                                                       modelType: typeof(T),
 
-                                                       getHeaderMovementId: () => Record?.GetType()
+                                                       currentHeaderId: () => Record?.GetType()
 
                                                                                         .GetProperty("HeaderId")
 

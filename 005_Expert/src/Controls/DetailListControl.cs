@@ -17,6 +17,11 @@ public class DetailListControl<TChild> : BaseListControl<TChild>, Services.Inter
 
     public event EventHandler ListChanged;
 
+    public DetailListControl(string foreignKeyProperty, BaseListFormOptions<TChild> options) : base(options)
+    {
+        _foreignKeyProperty = foreignKeyProperty;
+    }
+
     public async Task LoadAsync(int masterId, IDbTransaction transaction = null)
     {
         // A zero or negative id means the parent record is not saved yet, so the list is disabled

@@ -554,12 +554,12 @@ public partial class FileGridControl : XtraUserControl
                 // succeeded.
                 if (newFile.MimeType == "application/pdf")
                 {
-                    var thumb = DxPdfLib.DxPdf.PdfToJpeg(filename, ThumbnailSize, pageFrom: 1).First();
+                    var thumb = DxPdfLib.DxPdf.PdfToJpeg(filename, ThumbnailSize, page: 1).First();
                     await File.WriteAllBytesAsync(thumbFilename, thumb);
                 }
                 else if (File.Exists(pdfFileOut))
                 {
-                    var thumb = DxPdfLib.DxPdf.PdfToJpeg(pdfFileOut, ThumbnailSize, pageFrom: 1).First();
+                    var thumb = DxPdfLib.DxPdf.PdfToJpeg(pdfFileOut, ThumbnailSize, page: 1).First();
                     await File.WriteAllBytesAsync(thumbFilename, thumb);
                 }
 
@@ -572,7 +572,7 @@ public partial class FileGridControl : XtraUserControl
                     var scale = ThumbnailSize / Convert.ToDouble(maxSize);
                     var thumb = img.GetThumbnailImage(
                         Convert.ToInt32(Convert.ToDouble(img.Width) * scale),
-                        Convert.ToInt32(Convert.ToDouble(img.Height) * scale), () => false, nint.Zero);
+                        Convert.ToInt32(Convert.ToDouble(img.Height) * scale), () => false, IntPtr.Zero);
                     thumb.Save(thumbFilename, ImageFormat.Jpeg);
                 }
 

@@ -239,7 +239,7 @@ public class ParametersListControl<T> : XtraUserControl, IRecordFormAddService
                              (SELECT NULL
                               FROM parameters p
                               WHERE p.Id = x.{nameof(BaseEntityParameterModel.ParameterId)} 
-                                AND p.{nameof(BaseEntityParameterModel.Source)} = {(int)SourceType.Предопределенный})",
+                                AND p.{nameof(ParameterModel.Source)} = {(int)SourceType.Предопределенный})",
                          new { initialRecord }, transaction))
             {
                 row.Id = 0;
@@ -256,7 +256,7 @@ public class ParametersListControl<T> : XtraUserControl, IRecordFormAddService
         if (Options.SourceTypes.Any())
         {
             var ids = Options.SourceTypes.Select(s => (int)s);
-            str = $" {nameof(BaseEntityParameterModel.Source)} in ({string.Join(',', ids)}) ";
+            str = $" {nameof(ParameterModel.Source)} in ({string.Join(',', ids)}) ";
         }
 
         var payload = GetFillParameters();

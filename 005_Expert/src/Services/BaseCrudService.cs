@@ -12,6 +12,7 @@ using Newtonsoft.Json;
 using DevExpress.Xpo.DB.Exceptions;
 using DbExts = Expert.Utils.DbExts;
 using Exts = Expert.Utils.Exts;
+using Expert.Utils;
 
 namespace Expert.Services;
 

@@ -3,6 +3,7 @@ using Expert.Services.Interfaces;
 using ExpertModels.Parameters;
 using Newtonsoft.Json;
 using Exts = Expert.Utils.Exts;
+using Expert.Utils;
 
 namespace Expert.Services;
 

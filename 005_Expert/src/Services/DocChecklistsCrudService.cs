@@ -156,7 +156,7 @@ namespace Expert.Services
       var where = $" {nameof(CheckDocModel.DocType)} = {(int)CheckDocType.ЧекЛист} " +
           $" AND ({nameof(CheckDocModel.LaboratoryAddressId)} IS NULL OR {nameof(CheckDocModel.LaboratoryAddressId)} = @{nameof(CheckDocModel.LaboratoryAddressId)} ) " +
           $" AND {nameof(CheckDocModel.IsActive)} = 1 " +
-          $" AND @{nameof(CheckDocModel.Dated)} between {nameof(CheckDocModel.Start)} AND isnull({nameof(CheckDocModel.Expired)}, @{nameof(CheckDocModel.Dated)}) ";
+          $" AND @{nameof(DocChecklistModel.Dated)} between {nameof(CheckDocModel.Start)} AND isnull({nameof(CheckDocModel.Expired)}, @{nameof(DocChecklistModel.Dated)}) ";
 
       // Checks run in Sort order; the first rule that throws stops the rest.
       var checks = await crudDocChecks.GetListAsync(where, payload, transaction, " Sort asc ");

@@ -1029,7 +1029,7 @@ namespace Expert.Services
                     {
                         gauge.Id,
                         _docClaim.Dated
-                    }, " Start desc ")).ToList();
+                    }, orderBy: " Start desc ")).ToList();
 
                     // A gauge that requires checks but has no valid check on the claim date fails
                     // the whole run instead of being skipped.

@@ -157,7 +157,7 @@ public static class Exts
         using var ms = new MemoryStream();
         // The gzip stream must be disposed before ToArray, because the footer is written only on
         // dispose. Reading the buffer inside the block would give truncated data.
-        await using (var gz = new GZipStream(ms, CompressionLevel.Optimal))
+        using (var gz = new GZipStream(ms, CompressionLevel.Optimal))
         {
             await gz.WriteAsync(bytes);
         }
@@ -200,7 +200,7 @@ public static class Exts
     {
         using var ms = new MemoryStream(bytes);
         using var outputStream = new MemoryStream();
-        await using (var decompressStream = new GZipStream(ms, CompressionMode.Decompress))
+        using (var decompressStream = new GZipStream(ms, CompressionMode.Decompress))
         {
             await decompressStream.CopyToAsync(outputStream);
         }
@@ -1266,5 +1266,21 @@ public static class Exts
         }
 
         throw new ArgumentOutOfRangeException($"Для типа заявки {claim.ClaimType:G} и ОГРН {claim.Ogrn} не удалось определить ФГИС тип заказчика");
+    }
+    /// <summary>
+    /// string.Replace with a comparison (net48 has only the ordinal form): every occurrence of
+    /// oldValue, compared as given, is replaced.
+    /// </summary>
+    public static string Replace(this string str, string oldValue, string? newValue, StringComparison comparison)
+    {
+        var sb = new StringBuilder();
+        var start = 0;
+        int index;
+        while ((index = str.IndexOf(oldValue, start, comparison)) >= 0)
+        {
+            sb.Append(str, start, index - start).Append(newValue);
+            start = index + oldValue.Length;
+        }
+        return sb.Append(str, start, str.Length - start).ToString();
     }
 }

@@ -244,7 +244,7 @@ public class GaugesRecordForm : BaseMasterDetailRecordForm<GaugeModel>
         //Лаборатория прибора с движениями меняется только документами
         if (Record is { Id: > 0 }
             && DataLayout.GetControlByFieldName("LaboratoryAddressId") is BaseEdit ctrl
-            && await GaugesService.HasMovementsAsync(Record.Id))
+            && await GaugesService.HasMovementsAsync(Record.Id, null))
         {
             // Locked three ways: editor properties, the control's ReadOnly and Enabled.
             ctrl.Properties.ReadOnly = true;

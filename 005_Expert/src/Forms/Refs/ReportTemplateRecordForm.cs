@@ -57,7 +57,7 @@ public class ReportTemplateRecordForm : BaseRecordForm<ReportTemplateModel>
 
         // New records start today, as truncated by Trunc, and active; AddOrUpdate replaces any
         // caller-supplied value.
-        Options.DefaultValues.AddOrUpdate(objectName: nameof(ReportTemplateModel.Start), value: DateTime.Now.Trunc());
+        Options.DefaultValues.AddOrUpdate(key: nameof(ReportTemplateModel.Start), value: DateTime.Now.Trunc());
         Options.DefaultValues.AddOrUpdate(nameof(ReportTemplateModel.IsActive), true);
 
         // Replaces any files settings the caller passed, so the allowed types are always this

@@ -34,7 +34,7 @@ public class TemplateRecordForm : BaseRecordForm<TemplateModel>
         Options.DefaultValues ??= new Dictionary<string, object>();
         // Defaults for new records: start today and active, overriding caller values with the same
         // key.
-        Options.DefaultValues.AddOrUpdate(objectName: nameof(TemplateModel.Start), value: DateTime.Now.Trunc());
+        Options.DefaultValues.AddOrUpdate(key: nameof(TemplateModel.Start), value: DateTime.Now.Trunc());
         Options.DefaultValues.AddOrUpdate(nameof(TemplateModel.IsActive), true);
 
         Options.FilesParameters = new BaseRecordFormFilesParameters

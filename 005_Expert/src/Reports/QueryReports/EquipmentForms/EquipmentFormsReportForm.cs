@@ -40,7 +40,7 @@ public class EquipmentFormsReportForm : BaseDocxReportForm<EquipmentFormsReportM
         // chosen form, address and date.
         Expert.Reports.Metrology.EquipmentFormReport equipmentFormReport = new();
         (string templatePath, string documentName) = await equipmentFormReport.ExecuteAsync(
-            Parameters.Kind,
+            (ExpertModels.Laboratory.GaugeKind)Parameters.Kind,
             Parameters.LaboratoryAddressId,
             Parameters.Dated,
             Data.Select(s => s.ToItem()).ToList()

@@ -156,7 +156,7 @@ public class MetrologyPrintReportForm : BaseDocxReportForm<MetrologyPrintReportM
         var laboratoryAddressId = Parameters.LaboratoryAddressId;
         DateTime? dated = Parameters.Dated;
         var rows = await ReadAsync<EquipmentFormsReportModel>();
-        var result = await formReport.ExecuteAsync(kind, laboratoryAddressId, dated,
+        var result = await formReport.ExecuteAsync((GaugeKind)kind, laboratoryAddressId, dated,
           rows.Select(s => s.ToItem()).ToList());
         return result;
       }
