@@ -11,7 +11,6 @@ using System.Net.Mime;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using DevExpress.Data;
-using DevExpress.LookAndFeel;
 using DevExpress.Utils;
 using DevExpress.XtraBars;
 using DevExpress.XtraEditors;
@@ -555,12 +554,12 @@ public partial class FileGridControl : XtraUserControl
                 // succeeded.
                 if (newFile.MimeType == "application/pdf")
                 {
-                    var thumb = DxPdfLib.DxPdf.PdfToJpeg(filename, ThumbnailSize, pageFrom: 1).First();
+                    var thumb = DxPdfLib.DxPdf.PdfToJpeg(filename, ThumbnailSize, page: 1).First();
                     await File.WriteAllBytesAsync(thumbFilename, thumb);
                 }
                 else if (File.Exists(pdfFileOut))
                 {
-                    var thumb = DxPdfLib.DxPdf.PdfToJpeg(pdfFileOut, ThumbnailSize, pageFrom: 1).First();
+                    var thumb = DxPdfLib.DxPdf.PdfToJpeg(pdfFileOut, ThumbnailSize, page: 1).First();
                     await File.WriteAllBytesAsync(thumbFilename, thumb);
                 }
 
@@ -573,7 +572,7 @@ public partial class FileGridControl : XtraUserControl
                     var scale = ThumbnailSize / Convert.ToDouble(maxSize);
                     var thumb = img.GetThumbnailImage(
                         Convert.ToInt32(Convert.ToDouble(img.Width) * scale),
-                        Convert.ToInt32(Convert.ToDouble(img.Height) * scale), () => false, nint.Zero);
+                        Convert.ToInt32(Convert.ToDouble(img.Height) * scale), () => false, IntPtr.Zero);
                     thumb.Save(thumbFilename, ImageFormat.Jpeg);
                 }
 
@@ -869,8 +868,6 @@ public partial class FileGridControl : XtraUserControl
         var chooseFolderDialog = new FolderBrowserDialog
         {
             Description = "Выберите папку для выгрузки",
-            AddToRecent = true,
-            AutoUpgradeEnabled = true,
             ShowNewFolderButton = true
         };
         if (chooseFolderDialog.ShowDialog() != DialogResult.OK)

@@ -12,6 +12,7 @@ using Newtonsoft.Json;
 using DevExpress.Xpo.DB.Exceptions;
 using DbExts = Expert.Utils.DbExts;
 using Exts = Expert.Utils.Exts;
+using Expert.Utils;
 
 namespace Expert.Services;
 
@@ -66,7 +67,7 @@ public class BaseCrudService<T> : IBaseCrudService<T> where T : BaseModel
 
             var data = (await db.QueryAsync<T>(
                     $"select * from {(useView ? TableViewName : TableName)} x {where} {order} {pageRows}",
-                    parameters: parameters, transaction: transaction))
+                    param: parameters, transaction: transaction))
                 .ToList();
             // The policy may remove or blank rows the user may not see.
             await PolicyClearAsync(data, transaction);
