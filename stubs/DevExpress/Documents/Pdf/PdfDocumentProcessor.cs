@@ -36,13 +36,7 @@ namespace DevExpress.Pdf
     {
         internal readonly PdfSharp.Pdf.PdfPage? Page;
 
-        internal PdfPage(PdfRectangle mediaBox, PdfSharp.Pdf.PdfPage? page = null)
-        {
-            MediaBox = mediaBox;
-            Page = page;
-        }
-
-        public PdfRectangle MediaBox { get; }
+        internal PdfPage(PdfSharp.Pdf.PdfPage? page = null) => Page = page;
     }
 
     public class PdfDocument
@@ -97,7 +91,7 @@ namespace DevExpress.Pdf
         void Load(byte[] data)
         {
             using var document = Pig.PdfDocument.Open(data);
-            Document = new PdfDocument(document.GetPages().Select(s => new PdfPage(new PdfRectangle(0, 0, s.Width, s.Height))).ToList());
+            Document = new PdfDocument(document.GetPages().Select(s => new PdfPage()).ToList());
             _data = data;
         }
 
@@ -136,7 +130,7 @@ namespace DevExpress.Pdf
             var page = _output!.AddPage();
             page.Width = XUnit.FromPoint(paperSize.Width);
             page.Height = XUnit.FromPoint(paperSize.Height);
-            var result = new PdfPage(paperSize, page);
+            var result = new PdfPage(page);
             Document.Pages.Add(result);
             return result;
         }
@@ -150,7 +144,7 @@ namespace DevExpress.Pdf
             foreach (var page in source.Pages)
             {
                 var added = _output!.AddPage(page);
-                Document.Pages.Add(new PdfPage(new PdfRectangle(0, 0, added.Width.Point, added.Height.Point), added));
+                Document.Pages.Add(new PdfPage(added));
             }
         }
 

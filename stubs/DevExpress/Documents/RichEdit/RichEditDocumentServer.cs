@@ -8,7 +8,7 @@ using Pkg = DocumentFormat.OpenXml.Packaging;
 
 namespace DevExpress.XtraRichEdit
 {
-    public enum DocumentFormat { Undefined, PlainText, Rtf, Doc, OpenXml, Html }
+    public enum DocumentFormat { Undefined, PlainText, Doc, OpenXml }
 
     public class RichEditDocumentServer : IDisposable
     {
@@ -44,7 +44,7 @@ namespace DevExpress.XtraRichEdit
 
         public void LoadDocument(byte[] data, DocumentFormat format) => Open(ToDocx(data, format switch
         {
-            DocumentFormat.Doc => "doc", DocumentFormat.Rtf => "rtf", DocumentFormat.PlainText => "txt", DocumentFormat.Html => "html", _ => null
+            DocumentFormat.Doc => "doc", DocumentFormat.PlainText => "txt", _ => null
         }));
 
         /// <summary>False when the data cannot be opened in the given format.</summary>
@@ -77,14 +77,8 @@ namespace DevExpress.XtraRichEdit
             stream.Write(pdf, 0, pdf.Length);
         }
 
-        byte[] ToBytes(DocumentFormat format) => format switch
-        {
-            DocumentFormat.OpenXml or DocumentFormat.Undefined => Save(),
-            DocumentFormat.PlainText => System.Text.Encoding.UTF8.GetBytes(Document.Text),
-            DocumentFormat.Doc => Tools.Convert(Save(), "docx", "doc"),
-            DocumentFormat.Rtf => Tools.Convert(Save(), "docx", "rtf"),
-            _ => Tools.Convert(Save(), "docx", "html"),
-        };
+        /// <summary>The document as docx (the one format the program saves) or as plain text.</summary>
+        byte[] ToBytes(DocumentFormat format) => format == DocumentFormat.PlainText ? System.Text.Encoding.UTF8.GetBytes(Document.Text) : Save();
 
         /// <summary>Anything that is not a zip package goes through LibreOffice to docx first.</summary>
         static byte[] ToDocx(byte[] data, string? ext)
@@ -127,7 +121,8 @@ namespace DevExpress.XtraRichEdit
             foreach (var pair in _xml)
             {
                 using var stream = pair.Key.GetStream(FileMode.Create, FileAccess.Write);
-                pair.Value.Save(stream, SaveOptions.DisableFormatting);
+                using var writer = System.Xml.XmlWriter.Create(stream, new System.Xml.XmlWriterSettings { Encoding = new System.Text.UTF8Encoding(false) });
+                pair.Value.Save(writer);
             }
             Package!.Save();
             return _buffer!.ToArray();

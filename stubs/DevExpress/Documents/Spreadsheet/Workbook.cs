@@ -90,9 +90,7 @@ namespace DevExpress.Spreadsheet
             stream.Write(data, 0, data.Length);
         }
 
-        public void SaveDocument(string path, DocumentFormat format) => File.WriteAllBytes(path, ToXlsx());
-
-        public Task SaveDocumentAsync(string path, DocumentFormat format) => Task.Run(() => SaveDocument(path, format));
+        public Task SaveDocumentAsync(string path, DocumentFormat format) => Task.Run(() => File.WriteAllBytes(path, ToXlsx()));
 
         public void ExportToPdf(string path, PdfExportOptions? options = null) => File.WriteAllBytes(path, Tools.Convert(ToXlsx(), "xlsx", "pdf"));
 
@@ -121,9 +119,7 @@ namespace DevExpress.Spreadsheet
             return wrapper;
         }
 
-        public int Count => _workbook.Book.Worksheets.Count;
         public Worksheet this[int index] => Of(_workbook.Book.Worksheet(index + 1));
-        public Worksheet this[string name] => Of(_workbook.Book.Worksheet(name));
 
         public Worksheet ActiveWorksheet
         {
@@ -306,7 +302,6 @@ namespace DevExpress.Spreadsheet
 
         public bool IsEmpty => _value.IsBlank;
         public bool IsText => _value.IsText;
-        public bool IsNumeric => _value.IsNumber;
         public string TextValue => _value.IsText ? _value.GetText() : null!;
 
         public override string ToString() => _value.Type switch
