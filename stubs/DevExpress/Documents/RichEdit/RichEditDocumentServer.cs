@@ -42,10 +42,11 @@ namespace DevExpress.XtraRichEdit
 
         public void LoadDocument(Stream stream, DocumentFormat format) => LoadDocument(Tools.ReadAll(stream), format);
 
-        public void LoadDocument(byte[] data, DocumentFormat format) => Open(ToDocx(data, format switch
+        /// <summary>OpenXml data must be a docx package; Doc and PlainText go through LibreOffice.</summary>
+        public void LoadDocument(byte[] data, DocumentFormat format) => Open(format switch
         {
-            DocumentFormat.Doc => "doc", DocumentFormat.PlainText => "txt", _ => null
-        }));
+            DocumentFormat.Doc => ToDocx(data, "doc"), DocumentFormat.PlainText => ToDocx(data, "txt"), DocumentFormat.OpenXml => data, _ => ToDocx(data, null)
+        });
 
         /// <summary>False when the data cannot be opened in the given format.</summary>
         public Task<bool> LoadDocumentAsync(byte[] data, DocumentFormat format) => Task.Run(() =>
