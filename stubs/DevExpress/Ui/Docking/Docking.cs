@@ -141,7 +141,7 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
             {
                 old.Items.Remove(doc);
                 var p = Page(doc);
-                if (p != null) old.Tabs.TabPages.Remove(p);
+                if (p != null) { old.Tabs.TabPages.Remove(p); p.Dispose(); }
                 if (old.Active == doc) old.Active = old.Items.LastOrDefault();
             }
             doc.Group = group;
@@ -186,7 +186,7 @@ namespace DevExpress.XtraBars.Docking2010.Views.Tabbed
                 var p = Page(doc);
                 g.Items.Remove(doc);
                 _arranging = true;
-                try { if (p != null) g.Tabs.TabPages.Remove(p); }
+                try { if (p != null) { g.Tabs.TabPages.Remove(p); p.Dispose(); } }
                 finally { _arranging = false; }
                 if (g.Active == doc) g.Active = g.Items.LastOrDefault();
                 doc.Group = null;

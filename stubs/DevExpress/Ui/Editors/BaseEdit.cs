@@ -260,7 +260,7 @@ namespace DevExpress.XtraEditors
         {
             base.ApplyProperties();
             Box.Visible = Properties.TextEditStyle != TextEditStyles.HideTextEditor;
-            _buttons.Controls.Clear();
+            foreach (var old in _buttons.Controls.Cast<Control>().ToList()) old.Dispose();
             foreach (var b in Properties.Buttons.Where(x => x.Visible))
             {
                 var arrow = b.Kind is ButtonPredefines.Combo or ButtonPredefines.DropDown && b.ImageOptions?.Image == null && string.IsNullOrEmpty(b.Caption);
@@ -346,7 +346,9 @@ namespace DevExpress.XtraEditors
             content.Size = new Size(Math.Max(content.Width, Math.Max(Width, min.Width)), Math.Max(content.Height, min.Height));
             _drop = new ToolStripDropDown { AutoClose = true, Padding = Padding.Empty };
             _drop.Items.Add(new ToolStripControlHost(content) { Margin = Padding.Empty, Padding = Padding.Empty, AutoSize = false, Size = content.Size });
-            _drop.Closed += (_, _) => { Closed?.Invoke(this, EventArgs.Empty); };
+            var drop = _drop;
+            // Disposed on the UI thread once closed: Mono's control host would otherwise dispose the content from the finalizer.
+            drop.Closed += (_, _) => { Closed?.Invoke(this, EventArgs.Empty); if (IsHandleCreated) BeginInvoke(new Action(drop.Dispose)); else drop.Dispose(); };
             _drop.Show(this, new Point(0, Height));
             Popup?.Invoke(this, EventArgs.Empty);
             content.Focus();

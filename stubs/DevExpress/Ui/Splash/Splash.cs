@@ -139,7 +139,10 @@ namespace DevExpress.XtraSplashScreen
                         TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.WordBreak);
                 };
                 if (_painter != null) _painter.Changed += Repaint;
-                _owner.Controls.Add(_panel);
+                // A tab control takes only pages: the panel then lies over it in its parent.
+                var host = _owner is TabControl && _owner.Parent != null ? _owner.Parent : _owner;
+                if (host != _owner) { _panel.Dock = DockStyle.None; _panel.Bounds = _owner.Bounds; _panel.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right; }
+                host.Controls.Add(_panel);
                 _panel.BringToFront();
                 _panel.Refresh();
             }

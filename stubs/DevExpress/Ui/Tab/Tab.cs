@@ -102,5 +102,11 @@ namespace DevExpress.XtraTab
 
         public void BeginInit() { }
         public void EndInit() => SyncPages();
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) foreach (var hidden in TabPages.Where(p => !base.TabPages.Contains(p)).ToList()) hidden.Dispose();
+            base.Dispose(disposing);
+        }
     }
 }
