@@ -267,7 +267,7 @@ namespace DevExpress.XtraEditors
                 var btn = new Button
                 {
                     Text = b.Caption is { Length: > 0 } c ? c : b.ImageOptions?.Image != null || arrow ? "" : Glyph(b.Kind),
-                    Image = arrow ? Arrow : b.ImageOptions?.Image, Enabled = b.Enabled && Enabled, Margin = Padding.Empty,
+                    Image = arrow ? Arrow : b.ImageOptions?.Image, Enabled = b.Enabled && Enabled, Margin = Padding.Empty, Padding = Padding.Empty,
                     Width = b.Width > 0 ? b.Width : 22, Height = 20, TabStop = false,
                 };
                 if (!string.IsNullOrEmpty(b.ToolTip)) _tips.SetToolTip(btn, b.ToolTip);
