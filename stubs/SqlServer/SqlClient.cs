@@ -48,6 +48,7 @@ namespace Microsoft.Data.SqlClient
     public override ConnectionState State => Pg.State;
     public override void ChangeDatabase(string databaseName) => Pg.ChangeDatabase(databaseName);
     public override void Close() => Pg.Close();
+    public Task CloseAsync() => Pg.CloseAsync();
 
     public override void Open()
     {

@@ -459,5 +459,6 @@ namespace DevExpress.Spreadsheet
         public int RowIndex => TopRowIndex;
         public int ColumnIndex => LeftColumnIndex;
         public bool IsMerged => XL.IsMerged();
+        public bool HasData => !XL.IsEmpty();
     }
 }
