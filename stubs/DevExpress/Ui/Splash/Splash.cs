@@ -73,7 +73,7 @@ namespace DevExpress.XtraSplashScreen
             _form = (Form)Activator.CreateInstance(_formType);
             if (_parent != null && !_parent.IsDisposed && _parent.Visible) { _form.StartPosition = FormStartPosition.CenterParent; _form.Owner = _parent; }
             _form.Show();
-            _form.Refresh();
+            Repaint(_form);
         }
 
         private void Close()
@@ -89,9 +89,19 @@ namespace DevExpress.XtraSplashScreen
         {
             switch (_form)
             {
-                case SplashScreen s when !s.IsDisposed: s.ProcessCommand(cmd, arg); s.Refresh(); break;
-                case XtraWaitForm.WaitForm w when !w.IsDisposed: w.ProcessCommand(cmd, arg); w.Refresh(); break;
+                case SplashScreen s when !s.IsDisposed: s.ProcessCommand(cmd, arg); Repaint(s); break;
+                case XtraWaitForm.WaitForm w when !w.IsDisposed: w.ProcessCommand(cmd, arg); Repaint(w); break;
             }
+        }
+
+        /// <summary>
+        /// Paints the form and each of its controls now: the UI thread stays busy while a splash is
+        /// up, and a control is a window of its own that a form's Refresh leaves unpainted.
+        /// </summary>
+        private static void Repaint(Control control)
+        {
+            control.Refresh();
+            foreach (Control child in control.Controls) Repaint(child);
         }
 
         public void SetWaitFormCaption(string caption) => (_form as XtraWaitForm.WaitForm)?.SetCaption(caption);
