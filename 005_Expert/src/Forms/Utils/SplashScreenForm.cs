@@ -21,7 +21,7 @@ namespace Expert.Forms.Utils
 
         /// <summary>
         /// The base handles the command first. Commands of other enum types are ignored, and a
-        /// ChangeText argument that is not a string leaves the label unchanged. Any other
+        /// Message argument that is not a string leaves the label unchanged. Any other
         /// SplashScreenCommand value throws.
         /// </summary>
         public override void ProcessCommand(Enum cmd, object? arg)
