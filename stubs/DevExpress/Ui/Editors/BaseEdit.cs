@@ -313,6 +313,8 @@ namespace DevExpress.XtraEditors
     public class PopupBaseEdit : ButtonEdit
     {
         private ToolStripDropDown _drop;
+        private static readonly System.Reflection.PropertyInfo KeyboardActive =
+            typeof(ToolStrip).GetProperty("KeyboardActive", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
 
         public PopupBaseEdit()
         {
@@ -348,7 +350,13 @@ namespace DevExpress.XtraEditors
             _drop.Items.Add(new ToolStripControlHost(content) { Margin = Padding.Empty, Padding = Padding.Empty, AutoSize = false, Size = content.Size });
             var drop = _drop;
             // Disposed on the UI thread once closed: Mono's control host would otherwise dispose the content from the finalizer.
-            drop.Closed += (_, _) => { Closed?.Invoke(this, EventArgs.Empty); if (IsHandleCreated) BeginInvoke(new Action(drop.Dispose)); else drop.Dispose(); };
+            drop.Closed += (_, _) =>
+            {
+                // Mono keeps a drop-down closed by Close() as the keyboard capture, and once it is disposed every key press throws.
+                KeyboardActive?.SetValue(drop, false);
+                Closed?.Invoke(this, EventArgs.Empty);
+                if (IsHandleCreated) BeginInvoke(new Action(drop.Dispose)); else drop.Dispose();
+            };
             _drop.Show(this, new Point(0, Height));
             Popup?.Invoke(this, EventArgs.Empty);
             content.Focus();
