@@ -258,7 +258,7 @@ namespace Microsoft.Data.SqlClient
         "convert" => $"cast({Expr(a[1])} as {MapType(a[0], false)})",
         "cast" when a.Count == 1 && a[0].FindLastIndex(x => x.Is("as")) is var k and > 0 =>
           $"cast({Expr(a[0].GetRange(0, k))} as {MapType(a[0].GetRange(k + 1, a[0].Count - k - 1), false)})",
-        "format" when a.Count == 2 && a[1][0].K == K.S => $"to_char({Expr(a[0])}, 'FM{a[1][0].S.Trim('\'')}')",
+        "format" when a.Count == 2 && a[1][0].K == K.S => $"to_char({Expr(a[0])}, '{Picture(a[1][0].S.Trim('\''))}')",
         "openjson" => $"json_array_elements_text(cast({Expr(a[0])} as json))",
         "len" => $"length(rtrim({Expr(a[0])}))",
         "datalength" => $"octet_length({Expr(a[0])})",
@@ -282,6 +282,12 @@ namespace Microsoft.Data.SqlClient
       i = c;
       return true;
     }
+
+    /// <summary>A .NET format picture → to_char's: dates as dd.MM.yyyy HH:mm:ss, numbers as 00000.</summary>
+    private static string Picture(string f) => f.IndexOfAny("dMyHhms".ToCharArray()) < 0
+      ? "FM" + f.Replace('#', '9')
+      : System.Text.RegularExpressions.Regex.Replace(f, "yyyy|yy|MM|dd|HH|hh|mm|ss", m => m.Value switch
+        { "yyyy" => "YYYY", "yy" => "YY", "dd" => "DD", "HH" => "HH24", "hh" => "HH12", "mm" => "MI", "ss" => "SS", var v => v });
 
     private static string Unit(List<T> u) => u[0].S.ToLowerInvariant() switch
     {
@@ -496,10 +502,14 @@ namespace Microsoft.Data.SqlClient
         int eq = p.FindIndex(x => x.Op("="));
         var type = MapType(p.GetRange(1, (eq < 0 ? p.Count : eq) - 1), false, true);
         if (IsText(type)) _strVars.Add(p[0].S);
+        // SQL Server converts a datetime argument to a date parameter: the parameter takes a timestamp, the body its date
+        if (type.Equals("date", StringComparison.OrdinalIgnoreCase)) _vars[p[0].S] = L($"cast({Var(p[0]).S} as date)");
         r.Add((Var(p[0]).S, type, eq < 0 ? null : Expr(p.GetRange(eq + 1, p.Count - eq - 1))));
       }
       return r;
     }
+
+    private static string Arg(string type) => type.Equals("date", StringComparison.OrdinalIgnoreCase) ? "timestamp" : type;
 
     internal static T Var(T v) => W("_" + v.S.TrimStart('@').ToLowerInvariant());
 
@@ -521,7 +531,7 @@ namespace Microsoft.Data.SqlClient
       _proc = false;
       foreach (var (pn, pt, _) in ps) _vars["@" + pn.Substring(1)] = L($"cast(null as {pt})");
       var probe = Expr(q);
-      var sig = string.Join(", ", ps.Select(x => $"{x.name} {x.type}"));
+      var sig = string.Join(", ", ps.Select(x => $"{x.name} {Arg(x.type)}"));
       return "do " + Dollar($@"declare c text;
 begin
   drop function if exists {name};
@@ -550,7 +560,7 @@ end", "tvf");
       else for (int k = pf; k < asIdx; k++) if (t[k].Is("with")) { pt = k; break; }
       var ps = Params(t, pf, pt);
       var body = Body(t, asIdx + 1, t.Count);
-      var sig = string.Join(", ", ps.Select(x => $"{x.name} {x.type}" + (x.def == null ? "" : " default " + x.def)));
+      var sig = string.Join(", ", ps.Select(x => $"{x.name} {Arg(x.type)}" + (x.def == null ? "" : " default " + x.def)));
       return $"drop function if exists {name};\ncreate function {name}({sig}) returns int language plpgsql as " + Dollar(body, "proc");
     }
 

@@ -9,6 +9,22 @@ alter default privileges for role :"admin" in schema dbo grant all on tables to 
 alter default privileges for role :"admin" in schema dbo grant all on sequences to public;
 select format('alter database %I set search_path = dbo, public', current_database()) \gexec
 
+-- On a database set up before, the catalog views below are made anew (their columns may have
+-- changed); the program's views that read them are kept aside and put back afterwards.
+create temp table saved_views as
+  with recursive dep(oid, n) as (
+      select rw.ev_class, 1 from pg_depend d join pg_rewrite rw on rw.oid = d.objid
+       where d.refobjid in (select c.oid from pg_class c join pg_namespace s on s.oid = c.relnamespace
+                             where s.nspname in ('sys', 'mssql_information_schema') and c.relkind = 'v')
+    union all
+      select rw.ev_class, dep.n + 1 from dep join pg_depend d on d.refobjid = dep.oid join pg_rewrite rw on rw.oid = d.objid
+       where rw.ev_class <> dep.oid)
+  select c.oid::regclass::text as name, pg_get_viewdef(c.oid) as def, pg_get_userbyid(c.relowner) as owner, max(dep.n) as n
+    from dep join pg_class c on c.oid = dep.oid join pg_namespace s on s.oid = c.relnamespace
+   where s.nspname not in ('sys', 'mssql_information_schema') group by c.oid;
+select format('drop view if exists %s cascade', c.oid::regclass) from pg_class c join pg_namespace s on s.oid = c.relnamespace
+ where s.nspname in ('sys', 'mssql_information_schema') and c.relkind = 'v' \gexec
+
 -- SQL Server's catalog views, as far as the program reads them (objects of schema dbo).
 create or replace view sys.objects as
   select c.oid as object_id, c.relname::text collate ci as name, n.nspname::text as schema_name,
@@ -51,6 +67,9 @@ create or replace view mssql_information_schema.constraint_column_usage as
          join pg_attribute a on a.attrelid = c.conrelid and a.attnum = any (c.conkey);
 create or replace view mssql_information_schema.tables as select * from information_schema.tables;
 create or replace view mssql_information_schema.columns as select * from information_schema.columns;
+
+-- The program's views kept aside above, as their owners made them (so their default privileges apply).
+select format('set role %I; create view %s as %s reset role', owner, name, def) from saved_views order by n \gexec
 
 -- Dynamic SQL of the procedures (EXEC (@sql)): the login statements, as PostgreSQL roles.
 create or replace function sys.exec_tsql(s text) returns void language plpgsql security definer
