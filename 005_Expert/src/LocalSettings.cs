@@ -102,7 +102,9 @@ namespace Expert
             };
             p.Attributes.Add(typeof(UserScopedSettingAttribute), new UserScopedSettingAttribute());
             Settings.Default.Properties.Add(p);
-            Settings.Default.PropertyValues.Add(new SettingsPropertyValue(p));
+            // Mono's provider also loads values the file holds for settings not registered yet.
+            if (Settings.Default.PropertyValues[name] == null)
+                Settings.Default.PropertyValues.Add(new SettingsPropertyValue(p));
             Settings.Default.Reload();
         }
 
