@@ -3,6 +3,7 @@ using System.Data;
 using System.Diagnostics;
 using System.Reflection;
 using Dapper;
+using Expert;
 using ExpertModels;
 using ExpertModels.Attributes;
 using Microsoft.Data.SqlClient;
@@ -12,13 +13,18 @@ namespace Expert.Tests;
 
 /// <summary>
 /// A database made by the SQL Server stand-in's setup (stubs/SqlServer/setup.sh) from the program's
-/// embedded migration scripts, on an empty database, plus one gauge with its registers.
+/// embedded migration scripts, on an empty database, plus one gauge with its registers. Named as
+/// .ci/run and setup.sh name it (EXPERT_DB_NAME, EXPERT_DB_LOGIN, EXPERT_DB_PASSWORD); the program
+/// reaches it through its own settings, as entered in its settings and login windows.
 /// </summary>
 public sealed class SchemaDatabase
 {
-    public const string Name = "expert_schema_tests", UserLogin = "schema_test_user";
-    public readonly string ConnectionString = $"Server=127.0.0.1,5432;Database={Name};User Id=admin;password=Expert-2025";
-    public readonly int GaugeTypeId, GaugeId, StateId;
+    public static readonly string Name = Env("EXPERT_DB_NAME", "expert_tests"), UserLogin = Name + "_user";
+    public static readonly string Login = Env("EXPERT_DB_LOGIN", "admin"), Password = Env("EXPERT_DB_PASSWORD", "Expert-2025");
+    public readonly string ConnectionString = $"Server=127.0.0.1,5432;Database={Name};User Id={Login};password={Password}";
+    public readonly int CustomerId, LaboratoryId, AddressId, GaugeTypeId, GaugeId, StateId;
+
+    private static string Env(string name, string value) => Environment.GetEnvironmentVariable(name) is { Length: > 0 } v ? v : value;
 
     public SchemaDatabase()
     {
@@ -28,20 +34,29 @@ public sealed class SchemaDatabase
         Run("runuser", $"-u postgres -- psql -X -q -c \"drop database if exists {Name} with (force)\" -c \"drop role if exists {UserLogin}\"", root);
         Run("bash", "stubs/SqlServer/setup.sh", root);
 
+        const BindingFlags @static = BindingFlags.NonPublic | BindingFlags.Static;
+        var settings = (LocalSettings)Program.GetField("LocalSettings", @static)!.GetValue(null)!;
+        (settings.Host, settings.Port, settings.Name, settings.Login, settings.Password) = ("127.0.0.1", 5432, Name, Login, Password);
+        // A manager: the administrator alone may only read through the services.
+        Program.GetField("CurrentUser", @static)!.SetValue(null, new UserModel { Login = Login, Type = UserType.Руководитель, Roles = [UserType.Руководитель], Rights = [], Laboratories = [] });
+
         using var db = new SqlConnection(ConnectionString);
-        var customerId = db.ExecuteScalar<int>("insert into customers (Name, BossBasis) values (N'ООО Ромашка', N'Устава'); select max(Id) from customers");
-        var labId = db.ExecuteScalar<int>("insert into laboratories (Name, CustomerId) values (N'Лаборатория', @customerId); select max(Id) from laboratories", new { customerId });
-        var addressId = db.ExecuteScalar<int>("insert into laboratories_address (LaboratoryId, Name, Address1) values (@labId, N'Основной', N'г. Москва'); select max(Id) from laboratories_address", new { labId });
+        CustomerId = db.ExecuteScalar<int>("insert into customers (Name, BossBasis) values (N'ООО Ромашка', N'Устава'); select max(Id) from customers");
+        LaboratoryId = db.ExecuteScalar<int>("insert into laboratories (Name, CustomerId) values (N'Лаборатория', @CustomerId); select max(Id) from laboratories", new { CustomerId });
+        AddressId = db.ExecuteScalar<int>("insert into laboratories_address (LaboratoryId, Name, Address1) values (@LaboratoryId, N'Основной', N'г. Москва'); select max(Id) from laboratories_address", new { LaboratoryId });
         GaugeTypeId = db.ExecuteScalar<int>("insert into gauge_types (Name, GaugeType, ControlType) values (N'Манометр', 0, 0); select max(Id) from gauge_types");
         db.Execute("insert into gauge_ranges (GaugeTypeId, ParameterName, RangeText, MeasureUnit, ErrorLimit, Sort) values (@GaugeTypeId, N'Давление', N'0-10', N'МПа', N'±1%', 1)", new { GaugeTypeId });
-        GaugeId = db.ExecuteScalar<int>("insert into gauges (GaugeTypeId, Tag, InvNo, LaboratoryAddressId, HasChecks) values (@GaugeTypeId, N'М1', N'001', @addressId, 1); select max(Id) from gauges", new { GaugeTypeId, addressId });
-        StateId = db.ExecuteScalar<int>("insert into gauge_states (GaugeId, Period, StateKindId, LaboratoryAddressId) select @GaugeId, @period, Id, @addressId from gauge_state_kinds where IsOperational = 1; select max(Id) from gauge_states",
-            new { GaugeId, period = new DateTime(2024, 1, 10), addressId });
+        GaugeId = db.ExecuteScalar<int>("insert into gauges (GaugeTypeId, Tag, InvNo, LaboratoryAddressId, HasChecks) values (@GaugeTypeId, N'М1', N'001', @AddressId, 1); select max(Id) from gauges", new { GaugeTypeId, AddressId });
+        StateId = db.ExecuteScalar<int>("insert into gauge_states (GaugeId, Period, StateKindId, LaboratoryAddressId) select @GaugeId, @period, Id, @AddressId from gauge_state_kinds where IsOperational = 1; select max(Id) from gauge_states",
+            new { GaugeId, period = new DateTime(2024, 1, 10), AddressId });
         db.Execute("insert into gauges_checks (GaugeId, Document, Start, Expired, Delimeter, Format, IsSuitable) values (@GaugeId, N'С-1', @start, @expired, 0, 0, 1)",
             new { GaugeId, start = new DateTime(2024, 2, 1), expired = DateTime.Today.AddDays(20) });
-        db.Execute("insert into gauge_owners (GaugeId, Period, OwnerId, OwnershipTypeId, IsTemporary) select @GaugeId, @period, @customerId, Id, 0 from ownership_types where Name = N'Собственность'",
-            new { GaugeId, period = new DateTime(2024, 1, 10), customerId });
+        db.Execute("insert into gauge_owners (GaugeId, Period, OwnerId, OwnershipTypeId, IsTemporary) select @GaugeId, @period, @CustomerId, Id, 0 from ownership_types where Name = N'Собственность'",
+            new { GaugeId, period = new DateTime(2024, 1, 10), CustomerId });
     }
+
+    /// <summary>The program's (internal) Program class.</summary>
+    public static readonly Type Program = typeof(LocalSettings).Assembly.GetType("Expert.Program")!;
 
     private static void Run(string file, string args, string dir)
     {
@@ -55,7 +70,12 @@ public sealed class SchemaDatabase
     }
 }
 
-public class SchemaTests(SchemaDatabase database) : IClassFixture<SchemaDatabase>
+/// <summary>The tests that use the database run one after another (the program's settings are global).</summary>
+[CollectionDefinition("Database")]
+public class DatabaseCollection : ICollectionFixture<SchemaDatabase>;
+
+[Collection("Database")]
+public class SchemaTests(SchemaDatabase database)
 {
     [Fact]
     public void Setup_JournalsEveryEmbeddedMigrationScript()
