@@ -1,9 +1,11 @@
 using System.ComponentModel.DataAnnotations.Schema;
-using System.Data;
 using System.Diagnostics;
 using System.Reflection;
 using Dapper;
 using Expert;
+using Expert.Controls.QueryReport.Attributes;
+using Expert.Reports.QueryReports.EquipmentForms;
+using Expert.Services;
 using ExpertModels;
 using ExpertModels.Attributes;
 using Microsoft.Data.SqlClient;
@@ -39,6 +41,13 @@ public sealed class SchemaDatabase
         (settings.Host, settings.Port, settings.Name, settings.Login, settings.Password) = ("127.0.0.1", 5432, Name, Login, Password);
         // A manager: the administrator alone may only read through the services.
         Program.GetField("CurrentUser", @static)!.SetValue(null, new UserModel { Login = Login, Type = UserType.Руководитель, Roles = [UserType.Руководитель], Rights = [], Laboratories = [] });
+        // BaseCrudService takes the row policies from the first loaded assembly named Expert*, in
+        // a test run this one: the program's policies go into its cache as it would find them.
+        var policies = Program.Assembly.GetTypes().Where(t => t.Namespace == "Expert.Policies").ToList();
+        var cache = Program.Assembly.GetType("Expert.Policies.PoliciesCache")!.GetMethod("Set")!;
+        foreach (var model in typeof(BaseModel).Assembly.GetTypes())
+            if (model.GetCustomAttribute<PolicyAttribute>()?.Name is { } policy && policies.FirstOrDefault(t => t.Name.StartsWith(policy)) is { } type)
+                cache.Invoke(null, [model, Activator.CreateInstance(type.MakeGenericType(model))]);
 
         using var db = new SqlConnection(ConnectionString);
         CustomerId = db.ExecuteScalar<int>("insert into customers (Name, BossBasis) values (N'ООО Ромашка', N'Устава'); select max(Id) from customers");
@@ -51,8 +60,9 @@ public sealed class SchemaDatabase
             new { GaugeId, period = new DateTime(2024, 1, 10), AddressId });
         db.Execute("insert into gauges_checks (GaugeId, Document, Start, Expired, Delimeter, Format, IsSuitable) values (@GaugeId, N'С-1', @start, @expired, 0, 0, 1)",
             new { GaugeId, start = new DateTime(2024, 2, 1), expired = DateTime.Today.AddDays(20) });
-        db.Execute("insert into gauge_owners (GaugeId, Period, OwnerId, OwnershipTypeId, IsTemporary) select @GaugeId, @period, @CustomerId, Id, 0 from ownership_types where Name = N'Собственность'",
-            new { GaugeId, period = new DateTime(2024, 1, 10), CustomerId });
+        var contractId = db.ExecuteScalar<int>("insert into contracts (ContractKindId, No, Dated) select Id, N'7', @dated from contract_kinds where Name = N'Договор купли-продажи'; select max(Id) from contracts", new { dated = new DateTime(2024, 2, 1) });
+        db.Execute("insert into gauge_owners (GaugeId, Period, OwnerId, OwnershipTypeId, IsTemporary, ContractId) select @GaugeId, @period, @CustomerId, Id, 0, @contractId from ownership_types where Name = N'Собственность'",
+            new { GaugeId, period = new DateTime(2024, 1, 10), CustomerId, contractId });
     }
 
     /// <summary>The program's (internal) Program class.</summary>
@@ -78,7 +88,7 @@ public class DatabaseCollection : ICollectionFixture<SchemaDatabase>;
 public class SchemaTests(SchemaDatabase database)
 {
     [Fact]
-    public void Setup_JournalsEveryEmbeddedMigrationScript()
+    public void Setup_AppliesEveryEmbeddedScript_AsTheProgramsUpgradeSeesThem()
     {
         var embedded = typeof(AppVersion).Assembly.GetManifestResourceNames()
             .Where(n => n.StartsWith("Expert.Migrations._") && n.EndsWith(".sql")).ToList();
@@ -87,6 +97,17 @@ public class SchemaTests(SchemaDatabase database)
         Assert.NotEmpty(embedded);
         Assert.Equal(embedded.Count, journal.Count);
         Assert.All(embedded, n => Assert.Contains(journal, j => n.EndsWith("._" + j.Replace('/', '.'))));
+
+        // The program's own upgrade (at an administrator's login) finds nothing to do, and applies a
+        // script missing from the journal once.
+        var migrator = new DbUpMigrator();
+        Assert.False(migrator.IsUpgradeRequired());
+        const string script = "20261213/005_user_procedures.sql";
+        db.Execute("delete from dbo.schemaversions where ScriptName = @script", new { script });
+        Assert.True(migrator.IsUpgradeRequired());
+        migrator.Upgrade();
+        Assert.False(migrator.IsUpgradeRequired());
+        Assert.Equal(1, db.ExecuteScalar<int>("select count(*) from dbo.schemaversions where ScriptName = @script", new { script }));
     }
 
     [Fact]
@@ -121,62 +142,53 @@ public class SchemaTests(SchemaDatabase database)
     [Fact]
     public void Functions_AnswerForTheGaugeOnADate()
     {
-        using var db = new SqlConnection(database.ConnectionString);
-        var before = db.QuerySingle<int?>("select StateRecordId from dbo.gauge_states_at(@d) where GaugeId = @GaugeId", new { d = new DateTime(2024, 1, 9), database.GaugeId });
-        Assert.Null(before);
-        var now = db.QuerySingle<int?>("select StateRecordId from dbo.gauge_states_at(@d) where GaugeId = @GaugeId", new { d = DateTime.Today, database.GaugeId });
-        Assert.Equal(database.StateId, now);
+        // As the equipment forms report reads its rows (MetrologyPrintReportForm.ReadAsync).
+        var query = typeof(EquipmentFormsReportModel).GetCustomAttribute<ReportSqlQueryAttribute>()!.Value;
+        EquipmentFormsReportModel Row(DateTime dated)
+        {
+            using var db = new SqlConnection(database.ConnectionString);
+            return db.Query<EquipmentFormsReportModel>(query, new EquipmentFormsReportParametersModel { Kind = EquipmentFormKind.Форма2, LaboratoryAddressId = database.AddressId, Dated = dated }).Single();
+        }
 
-        var form = db.QuerySingle<FormRow>("select e.TypeName, e.CheckDocument, e.OwnerName, e.Address1, e.CommissionedOn, r.RangesText from dbo.equipment_form_at(@d) e outer apply dbo.gauge_type_ranges_text(e.GaugeTypeId) r where e.GaugeId = @GaugeId and e.IsRetired = 0",
-            new { d = DateTime.Today, database.GaugeId });
+        var form = Row(DateTime.Today);
         Assert.Equal("Манометр", form.TypeName);
         Assert.Equal("С-1", form.CheckDocument);
         Assert.Equal("ООО Ромашка", form.OwnerName);
-        Assert.Equal("г. Москва", form.Address1);
+        Assert.Equal("Договор купли-продажи № 7 от 01.02.2024", form.ContractName);
+        Assert.Equal("г. Москва", form.LaboratoryAddress);
         Assert.Equal(new DateTime(2024, 1, 10), form.CommissionedOn);
         Assert.Equal("Давление: 0-10 МПа", form.RangesText);
-        // A check that started after the date is not in force on it.
-        Assert.Null(db.QuerySingle<string>("select CheckDocument from dbo.equipment_form_at(@d) where GaugeId = @GaugeId", new { d = new DateTime(2024, 1, 20), database.GaugeId }));
-    }
-
-    private sealed class FormRow
-    {
-        public string? TypeName { get; set; }
-        public string? CheckDocument { get; set; }
-        public string? OwnerName { get; set; }
-        public string? Address1 { get; set; }
-        public string? RangesText { get; set; }
-        public DateTime? CommissionedOn { get; set; }
+        // A check that started after the date is not in force on it; before its first state the gauge is not in service.
+        Assert.Null(Row(new DateTime(2024, 1, 20)).CheckDocument);
+        Assert.Null(Row(new DateTime(2024, 1, 9)).CommissionedOn);
     }
 
     [Fact]
-    public void UserProcedures_CreateDisableAndEnableALogin()
+    public async Task UsersCrudService_CreatesAUserWhoseLoginConnects()
     {
-        // Called as DbExts.ExecuteProcedureWithRetValAsync calls them from UsersCrudService.
-        static int Call(IDbConnection db, string name, object args)
-        {
-            var p = new DynamicParameters(args);
-            p.Add("@RetVal", dbType: DbType.Int32, direction: ParameterDirection.ReturnValue);
-            db.Execute(name, p, commandType: CommandType.StoredProcedure);
-            return p.Get<int>("@RetVal");
-        }
+        var users = new UsersCrudService();
         var login = SchemaDatabase.UserLogin;
-        var cs = $"Server=127.0.0.1,5432;Database={SchemaDatabase.Name};User Id={login};password=Secret-1";
-        using var db = new SqlConnection(database.ConnectionString);
-        Call(db, "dbo.user_add", new { login, pass = "Secret-1" });
-        var id = db.ExecuteScalar<int>("insert into users (Name, Type, ShowAlerts, Login) values (@login, 1, 1, @login); select max(Id) from users", new { login });
+        void Connect(string password)
+        {
+            using var db = new SqlConnection($"Server=127.0.0.1,5432;Database={SchemaDatabase.Name};User Id={login};password={password}");
+            db.Open();
+        }
+        var id = await users.InsertAsync(new UserModel { Name = "Иванов И.И.", Type = UserType.Эксперт, ShowAlerts = true, Login = login, Password = "Secret-1" });
 
-        using (var user = new SqlConnection(cs))
-            Assert.Equal(login, user.ExecuteScalar<string>("select Login from users where Login = suser_sname()"));
+        Connect("Secret-1");
+        // LoginForm's look-up, with the login typed in another case.
+        using (var db = new SqlConnection(database.ConnectionString))
+            Assert.Equal(id, db.QueryFirstOrDefault<UserModel>("select * from users where Login = @Login", new { Login = login.ToUpperInvariant() })?.Id);
 
-        Assert.Equal(1, Call(db, "dbo.user_disable", new { id, disable = 1 }));
-        Assert.True(db.QuerySingle<UserModel>("select * from users_vw where Id = @id", new { id }).Locked);
-        Assert.ThrowsAny<Exception>(() => new SqlConnection(cs).Open());
+        var user = (await users.GetAsync(id))!;
+        user.Password = "Secret-2";
+        Assert.True(await users.UpdateAsync(user));
+        Connect("Secret-2");
 
-        Assert.Equal(1, Call(db, "dbo.user_disable", new { id, disable = 0 }));
-        Assert.Equal(1, Call(db, "dbo.user_change_password", new { id, pass = "Secret-2" }));
-        using (var user = new SqlConnection(cs.Replace("Secret-1", "Secret-2")))
-            Assert.Equal(1, user.ExecuteScalar<int>("select count(*) from users_vw where Id = @id", new { id }));
-        Assert.Equal(0, Call(db, "dbo.user_disable", new { id = -1, disable = 1 }));
+        Assert.True(await users.LockUnlockAsync(id, true));
+        Assert.True((await users.GetAsync(id))!.Locked);
+        Assert.ThrowsAny<SqlException>(() => Connect("Secret-2"));
+        Assert.True(await users.LockUnlockAsync(id, false));
+        Connect("Secret-2");
     }
 }
