@@ -62,7 +62,7 @@ public class SqlTests(SchemaDatabase database)
             using var timer = new System.Windows.Forms.Timer { Interval = 100 };
             timer.Tick += (_, _) =>
             {
-                foreach (var form in Application.OpenForms.Cast<Form>().ToList())
+                foreach (var form in Application.OpenForms.Cast<Form>().Where(f => !f.InvokeRequired).ToList())
                 {
                     shown.Add(form.GetType().Name);
                     form.Close();
