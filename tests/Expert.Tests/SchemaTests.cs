@@ -40,7 +40,7 @@ public sealed class SchemaDatabase
         var settings = (LocalSettings)Program.GetField("LocalSettings", @static)!.GetValue(null)!;
         (settings.Host, settings.Port, settings.Name, settings.Login, settings.Password) = ("127.0.0.1", 5432, Name, Login, Password);
         // A manager: the administrator alone may only read through the services.
-        Program.GetField("CurrentUser", @static)!.SetValue(null, new UserModel { Login = Login, Type = UserType.Руководитель, Roles = [UserType.Руководитель], Rights = [], Laboratories = [] });
+        Program.GetField("CurrentUser", @static)!.SetValue(null, new UserModel { Login = Login, Type = UserType.Руководитель, ShowAlerts = true, Roles = [UserType.Руководитель], Rights = [], Laboratories = [] });
         // BaseCrudService takes the row policies from the first loaded assembly named Expert*, in
         // a test run this one: the program's policies go into its cache as it would find them.
         var policies = Program.Assembly.GetTypes().Where(t => t.Namespace == "Expert.Policies").ToList();

@@ -1,6 +1,7 @@
 using System.Reflection;
 using System.Windows.Forms;
 using Dapper;
+using Expert.Models;
 using Expert.Services;
 using Expert.Services.Interfaces;
 using Expert.Utils;
@@ -50,6 +51,28 @@ public class SqlTests(SchemaDatabase database)
         var linked = (await service.GetAsync(id))!;
         Assert.Equal(("Манометр МП", database.GaugeId, 1), (linked.Name, linked.GaugeId, linked.OptimisticLockField));
         Assert.Single(await service.GetListAsync());
+    }
+
+    [Fact]
+    public async Task PerLoginRows_AreWrittenOnceAndReadBack()
+    {
+        // An alert marked read twice (the MERGE) leaves the unread list with one row read.
+        var alerts = new AlertService();
+        var alertId = await alerts.InsertAsync(new AlertModel { Message = "Поверка", Header = "М1", SourceId = database.GaugeId, Dated = DateTime.Today });
+        var alert = (await alerts.GetAsync(alertId))!;
+        await alerts.SetReadAsync(alert);
+        await alerts.SetReadAsync(alert);
+        Assert.DoesNotContain(await alerts.GetUnReadListAsync(), a => a.Id == alertId);
+
+        // A list's period saved twice (update … if @@rowcount = 0 insert) keeps the last one.
+        var periods = new SysUserPeriodsService<CustomerModel>();
+        await periods.SetAsync(new PeriodModel { Start = new DateTime(2024, 1, 1), End = new DateTime(2024, 1, 31) });
+        await periods.SetAsync(new PeriodModel { Start = new DateTime(2024, 2, 1), End = new DateTime(2024, 2, 29) });
+        var period = await periods.GetAsync();
+        Assert.Equal((new DateTime(2024, 2, 1), new DateTime(2024, 2, 29)), (period.Start, period.End));
+
+        using var db = new SqlConnection(database.ConnectionString);
+        Assert.Equal((1, 1), db.QuerySingle<(int, int)>("select (select count(*) from users_alerts_read), (select count(*) from sys_user_periods)"));
     }
 
     [Fact]
