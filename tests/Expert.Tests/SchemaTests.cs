@@ -24,7 +24,7 @@ public sealed class SchemaDatabase
     public static readonly string Name = Env("EXPERT_DB_NAME", "expert_tests"), UserLogin = Name + "_user";
     public static readonly string Login = Env("EXPERT_DB_LOGIN", "admin"), Password = Env("EXPERT_DB_PASSWORD", "Expert-2025");
     public readonly string ConnectionString = $"Server=127.0.0.1,5432;Database={Name};User Id={Login};password={Password}";
-    public readonly int CustomerId, LaboratoryId, AddressId, GaugeTypeId, GaugeId, StateId;
+    public readonly int CustomerId, LaboratoryId, AddressId, GaugeId;
 
     private static string Env(string name, string value) => Environment.GetEnvironmentVariable(name) is { Length: > 0 } v ? v : value;
 
@@ -53,10 +53,10 @@ public sealed class SchemaDatabase
         CustomerId = db.ExecuteScalar<int>("insert into customers (Name, BossBasis) values (N'ООО Ромашка', N'Устава'); select max(Id) from customers");
         LaboratoryId = db.ExecuteScalar<int>("insert into laboratories (Name, CustomerId) values (N'Лаборатория', @CustomerId); select max(Id) from laboratories", new { CustomerId });
         AddressId = db.ExecuteScalar<int>("insert into laboratories_address (LaboratoryId, Name, Address1) values (@LaboratoryId, N'Основной', N'г. Москва'); select max(Id) from laboratories_address", new { LaboratoryId });
-        GaugeTypeId = db.ExecuteScalar<int>("insert into gauge_types (Name, GaugeType, ControlType) values (N'Манометр', 0, 0); select max(Id) from gauge_types");
-        db.Execute("insert into gauge_ranges (GaugeTypeId, ParameterName, RangeText, MeasureUnit, ErrorLimit, Sort) values (@GaugeTypeId, N'Давление', N'0-10', N'МПа', N'±1%', 1)", new { GaugeTypeId });
-        GaugeId = db.ExecuteScalar<int>("insert into gauges (GaugeTypeId, Tag, InvNo, LaboratoryAddressId, HasChecks) values (@GaugeTypeId, N'М1', N'001', @AddressId, 1); select max(Id) from gauges", new { GaugeTypeId, AddressId });
-        StateId = db.ExecuteScalar<int>("insert into gauge_states (GaugeId, Period, StateKindId, LaboratoryAddressId) select @GaugeId, @period, Id, @AddressId from gauge_state_kinds where IsOperational = 1; select max(Id) from gauge_states",
+        var gaugeTypeId = db.ExecuteScalar<int>("insert into gauge_types (Name, GaugeType, ControlType) values (N'Манометр', 0, 0); select max(Id) from gauge_types");
+        db.Execute("insert into gauge_ranges (GaugeTypeId, ParameterName, RangeText, MeasureUnit, ErrorLimit, Sort) values (@gaugeTypeId, N'Давление', N'0-10', N'МПа', N'±1%', 1)", new { gaugeTypeId });
+        GaugeId = db.ExecuteScalar<int>("insert into gauges (GaugeTypeId, Tag, InvNo, LaboratoryAddressId, HasChecks) values (@gaugeTypeId, N'М1', N'001', @AddressId, 1); select max(Id) from gauges", new { gaugeTypeId, AddressId });
+        db.Execute("insert into gauge_states (GaugeId, Period, StateKindId, LaboratoryAddressId) select @GaugeId, @period, Id, @AddressId from gauge_state_kinds where IsOperational = 1",
             new { GaugeId, period = new DateTime(2024, 1, 10), AddressId });
         db.Execute("insert into gauges_checks (GaugeId, Document, Start, Expired, Delimeter, Format, IsSuitable) values (@GaugeId, N'С-1', @start, @expired, 0, 0, 1)",
             new { GaugeId, start = new DateTime(2024, 2, 1), expired = DateTime.Today.AddDays(20) });
