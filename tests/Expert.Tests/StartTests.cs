@@ -12,13 +12,15 @@ namespace Expert.Tests;
 
 /// <summary>
 /// The start of the program (Program.Main's steps) against the database that .ci/run sets up
-/// (EXPERT_DB_NAME, default expert; the setup's administrator admin / Expert-2025).
+/// (the tests' database fixture; the setup's administrator admin / Expert-2025). The program's
+/// settings are global, so these run in the database tests' collection.
 /// </summary>
+[Collection("Database")]
 public class StartTests
 {
-    private static readonly string Db = Environment.GetEnvironmentVariable("EXPERT_DB_NAME") ?? "expert";
-    private static readonly string Admin = Environment.GetEnvironmentVariable("EXPERT_DB_LOGIN") ?? "admin";
-    private static readonly string Password = Environment.GetEnvironmentVariable("EXPERT_DB_PASSWORD") ?? "Expert-2025";
+    private static readonly string Db = SchemaDatabase.Name;
+    private static readonly string Admin = SchemaDatabase.Login;
+    private static readonly string Password = SchemaDatabase.Password;
     private static readonly Type Program = typeof(LoginForm).Assembly.GetType("Expert.Program")!;
 
     // As in the program, Program's initialiser reads the settings first.
