@@ -16,7 +16,7 @@ namespace Expert.Tests;
 /// settings are global, so these run in the database tests' collection.
 /// </summary>
 [Collection("Database")]
-public class StartTests
+public class StartTests : IDisposable
 {
     private static readonly string Db = SchemaDatabase.Name;
     private static readonly string Admin = SchemaDatabase.Login;
@@ -30,6 +30,16 @@ public class StartTests
     {
         get => (UserModel?)Program.GetField("CurrentUser", BindingFlags.Static | BindingFlags.NonPublic)!.GetValue(null);
         set => Program.GetField("CurrentUser", BindingFlags.Static | BindingFlags.NonPublic)!.SetValue(null, value);
+    }
+
+    // The user and the login that the collection's other tests run with, put back after each test.
+    private readonly UserModel? _user = CurrentUser;
+    private readonly (string, string) _login = (LocalSettings.Instance().Login, LocalSettings.Instance().Password);
+
+    public void Dispose()
+    {
+        CurrentUser = _user;
+        (LocalSettings.Instance().Login, LocalSettings.Instance().Password) = _login;
     }
 
     /// <summary>The settings a user enters in the settings dialog and the login window.</summary>
