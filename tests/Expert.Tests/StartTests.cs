@@ -12,13 +12,15 @@ namespace Expert.Tests;
 
 /// <summary>
 /// The start of the program (Program.Main's steps) against the database that .ci/run sets up
-/// (EXPERT_DB_NAME, default expert; the setup's administrator admin / Expert-2025).
+/// (the tests' database fixture; the setup's administrator admin / Expert-2025). The program's
+/// settings are global, so these run in the database tests' collection.
 /// </summary>
-public class StartTests
+[Collection("Database")]
+public class StartTests : IDisposable
 {
-    private static readonly string Db = Environment.GetEnvironmentVariable("EXPERT_DB_NAME") ?? "expert";
-    private static readonly string Admin = Environment.GetEnvironmentVariable("EXPERT_DB_LOGIN") ?? "admin";
-    private static readonly string Password = Environment.GetEnvironmentVariable("EXPERT_DB_PASSWORD") ?? "Expert-2025";
+    private static readonly string Db = SchemaDatabase.Name;
+    private static readonly string Admin = SchemaDatabase.Login;
+    private static readonly string Password = SchemaDatabase.Password;
     private static readonly Type Program = typeof(LoginForm).Assembly.GetType("Expert.Program")!;
 
     // As in the program, Program's initialiser reads the settings first.
@@ -28,6 +30,16 @@ public class StartTests
     {
         get => (UserModel?)Program.GetField("CurrentUser", BindingFlags.Static | BindingFlags.NonPublic)!.GetValue(null);
         set => Program.GetField("CurrentUser", BindingFlags.Static | BindingFlags.NonPublic)!.SetValue(null, value);
+    }
+
+    // The user and the login that the collection's other tests run with, put back after each test.
+    private readonly UserModel? _user = CurrentUser;
+    private readonly (string, string) _login = (LocalSettings.Instance().Login, LocalSettings.Instance().Password);
+
+    public void Dispose()
+    {
+        CurrentUser = _user;
+        (LocalSettings.Instance().Login, LocalSettings.Instance().Password) = _login;
     }
 
     /// <summary>The settings a user enters in the settings dialog and the login window.</summary>
