@@ -42,6 +42,16 @@ public class StartTests : IDisposable
         set => Program.GetField("CurrentUser", BindingFlags.Static | BindingFlags.NonPublic)!.SetValue(null, value);
     }
 
+    // The user and the login that the collection's other tests run with, put back after each test.
+    private readonly UserModel? _user = CurrentUser;
+    private readonly (string, string) _login = (LocalSettings.Instance().Login, LocalSettings.Instance().Password);
+
+    public void Dispose()
+    {
+        CurrentUser = _user;
+        (LocalSettings.Instance().Login, LocalSettings.Instance().Password) = _login;
+    }
+
     /// <summary>The settings a user enters in the settings dialog and the login window.</summary>
     private static void Settings(string login, string password)
     {
