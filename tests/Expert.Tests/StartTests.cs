@@ -18,16 +18,6 @@ namespace Expert.Tests;
 [Collection("Database")]
 public class StartTests : IDisposable
 {
-    // The user and the login the other database tests work with, given back after each test.
-    private readonly UserModel? _user = CurrentUser;
-    private readonly (string, string) _login = (LocalSettings.Instance().Login, LocalSettings.Instance().Password);
-
-    public void Dispose()
-    {
-        CurrentUser = _user;
-        (LocalSettings.Instance().Login, LocalSettings.Instance().Password) = _login;
-    }
-
     private static readonly string Db = SchemaDatabase.Name;
     private static readonly string Admin = SchemaDatabase.Login;
     private static readonly string Password = SchemaDatabase.Password;
