@@ -71,8 +71,17 @@ public class SqlTests(SchemaDatabase database)
         var period = await periods.GetAsync();
         Assert.Equal((new DateTime(2024, 2, 1), new DateTime(2024, 2, 29)), (period.Start, period.End));
 
+        // A list's layout saved as the list closes, twice (update … if @@rowcount = 0 insert), keeps the last one.
+        var layouts = new SysUserLayoutsService<CustomerModel>();
+        layouts.Set("<Layout>1</Layout>");
+        layouts.Set("<Layout>2</Layout>");
+        Assert.Equal("<Layout>2</Layout>", await layouts.GetAsync());
+
         using var db = new SqlConnection(database.ConnectionString);
-        Assert.Equal((1, 1), db.QuerySingle<(int, int)>("select (select count(*) from users_alerts_read), (select count(*) from sys_user_periods)"));
+        Assert.Equal((1, 1, 1), db.QuerySingle<(int, int, int)>("select (select count(*) from users_alerts_read), (select count(*) from sys_user_periods), (select count(*) from sys_user_list_views)"));
+        // Its reset drops it.
+        await layouts.SetAsync(null);
+        Assert.Null(await layouts.GetAsync());
     }
 
     [Fact]

@@ -1,0 +1,106 @@
+using System.Reflection;
+using Dapper;
+using DevExpress.Xpo.DB.Exceptions;
+using Expert.Controls.QueryReport.Attributes;
+using Expert.Reports.QueryReports.GaugeCheckSchedule;
+using Expert.Reports.QueryReports.MetrologyPrintForms;
+using Expert.Services;
+using Expert.Utils;
+using ExpertModels.Laboratory;
+using ExpertModels.Parameters;
+using ExpertModels.Vehicle;
+using Microsoft.Data.SqlClient;
+using Xunit;
+
+namespace Expert.Tests;
+
+/// <summary>The program's services and report queries on the SQL Server stand-in, as its forms call them.</summary>
+[Collection("Database")]
+public class DataAccessTests(SchemaDatabase database)
+{
+    [Fact]
+    public async Task ReferenceBook_RoundTripsThroughBaseCrudService()
+    {
+        // A reference book with no service of its own gets BaseCrudService, as its list and record forms do.
+        var positions = UiExts.GetCrudService<StaffPositionModel>();
+        var expertId = await positions.InsertAsync(new StaffPositionModel { Name = "Эксперт" });
+        var leadId = await positions.InsertAsync(new StaffPositionModel { Name = "Ведущий эксперт" });
+        Assert.True(expertId > 0 && leadId > expertId);
+
+        var lead = (await positions.GetAsync(leadId))!;
+        Assert.Equal(("Ведущий эксперт", SchemaDatabase.Login, (int?)null), (lead.Name, lead.CreatedBy, lead.OptimisticLockField));
+        // Filtered and in the order asked for.
+        Assert.Equal(["Ведущий эксперт", "Эксперт"],
+            (await positions.GetListAsync("x.Id in @ids", new { ids = new[] { expertId, leadId } }, orderBy: " x.Name ")).Select(p => p.Name));
+
+        // Saved once, the version goes up; a copy read before the save is refused.
+        var stale = (await positions.GetAsync(leadId))!;
+        lead.Name = "Главный эксперт";
+        Assert.True(await positions.UpdateAsync(lead));
+        var saved = (await positions.GetAsync(leadId))!;
+        Assert.Equal(("Главный эксперт", (int?)1), (saved.Name, saved.OptimisticLockField));
+        await Assert.ThrowsAsync<LockingException>(() => positions.UpdateAsync(stale));
+
+        Assert.True(await positions.DeleteAsync(leadId));
+        Assert.True(await positions.DeleteAsync(expertId));
+        Assert.Null(await positions.GetAsync(leadId));
+    }
+
+    [Fact]
+    public async Task StaffPlan_SignersFoundByTheirClaimAndConfigTypeLists()
+    {
+        // The signers a checklist's parameters take (ParametersValuesService): plan rows whose comma
+        // lists are empty or hold the claim type and the config type.
+        var configTypes = UiExts.GetCrudService<VehicleConfigTypeModel>();
+        var sedan = await configTypes.InsertAsync(new VehicleConfigTypeModel { Name = "Седан" });
+        var truck = await configTypes.InsertAsync(new VehicleConfigTypeModel { Name = "Грузовой" });
+        var positionId = await UiExts.GetCrudService<StaffPositionModel>().InsertAsync(new StaffPositionModel { Name = "Эксперт-техник" });
+        var staff = UiExts.GetCrudService<StaffModel>();
+        async Task<int> Staff(string name) => await staff.InsertAsync(new StaffModel { LaboratoryId = database.LaboratoryId, NameFull = name, NameShort = name });
+
+        var plans = new StaffPlanService();
+        var plan = new StaffPlanModel
+        {
+            StaffType = StaffPlanType.Эксперт, PositionId = positionId, StaffId = await Staff("Иванов"), LaboratoryAddressId = database.AddressId,
+            ClaimTypes = "1,3", ConfigTypes = $"{sedan}, {truck}", Start = new DateTime(2024, 1, 1), Sort = 2,
+        };
+        var planId = await plans.InsertAsync(plan);
+        await plans.InsertAsync(new StaffPlanModel { StaffType = StaffPlanType.Руководитель, PositionId = positionId, StaffId = await Staff("Петров"), ConfigTypes = $"{truck}", Start = new DateTime(2024, 1, 1), Sort = 1 });
+        var saved = (await plans.GetAsync(planId))!;
+        Assert.Equal(("Иванов", "Седан, Грузовой"), (saved.StaffName, saved.ConfigTypesName));
+
+        async Task<string> Signers(ClaimType claim, int configType) => string.Join(" ",
+            (await plans.GetStaffPlanNamesAsync(database.LaboratoryId, database.AddressId, new DateTime(2024, 6, 1), claim, configType)).Select(s => s.NameFull));
+        Assert.Equal("Иванов", await Signers(ClaimType.ЗаявкаЮридическогоЛица, sedan));
+        Assert.Equal("Петров", await Signers(ClaimType.ЗаявкаФизическогоЛица, truck));
+        Assert.Equal("Петров Иванов", await Signers(ClaimType.ЗаявкаЮридическогоЛицаИспытания, truck));
+
+        // A row that has expired by the date is left out.
+        saved.Expired = new DateTime(2024, 5, 31);
+        Assert.True(await plans.UpdateAsync(saved));
+        Assert.Equal("Петров", await Signers(ClaimType.ЗаявкаЮридическогоЛицаИспытания, truck));
+    }
+
+    [Fact]
+    public async Task CheckSchedule_TakesTheFirstLaterCheckAsDone()
+    {
+        // As MetrologyPrintReportForm reads the check schedule: the fixture's check expires within
+        // the period; the earliest of the valid checks after it (outer apply … top (1)) is the one done.
+        using var db = new SqlConnection(database.ConnectionString);
+        const string add = "insert into gauges_checks (GaugeId, Document, Start, Expired, Delimeter, Format, IsSuitable) values (@GaugeId, @document, @start, @expired, 0, 0, 1)";
+        db.Execute(add, new { database.GaugeId, document = "С-3", start = DateTime.Today.AddDays(5), expired = DateTime.Today.AddDays(400) });
+        db.Execute(add, new { database.GaugeId, document = "С-2", start = DateTime.Today.AddDays(3), expired = DateTime.Today.AddDays(400) });
+        try
+        {
+            var query = typeof(GaugeCheckScheduleReportModel).GetCustomAttribute<ReportSqlQueryAttribute>()!.Value;
+            var parameters = new MetrologyPrintParametersModel { Kind = MetrologyPrintKind.ГрафикПоверок, LaboratoryAddressId = database.AddressId, PeriodFrom = DateTime.Today, PeriodTo = DateTime.Today.AddDays(30) };
+            var row = Assert.Single(await db.QueryAsync<GaugeCheckScheduleReportModel>(query, parameters));
+            Assert.Equal(("Манометр", "Давление: 0-10 МПа"), (row.TypeName, row.RangesText));
+            Assert.Equal((new DateTime(2024, 2, 1), DateTime.Today.AddDays(20), DateTime.Today.AddDays(3)), (row.CheckStart, row.CheckExpired, row.CheckDone));
+        }
+        finally
+        {
+            db.Execute("delete from gauges_checks where Document in (N'С-2', N'С-3')");
+        }
+    }
+}
