@@ -86,7 +86,13 @@ namespace DevExpress.XtraEditors
 
         public event EventHandler EditValueChanged;
         public event ChangingEventHandler EditValueChanging;
-        public event CustomDisplayTextEventHandler CustomDisplayText;
+        private CustomDisplayTextEventHandler _customDisplayText;
+        /// <summary>The shown text is kept in the hosted control, so a handler added after the value is set shows it again.</summary>
+        public event CustomDisplayTextEventHandler CustomDisplayText
+        {
+            add { _customDisplayText += value; ShowValueSafe(); }
+            remove => _customDisplayText -= value;
+        }
 
         /// <summary>Changes the value; a user change may be refused by EditValueChanging. Raises EditValueChanged with a ChangingEventArgs.</summary>
         protected internal bool SetValue(object value, bool byUser)
@@ -144,9 +150,9 @@ namespace DevExpress.XtraEditors
         public virtual string GetDisplayText(object value)
         {
             var text = Properties.GetDisplayText(value);
-            if (CustomDisplayText == null) return text;
+            if (_customDisplayText == null) return text;
             var e = new CustomDisplayTextEventArgs(value, text);
-            CustomDisplayText(this, e);
+            _customDisplayText(this, e);
             return e.DisplayText;
         }
 
