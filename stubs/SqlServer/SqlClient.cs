@@ -47,8 +47,11 @@ namespace Microsoft.Data.SqlClient
     public override string ServerVersion => Pg.State == ConnectionState.Open ? Pg.ServerVersion : "";
     public override ConnectionState State => Pg.State;
     public override void ChangeDatabase(string databaseName) => Pg.ChangeDatabase(databaseName);
-    public override void Close() => Pg.Close();
-    public Task CloseAsync() => Pg.CloseAsync();
+    public override void Close() { Current?.End(); Pg.Close(); }
+    public Task CloseAsync() { Current?.End(); return Pg.CloseAsync(); }
+
+    /// <summary>The last transaction begun here; it ends at the latest when the connection closes.</summary>
+    internal SqlTransaction Current;
 
     public override void Open()
     {
@@ -63,19 +66,19 @@ namespace Microsoft.Data.SqlClient
     }
 
     protected override DbTransaction BeginDbTransaction(IsolationLevel isolationLevel)
-      => new SqlTransaction(this, Pg.BeginTransaction(isolationLevel == IsolationLevel.Unspecified ? IsolationLevel.ReadCommitted : isolationLevel));
+      => Current = new SqlTransaction(this, Pg.BeginTransaction(isolationLevel == IsolationLevel.Unspecified ? IsolationLevel.ReadCommitted : isolationLevel));
 
     public new SqlTransaction BeginTransaction() => (SqlTransaction)BeginDbTransaction(IsolationLevel.Unspecified);
 
     public Task<SqlTransaction> BeginTransactionAsync(CancellationToken cancellationToken = default)
-      => Task.FromResult(new SqlTransaction(this, Pg.BeginTransaction()));
+      => Task.FromResult(Current = new SqlTransaction(this, Pg.BeginTransaction()));
 
     public new SqlCommand CreateCommand() => new() { Connection = this };
     protected override DbCommand CreateDbCommand() => CreateCommand();
 
     protected override void Dispose(bool disposing)
     {
-      if (disposing) Pg.Dispose();
+      if (disposing) { Current?.End(); Pg.Dispose(); }
       base.Dispose(disposing);
     }
 
@@ -86,6 +89,13 @@ namespace Microsoft.Data.SqlClient
     }
   }
 
+  /// <summary>
+  /// SQL Server's read committed makes a reader wait for rows another transaction has written and
+  /// not yet committed, and the program relies on it: a record form raises RecordSaved before its
+  /// commit, and the list reads the new row on its own connection. PostgreSQL's reader does not
+  /// wait, so a transaction that has written keeps its tables here until it ends, and an awaited
+  /// read of those tables on another connection waits for that end (SqlCommand.Run).
+  /// </summary>
   public sealed class SqlTransaction : DbTransaction, IAsyncDisposable
   {
     private readonly SqlConnection _connection;
@@ -100,14 +110,45 @@ namespace Microsoft.Data.SqlClient
     public new SqlConnection Connection => Pg.Connection == null ? null : _connection;
     protected override DbConnection DbConnection => Connection;
     public override IsolationLevel IsolationLevel => Pg.IsolationLevel;
-    public override void Commit() => Pg.Commit();
-    public override void Rollback() => Pg.Rollback();
-    public Task CommitAsync(CancellationToken cancellationToken = default) => Pg.CommitAsync(cancellationToken);
-    public Task RollbackAsync(CancellationToken cancellationToken = default) => Pg.RollbackAsync(cancellationToken);
+    public override void Commit() { try { Pg.Commit(); } finally { End(); } }
+    public override void Rollback() { try { Pg.Rollback(); } finally { End(); } }
+    public async Task CommitAsync(CancellationToken cancellationToken = default) { try { await Pg.CommitAsync(cancellationToken).ConfigureAwait(false); } finally { End(); } }
+    public async Task RollbackAsync(CancellationToken cancellationToken = default) { try { await Pg.RollbackAsync(cancellationToken).ConfigureAwait(false); } finally { End(); } }
+
+    private static readonly Dictionary<SqlTransaction, HashSet<string>> Writing = [];
+    private readonly TaskCompletionSource<bool> _ended = new(TaskCreationOptions.RunContinuationsAsynchronously);
+    private static readonly Regex Written = new(@"\b(?:insert\s+(?:into\s+)?|update\s+|delete\s+(?:from\s+)?|merge\s+(?:into\s+)?)(?:\[?dbo\]?\.)?\[?(?<t>\w+)", RegexOptions.IgnoreCase);
+
+    /// <summary>Notes the tables a command of this transaction writes.</summary>
+    internal void Wrote(string sql)
+    {
+      var tables = Written.Matches(sql).Cast<Match>().Select(m => m.Groups["t"].Value.ToLowerInvariant()).ToList();
+      if (tables.Count == 0) return;
+      lock (Writing)
+      {
+        if (_ended.Task.IsCompleted) return;
+        if (!Writing.TryGetValue(this, out var set)) Writing[this] = set = [];
+        set.UnionWith(tables);
+      }
+    }
+
+    internal void End()
+    {
+      lock (Writing) Writing.Remove(this);
+      _ended.TrySetResult(true);
+    }
+
+    /// <summary>The ends of the other transactions that have written a table the text names (a view named after it included).</summary>
+    internal static Task[] Blocking(SqlTransaction own, string sql)
+    {
+      lock (Writing)
+        return Writing.Where(w => w.Key != own && w.Value.Any(t => Regex.IsMatch(sql, @"\b" + t, RegexOptions.IgnoreCase)))
+          .Select(w => (Task)w.Key._ended.Task).ToArray();
+    }
 
     protected override void Dispose(bool disposing)
     {
-      if (disposing) Pg.Dispose();
+      if (disposing) { End(); Pg.Dispose(); }
       base.Dispose(disposing);
     }
 
@@ -169,8 +210,15 @@ namespace Microsoft.Data.SqlClient
         p.Value = value ?? DBNull.Value;
     }
 
-    private async Task<T> Run<T>(Func<NpgsqlCommand, Task<T>> run)
+    private async Task<T> Run<T>(Func<NpgsqlCommand, Task<T>> run, bool awaited = false)
     {
+      var own = DbTransaction as SqlTransaction;
+      own?.Wrote(CommandText);
+      // An awaited command waits, as on SQL Server, for the other transactions that wrote its
+      // tables; not at all on a blocking call (the UI thread's own transaction could not end
+      // meanwhile), and at most 2 s, since SQL Server locks rows, not whole tables.
+      if (awaited && SqlTransaction.Blocking(own, CommandText) is { Length: > 0 } blocking)
+        await Task.WhenAny(Task.WhenAll(blocking), Task.Delay(2000)).ConfigureAwait(false);
       try
       {
         using var cmd = Build();
@@ -187,10 +235,10 @@ namespace Microsoft.Data.SqlClient
     public override object ExecuteScalar() => Run(c => Task.FromResult(c.ExecuteScalar())).GetAwaiter().GetResult();
     protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior)
       => Run<DbDataReader>(c => Task.FromResult<DbDataReader>(c.ExecuteReader(behavior))).GetAwaiter().GetResult();
-    public override Task<int> ExecuteNonQueryAsync(CancellationToken ct) => Run(c => c.ExecuteNonQueryAsync(ct));
-    public override Task<object> ExecuteScalarAsync(CancellationToken ct) => Run(c => c.ExecuteScalarAsync(ct));
+    public override Task<int> ExecuteNonQueryAsync(CancellationToken ct) => Run(c => c.ExecuteNonQueryAsync(ct), true);
+    public override Task<object> ExecuteScalarAsync(CancellationToken ct) => Run(c => c.ExecuteScalarAsync(ct), true);
     protected override async Task<DbDataReader> ExecuteDbDataReaderAsync(CommandBehavior behavior, CancellationToken ct)
-      => await Run<DbDataReader>(async c => await c.ExecuteReaderAsync(behavior, ct).ConfigureAwait(false)).ConfigureAwait(false);
+      => await Run<DbDataReader>(async c => await c.ExecuteReaderAsync(behavior, ct).ConfigureAwait(false), true).ConfigureAwait(false);
   }
 
   /// <summary>SQL Server's error, made from PostgreSQL's: Number and Message as SQL Server gives them.</summary>
