@@ -41,7 +41,8 @@ namespace Expert.Forms.Utils.Viewers
 
 				foreach (var page in DxPdf.PdfToJpeg(_filename))
 				{
-					var image = Image.FromStream(new MemoryStream(page));
+					// A 32-bit copy: Mono's libgdiplus leaves a 24-bit JPEG blank when it is drawn unscaled over its whole box.
+					var image = new Bitmap(Image.FromStream(new MemoryStream(page)));
 					_pagesPanel.Controls.Add(new PictureBox
 					{
 						Image = image,
