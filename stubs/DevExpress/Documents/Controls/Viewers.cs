@@ -30,7 +30,7 @@ namespace DevExpress.Office
             {
                 var box = new PictureBox { Image = Tools.RenderPage(pdf!, i, 1100), SizeMode = PictureBoxSizeMode.AutoSize, Location = new Point(8, top) };
                 Controls.Add(box);
-                top += box.Height + 8;
+                top += box.Image.Height + 8;
             }
             ResumeLayout();
         }
