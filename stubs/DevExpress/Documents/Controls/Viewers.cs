@@ -25,6 +25,8 @@ namespace DevExpress.Office
             {
                 page.Dispose();
             }
+            // A new document starts at its top; the boxes are placed in client coordinates, which a kept scroll would shift.
+            AutoScrollPosition = Point.Empty;
             var top = 8;
             for (var i = 1; i <= PageCount; i++)
             {
