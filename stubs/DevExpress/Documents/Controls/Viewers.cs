@@ -25,12 +25,14 @@ namespace DevExpress.Office
             {
                 page.Dispose();
             }
+            // A new document starts at its top; the boxes are placed in client coordinates, which a kept scroll would shift.
+            AutoScrollPosition = Point.Empty;
             var top = 8;
             for (var i = 1; i <= PageCount; i++)
             {
                 var box = new PictureBox { Image = Tools.RenderPage(pdf!, i, 1100), SizeMode = PictureBoxSizeMode.AutoSize, Location = new Point(8, top) };
                 Controls.Add(box);
-                top += box.Height + 8;
+                top += box.Image.Height + 8;
             }
             ResumeLayout();
         }
