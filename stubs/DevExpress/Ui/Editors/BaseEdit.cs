@@ -27,6 +27,7 @@ namespace DevExpress.XtraEditors
         /// <summary>A binding to a plain object follows its INotifyPropertyChanged, so a value set in code shows in the editor.</summary>
         private void OnBindingsChanged(object sender, CollectionChangeEventArgs e)
         {
+            if (e.Action == CollectionChangeAction.Add && e.Element is Binding added) added.Parse += NullToNullable;
             foreach (var pair in _sourceHooks.Where(p => !DataBindings.Cast<Binding>().Contains(p.Key)).ToList())
             {
                 ((INotifyPropertyChanged)pair.Key.DataSource).PropertyChanged -= pair.Value;
@@ -44,6 +45,12 @@ namespace DevExpress.XtraEditors
                 npc.PropertyChanged += h;
                 _sourceHooks[b] = h;
             }
+        }
+
+        /// <summary>An empty editor gives a Nullable source property null: Mono's Binding would hand it DBNull, which it cannot take.</summary>
+        private static void NullToNullable(object sender, ConvertEventArgs e)
+        {
+            if (e.Value is DBNull && Nullable.GetUnderlyingType(e.DesiredType) != null) e.Value = null;
         }
 
         protected virtual RepositoryItem CreateProperties() => new RepositoryItem();
