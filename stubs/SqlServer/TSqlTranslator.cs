@@ -483,9 +483,6 @@ namespace Microsoft.Data.SqlClient
       }
       if (Is(s, i, "drop") && Is(s, i + 1, "column"))
         return head + string.Join(", ", Args(s, i + 2, s.Count).Select(a => "drop column " + Expr(a)));
-      // A column's default is no named constraint in PostgreSQL: dropping it by name drops nothing
-      if (Is(s, i, "drop") && Is(s, i + 1, "constraint"))
-        return head + "drop constraint if exists " + Expr(s.GetRange(i + 2, s.Count - i - 2));
       return Expr(s);
     }
 
