@@ -1057,7 +1057,7 @@ CREATE TABLE dbo.logs (
   Source nvarchar(128) NOT NULL,
   SourceId int NOT NULL,
   Data nvarchar(max) NULL,
-  CreatedIndex datetime NULL CONSTRAINT DF_logs_CreatedIndex DEFAULT (getdate())
+  CreatedIndex date NULL CONSTRAINT DF_logs_CreatedIndex DEFAULT (CONVERT(date, getdate()))
 );
 GO
 
