@@ -1,0 +1,175 @@
+using System.ComponentModel;
+using System.ComponentModel.DataAnnotations;
+using System.Reflection;
+using System.Windows.Forms;
+using Dapper;
+using Expert.Controls;
+using Expert.Forms.Refs;
+using Expert.Reports.QueryReports.DocClaimsAddQueryReport;
+using Expert.Services;
+using Expert.Utils;
+using FgisLibV2.Models.Bi;
+using ExpertModels;
+using ExpertModels.Documents;
+using ExpertModels.Fgis;
+using ExpertModels.Laboratory;
+using ExpertModels.Parameters;
+using Microsoft.Data.SqlClient;
+using Xunit;
+
+namespace Expert.Tests;
+
+/// <summary>
+/// The program's own jobs that issue 7's added classes serve: the staff form's name buttons
+/// (NameCaseLib), record validation in Russian (ResourceManagerHack), FGIS claims
+/// (FgisDocClaimModel), Arshin links on verification documents, the claims report's chosen
+/// parameters (SelectParametersControl).
+/// </summary>
+public class GapsTests
+{
+    private const BindingFlags Instance = BindingFlags.Instance | BindingFlags.NonPublic;
+
+    private static StaffRecordForm StaffForm(StaffModel record) => new(UiExts.GetCrudService<StaffModel>(), record);
+
+    [Fact]
+    public void StaffForm_NameButtons_DeclineAndShortenARussianFullName()
+    {
+        string[] Buttons(string nameFull)
+        {
+            var record = new StaffModel { NameFull = nameFull };
+            using var form = StaffForm(record);
+            foreach (var button in new[] { "BtnNameRodEditOnButtonClick", "BtnNameShortEditOnButtonClick", "BtnNameShortRodEditOnButtonClick" })
+                typeof(StaffRecordForm).GetMethod(button, Instance)!.Invoke(form, [null, null]);
+            return [record.NameRod, record.NameShort, record.NameShortRod];
+        }
+
+        // The gender is told by the name, and the genitive follows it.
+        Assert.Equal(["Смирнова Ивана Петровича", "И.П. Смирнов", "И.П. Смирнова"], Buttons("Смирнов Иван Петрович"));
+        Assert.Equal(["Смирновой Анны Сергеевны", "А.С. Смирнова", "А.С. Смирновой"], Buttons("Смирнова Анна Сергеевна"));
+    }
+
+    [Fact]
+    public void RecordForm_Validation_SpeaksRussianAfterTheProgramsResourcesAreSet()
+    {
+        // As Program.Main does at start.
+        ResourceManagerHack.OverrideComponentModelAnnotationsResourceManager();
+        using var form = StaffForm(new StaffModel { NameFull = "" });
+        var error = Assert.IsType<ValidationException>(Assert.Throws<TargetInvocationException>(() =>
+            typeof(StaffRecordForm).GetMethod("ValidateRecord", Instance)!.Invoke(form, null)).InnerException);
+
+        var lines = error.Message.Split(["\r\n"], StringSplitOptions.None);
+        Assert.Equal("Поле \"ФИО\" обязательно для заполнения.", lines[0]);
+        Assert.Equal("Поле Лаборатория # является обязательным", lines.Last());
+        Assert.DoesNotContain(lines, l => l.StartsWith("The "));
+    }
+}
+
+[Collection("Database")]
+public class GapsDatabaseTests(SchemaDatabase database)
+{
+    [Fact]
+    public async Task FgisClaims_ComeOncePerProtocolType_WithTheRegistrysConsumerType()
+    {
+        using var db = new SqlConnection(database.ConnectionString);
+        db.Execute("insert into fgis_laboratory_settings (LaboratoryId, FgisPhone, UsePi, UsePte, PiMask, SendProtocolDelay) values (@LaboratoryId, N'+79990000000', 1, 1, N'ПИ-{{No}}', 3)",
+            new { database.LaboratoryId });
+        int Claim(ClaimType type, string? ogrn) => db.ExecuteScalar<int>(
+            "insert into doc_claims (LaboratoryId, No, Dated, ClaimType, Checked, Client, Ogrn) values (@LaboratoryId, 1, '2024-03-01', @type, 0, N'Клиент', @ogrn); select max(Id) from doc_claims",
+            new { database.LaboratoryId, type, ogrn });
+        var company = Claim(ClaimType.ЗаявкаЮридическогоЛица, "1027700132195");
+        var entrepreneur = Claim(ClaimType.ЗаявкаЮридическогоЛицаИспытания, "304500116000157");
+        var person = Claim(ClaimType.ЗаявкаФизическогоЛица, null);
+        var wrongOgrn = Claim(ClaimType.ЗаявкаЮридическогоЛица, "12345");
+
+        var claims = await new DocClaimsService().GetFgisDocClaimsAsync([company, entrepreneur, person, wrongOgrn]);
+
+        Assert.Equal(8, claims.Count);
+        var pi = claims.Single(c => c.Id == company && c.ProtocolType == FgisProtocolType.ПротоколИспытаний);
+        Assert.Equal(("ПИ-{{No}}", "+79990000000", 3), (pi.NumberMask, pi.FgisPhone, pi.SendProtocolDelay));
+        Assert.Null(claims.Single(c => c.Id == company && c.ProtocolType == FgisProtocolType.ПротоколТехническойЭкспертизы).NumberMask);
+        Assert.Equal(ConsumerBiType.ЮрЛицо, pi.GetConsumerBiType());
+        Assert.Equal(ConsumerBiType.ИП, claims.First(c => c.Id == entrepreneur).GetConsumerBiType());
+        Assert.Equal(ConsumerBiType.ФизЛицо, claims.First(c => c.Id == person).GetConsumerBiType());
+        Assert.Throws<ArgumentOutOfRangeException>(() => claims.First(c => c.Id == wrongOgrn).GetConsumerBiType());
+    }
+
+    [Fact]
+    public async Task GaugeCheck_PastedArshinLink_IsSavedAsTheRecordNumber()
+    {
+        var service = new DocGaugeChecksService();
+        var check = new DocGaugeCheckModel
+        {
+            Dated = new DateTime(2024, 3, 1), GaugeId = database.GaugeId, Document = "С-2", CheckFrom = new DateTime(2024, 3, 1), CheckTo = new DateTime(2025, 3, 1),
+            IsSuitable = true, ArshinId = " https://fgis.gost.ru/fundmetrology/cm/results/1-412 345 678 "
+        };
+        check.Id = await service.InsertAsync(check);
+        using var db = new SqlConnection(database.ConnectionString);
+        string Saved() => db.ExecuteScalar<string>("select ArshinId from doc_gauge_checks where Id = @Id", new { check.Id });
+        Assert.Equal("412345678", Saved());
+
+        // Other text is kept, trimmed.
+        check.ArshinId = " 1-412345679 ";
+        await service.UpdateAsync(check);
+        Assert.Equal("1-412345679", Saved());
+    }
+
+    [Fact]
+    public void ClaimsReport_ChosenParameters_AreSavedAndLoadedInOrder()
+    {
+        using var db = new SqlConnection(database.ConnectionString);
+        int Parameter(string name, string tag) => db.ExecuteScalar<int>(
+            "insert into parameters (Name, Start, IsActive, Tag, Source, Type, Fraction, OutputFormat, DelimeterType, ParameterView, Sort) values (@name, '2024-01-01', 1, @tag, 0, 0, 0, 0, 0, 0, 0); select max(Id) from parameters",
+            new { name, tag });
+        var (mass, vin, colour) = (Parameter("Масса", "Mass"), Parameter("VIN", "Vin"), Parameter("Цвет", "Colour"));
+
+        // The report's code, as on the program's UI thread: its awaits come back to this thread,
+        // which pumps messages meanwhile.
+        var previous = SynchronizationContext.Current;
+        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+        try
+        {
+            // As the report lays out its controls and loads its parameters before it is shown.
+            SelectParametersControl Open(DocClaimsAddQueryReportForm form)
+            {
+                typeof(DocClaimsAddQueryReportForm).GetMethod("SetControls", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(form, null);
+                Pump((Task)typeof(DocClaimsAddQueryReportForm).GetMethod("BeforeReportShownAsync", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(form, null)!);
+                return (SelectParametersControl)typeof(DocClaimsAddQueryReportForm).GetField("_parametersControl", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(form)!;
+            }
+            // Chosen in an opened report, saved as the report saves them when closed, and read in
+            // the report opened again.
+            List<(int, string, string)> Choose(Action<BindingList<SelectParameterNoModel>> choose)
+            {
+                using (var form = new DocClaimsAddQueryReportForm())
+                using (var boxes = new Boxes())
+                {
+                    var control = Open(form);
+                    choose(control.Data);
+                    Pump(control.SaveAsync());
+                    Assert.Empty(boxes.Shown);
+                }
+                using var again = new DocClaimsAddQueryReportForm();
+                return Open(again).Data.Select(p => (p.ParameterId, p.Name, p.Tag)).ToList();
+            }
+
+            Assert.Equal([(vin, "VIN", "Vin"), (mass, "Масса", "Mass"), (colour, "Цвет", "Colour")],
+                Choose(data => { foreach (var id in new[] { vin, mass, colour }) data.Add(new SelectParameterNoModel { ParameterId = id }); }));
+            // One removed and the rest reordered.
+            Assert.Equal([(colour, "Цвет", "Colour"), (mass, "Масса", "Mass")],
+                Choose(data => { data.RemoveAt(0); data.Add(data[0]); data.RemoveAt(0); }));
+        }
+        finally
+        {
+            SynchronizationContext.SetSynchronizationContext(previous);
+        }
+    }
+
+    private static void Pump(Task task)
+    {
+        while (!task.IsCompleted)
+        {
+            Application.DoEvents();
+            Thread.Sleep(10);
+        }
+        task.GetAwaiter().GetResult();
+    }
+}
