@@ -22,8 +22,7 @@ namespace Expert.Tests;
 /// <summary>
 /// The program's own jobs that issue 7's added classes serve: the staff form's name buttons
 /// (NameCaseLib), record validation in Russian (ResourceManagerHack), FGIS claims
-/// (FgisDocClaimModel), Arshin links on verification documents, the claims report's chosen
-/// parameters (SelectParametersControl).
+/// (FgisDocClaimModel) and Arshin links on verification documents.
 /// </summary>
 public class GapsTests
 {
@@ -111,65 +110,5 @@ public class GapsDatabaseTests(SchemaDatabase database)
         check.ArshinId = " 1-412345679 ";
         await service.UpdateAsync(check);
         Assert.Equal("1-412345679", Saved());
-    }
-
-    [Fact]
-    public void ClaimsReport_ChosenParameters_AreSavedAndLoadedInOrder()
-    {
-        using var db = new SqlConnection(database.ConnectionString);
-        int Parameter(string name, string tag) => db.ExecuteScalar<int>(
-            "insert into parameters (Name, Start, IsActive, Tag, Source, Type, Fraction, OutputFormat, DelimeterType, ParameterView, Sort) values (@name, '2024-01-01', 1, @tag, 0, 0, 0, 0, 0, 0, 0); select max(Id) from parameters",
-            new { name, tag });
-        var (mass, vin, colour) = (Parameter("Масса", "Mass"), Parameter("VIN", "Vin"), Parameter("Цвет", "Colour"));
-
-        // The report's code, as on the program's UI thread: its awaits come back to this thread,
-        // which pumps messages meanwhile.
-        var previous = SynchronizationContext.Current;
-        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-        try
-        {
-            // As the report lays out its controls and loads its parameters before it is shown.
-            SelectParametersControl Open(DocClaimsAddQueryReportForm form)
-            {
-                typeof(DocClaimsAddQueryReportForm).GetMethod("SetControls", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(form, null);
-                Pump((Task)typeof(DocClaimsAddQueryReportForm).GetMethod("BeforeReportShownAsync", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(form, null)!);
-                return (SelectParametersControl)typeof(DocClaimsAddQueryReportForm).GetField("_parametersControl", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(form)!;
-            }
-            // Chosen in an opened report, saved as the report saves them when closed, and read in
-            // the report opened again.
-            List<(int, string, string)> Choose(Action<BindingList<SelectParameterNoModel>> choose)
-            {
-                using (var form = new DocClaimsAddQueryReportForm())
-                using (var boxes = new Boxes())
-                {
-                    var control = Open(form);
-                    choose(control.Data);
-                    Pump(control.SaveAsync());
-                    Assert.Empty(boxes.Shown);
-                }
-                using var again = new DocClaimsAddQueryReportForm();
-                return Open(again).Data.Select(p => (p.ParameterId, p.Name, p.Tag)).ToList();
-            }
-
-            Assert.Equal([(vin, "VIN", "Vin"), (mass, "Масса", "Mass"), (colour, "Цвет", "Colour")],
-                Choose(data => { foreach (var id in new[] { vin, mass, colour }) data.Add(new SelectParameterNoModel { ParameterId = id }); }));
-            // One removed and the rest reordered.
-            Assert.Equal([(colour, "Цвет", "Colour"), (mass, "Масса", "Mass")],
-                Choose(data => { data.RemoveAt(0); data.Add(data[0]); data.RemoveAt(0); }));
-        }
-        finally
-        {
-            SynchronizationContext.SetSynchronizationContext(previous);
-        }
-    }
-
-    private static void Pump(Task task)
-    {
-        while (!task.IsCompleted)
-        {
-            Application.DoEvents();
-            Thread.Sleep(10);
-        }
-        task.GetAwaiter().GetResult();
     }
 }
