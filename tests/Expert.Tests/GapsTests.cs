@@ -23,7 +23,9 @@ namespace Expert.Tests;
 /// The program's own jobs that issue 7's added classes serve: the staff form's name buttons
 /// (NameCaseLib), record validation in Russian (ResourceManagerHack), FGIS claims
 /// (FgisDocClaimModel) and Arshin links on verification documents.
+/// Forms are made on the test thread, so these run in one collection with the other UI tests.
 /// </summary>
+[Collection("Database")]
 public class GapsTests
 {
     private const BindingFlags Instance = BindingFlags.Instance | BindingFlags.NonPublic;
