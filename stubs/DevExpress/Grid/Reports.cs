@@ -1,4 +1,4 @@
-// Stand-in for XtraReports as the program prints a grid (XtraReport, bands, XRLabel, XRPageInfo, ReportGenerator): a PrintDocument shown in a PrintPreviewDialog.
+// Stand-in for XtraReports as the program prints a grid (XtraReport, bands, XRLabel, XRPageInfo, ReportGenerator): a PrintDocument shown in a print preview that prints it.
 using System.Collections.ObjectModel;
 using System.Drawing.Printing;
 using DevExpress.Drawing;
@@ -109,7 +109,7 @@ namespace DevExpress.XtraReports.UI
         public void ShowPreviewDialog()
         {
             using var doc = new ReportDocument(this);
-            using var dlg = new PrintPreviewDialog { Document = doc, Text = DisplayName ?? "", WindowState = FormWindowState.Maximized, ShowIcon = false };
+            using var dlg = new PrintPreviewForm(doc) { Text = DisplayName ?? "", WindowState = FormWindowState.Maximized, ShowIcon = false };
             dlg.ShowDialog();
         }
 
@@ -149,8 +149,7 @@ namespace DevExpress.XtraReports.UI
             _row = 0; _page = 0; _footerDone = false;
             var bounds = PageArea();
             using var bmp = new Bitmap(1, 1);
-            using var g = Graphics.FromImage(bmp);
-            g.PageUnit = GraphicsUnit.Display;
+            using var g = PageGraphics(bmp);
             bool more;
             do { more = PrintPageCore(g, bounds); } while (more && _page < 10000);
             _counting = false;
@@ -160,16 +159,40 @@ namespace DevExpress.XtraReports.UI
         private Rectangle PageArea()
         {
             var s = DefaultPageSettings;
-            var w = s.Landscape ? s.PaperSize.Height : s.PaperSize.Width;
-            var h = s.Landscape ? s.PaperSize.Width : s.PaperSize.Height;
-            return new Rectangle(s.Margins.Left, s.Margins.Top, w - s.Margins.Left - s.Margins.Right, h - s.Margins.Top - s.Margins.Bottom);
+            var page = PageBounds();
+            return new Rectangle(s.Margins.Left, s.Margins.Top, page.Width - s.Margins.Left - s.Margins.Right, page.Height - s.Margins.Top - s.Margins.Bottom);
+        }
+
+        /// <summary>The paper, turned when landscape (Mono's PageBounds are not).</summary>
+        private Rectangle PageBounds()
+        {
+            var s = DefaultPageSettings;
+            return s.Landscape ? new Rectangle(0, 0, s.PaperSize.Height, s.PaperSize.Width) : new Rectangle(0, 0, s.PaperSize.Width, s.PaperSize.Height);
         }
 
         protected override void OnPrintPage(PrintPageEventArgs e)
         {
             base.OnPrintPage(e);
+            // libgdiplus places text on a printer's page at 100/72 of its place, so the page is drawn as a picture and the picture printed.
+            var page = PageBounds();
+            using var bmp = new Bitmap(page.Width * 2, page.Height * 2);
+            using (var g = PageGraphics(bmp, 2))
+            {
+                g.Clear(Color.White);
+                e.HasMorePages = PrintPageCore(g, PageArea());
+            }
             e.Graphics.PageUnit = GraphicsUnit.Display;
-            e.HasMorePages = PrintPageCore(e.Graphics, PageArea());
+            e.Graphics.DrawImage(bmp, page);
+        }
+
+        /// <summary>Draws on a picture in hundredths of an inch, the printer's units (pixels of 100 dpi, scaled up for a sharper picture).</summary>
+        private static Graphics PageGraphics(Bitmap bmp, float scale = 1)
+        {
+            bmp.SetResolution(100, 100);
+            var g = Graphics.FromImage(bmp);
+            g.PageUnit = GraphicsUnit.Display;
+            g.ScaleTransform(scale, scale);
+            return g;
         }
 
         /// <summary>Lays out (and draws unless counting) one page; true when more pages follow.</summary>

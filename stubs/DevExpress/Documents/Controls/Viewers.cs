@@ -1,6 +1,7 @@
-// Stand-in for DevExpress's document viewers RichEditControl and PdfViewer: the document's pages shown as images (LibreOffice to PDF, pdftoppm to bitmaps), printed through PrintPreviewDialog.
+// Stand-in for DevExpress's document viewers RichEditControl and PdfViewer: the document's pages shown as images (LibreOffice to PDF, pdftoppm to bitmaps), printed from a print preview.
 using System.Drawing.Printing;
 using DevExpress.Office;
+using DevExpress.XtraPrinting;
 using Pig = UglyToad.PdfPig;
 
 namespace DevExpress.Office
@@ -62,7 +63,7 @@ namespace DevExpress.Office
                 e.Graphics!.DrawImage(image, bounds.X, bounds.Y, image.Width * scale, image.Height * scale);
                 e.HasMorePages = page < PageCount;
             };
-            using var dialog = new PrintPreviewDialog { Document = print, Width = 900, Height = 1000 };
+            using var dialog = new PrintPreviewForm(print) { Width = 900, Height = 1000 };
             dialog.ShowDialog(FindForm());
         }
     }
