@@ -128,8 +128,8 @@ namespace DevExpress.XtraReports.UI
             _report = report;
             DocumentName = report.DisplayName ?? "";
             var paper = report.PaperKind switch { DXPaperKind.A3 => new PaperSize("A3", 1169, 1654), DXPaperKind.A5 => new PaperSize("A5", 583, 827), DXPaperKind.Letter => new PaperSize("Letter", 850, 1100), _ => new PaperSize("A4", 827, 1169) };
-            DefaultPageSettings.PaperSize = paper;
-            DefaultPageSettings.Landscape = report.Landscape;
+            // Mono's preview does not turn the paper for Landscape, so the paper itself is turned.
+            DefaultPageSettings.PaperSize = report.Landscape ? new PaperSize(paper.PaperName, paper.Height, paper.Width) : paper;
             var m = report.Margins;
             DefaultPageSettings.Margins = new Margins((int)report.ToPrint(m.Left), (int)report.ToPrint(m.Right), (int)report.ToPrint(m.Top), (int)report.ToPrint(m.Bottom));
         }
@@ -159,22 +159,16 @@ namespace DevExpress.XtraReports.UI
         private Rectangle PageArea()
         {
             var s = DefaultPageSettings;
-            var page = PageBounds();
-            return new Rectangle(s.Margins.Left, s.Margins.Top, page.Width - s.Margins.Left - s.Margins.Right, page.Height - s.Margins.Top - s.Margins.Bottom);
-        }
-
-        /// <summary>The paper, turned when landscape (Mono's PageBounds are not).</summary>
-        private Rectangle PageBounds()
-        {
-            var s = DefaultPageSettings;
-            return s.Landscape ? new Rectangle(0, 0, s.PaperSize.Height, s.PaperSize.Width) : new Rectangle(0, 0, s.PaperSize.Width, s.PaperSize.Height);
+            var w = s.Landscape ? s.PaperSize.Height : s.PaperSize.Width;
+            var h = s.Landscape ? s.PaperSize.Width : s.PaperSize.Height;
+            return new Rectangle(s.Margins.Left, s.Margins.Top, w - s.Margins.Left - s.Margins.Right, h - s.Margins.Top - s.Margins.Bottom);
         }
 
         protected override void OnPrintPage(PrintPageEventArgs e)
         {
             base.OnPrintPage(e);
             // libgdiplus places text on a printer's page at 100/72 of its place, so the page is drawn as a picture and the picture printed.
-            var page = PageBounds();
+            var page = e.PageBounds;
             using var bmp = new Bitmap(page.Width * 2, page.Height * 2);
             using (var g = PageGraphics(bmp, 2))
             {

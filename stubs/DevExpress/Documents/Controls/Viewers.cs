@@ -49,16 +49,21 @@ namespace DevExpress.Office
             }
         }
 
-        /// <summary>Print preview of the pages, each fitted to the paper.</summary>
+        /// <summary>Print preview of the pages, each fitted to the paper (turned as the first page is); a page brings its own margins.</summary>
         public void ShowPrintPreview(string title)
         {
             var page = 0;
             using var print = new PrintDocument { DocumentName = title };
+            // Mono's preview does not turn the paper for Landscape, so the paper itself is turned.
+            var paper = print.DefaultPageSettings.PaperSize;
+            using (var document = Pig.PdfDocument.Open(_pdf!))
+                if (document.GetPage(1).Width > document.GetPage(1).Height)
+                    print.DefaultPageSettings.PaperSize = new PaperSize(paper.PaperName, paper.Height, paper.Width);
             print.BeginPrint += (_, _) => page = 0;
             print.PrintPage += (_, e) =>
             {
                 using var image = Tools.RenderPage(_pdf!, ++page, 2000);
-                var bounds = e.MarginBounds;
+                var bounds = e.PageBounds;
                 var scale = Math.Min(bounds.Width / (float)image.Width, bounds.Height / (float)image.Height);
                 e.Graphics!.DrawImage(image, bounds.X, bounds.Y, image.Width * scale, image.Height * scale);
                 e.HasMorePages = page < PageCount;
