@@ -39,13 +39,14 @@ if [ -s server.pid ] && pid=$(cat server.pid) && grep -qa WebServices.dll "/proc
   kill "$pid"
   for _ in $(seq 50); do kill -0 "$pid" 2>/dev/null || break; sleep 0.2; done
 fi
+answer() { curl -s -o /dev/null -w '%{http_code}' "https://${hosts[0]}/token/is/actual/" || true; }
+if [ "$(answer)" != 000 ]; then echo "port 443 answers already, but not from the server this script started" >&2; exit 1; fi
 dotnet build "$here/WebServices.csproj" -c Release -nologo -v q >/dev/null
 setsid nohup dotnet "$here/bin/Release/net10.0/WebServices.dll" "$here/data.json" "$state" >server.log 2>&1 </dev/null &
 echo $! > server.pid
 
 for _ in $(seq 100); do
-  code=$(curl -s -o /dev/null -w '%{http_code}' "https://${hosts[0]}/token/is/actual/" || true)
-  if [ "$code" = 401 ]; then echo "web stand-in: https://${hosts[0]} and DaData on 127.0.0.1:443 (log $state/server.log)"; exit 0; fi
+  if [ "$(answer)" = 401 ]; then echo "web stand-in: https://${hosts[0]} and DaData on 127.0.0.1:443 (log $state/server.log)"; exit 0; fi
   kill -0 "$(cat server.pid)" 2>/dev/null || break
   sleep 0.3
 done
