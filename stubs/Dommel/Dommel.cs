@@ -68,7 +68,7 @@ namespace Dommel
     private static bool IsSimple(Type t)
     {
       t = Nullable.GetUnderlyingType(t) ?? t;
-      return t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal) || t == typeof(DateTime) || t == typeof(DateTimeOffset)
+      return t.IsPrimitive || t.IsEnum || t == typeof(object) || t == typeof(string) || t == typeof(decimal) || t == typeof(DateTime) || t == typeof(DateTimeOffset)
              || t == typeof(TimeSpan) || t == typeof(Guid) || t == typeof(byte[]);
     }
 

@@ -53,6 +53,9 @@ namespace Microsoft.Data.SqlClient
     /// <summary>The last transaction begun here; it ends at the latest when the connection closes.</summary>
     internal SqlTransaction Current;
 
+    /// <summary>The program sets MultipleActiveResultSets: its commands on one connection take turns here (SqlCommand.Run).</summary>
+    internal readonly SemaphoreSlim Turn = new(1, 1);
+
     public override void Open()
     {
       try { Pg.Open(); }
@@ -187,8 +190,13 @@ namespace Microsoft.Data.SqlClient
       var sql = CommandType == CommandType.StoredProcedure
         ? TSql.Call(CommandText, inputs.Select(p => p.ParameterName))
         : TSql.Translate(CommandText);
+      // A null parameter goes as a NULL literal: SQL Server takes a null anywhere, PostgreSQL cannot type
+      // a bare null parameter (`@p IS NULL`: "could not determine data type of parameter $1").
+      var nulls = inputs.Where(p => p.Value is null or DBNull).Select(p => "@" + p.ParameterName.TrimStart('@')).ToList();
+      if (nulls.Count > 0)
+        sql = Regex.Replace(sql, @"'[^']*'|""[^""]*""|@\w+", m => nulls.Contains(m.Value, StringComparer.OrdinalIgnoreCase) ? "null" : m.Value);
       var cmd = new NpgsqlCommand(sql, _connection.Pg, (DbTransaction as SqlTransaction)?.Pg) { CommandTimeout = CommandTimeout };
-      foreach (var p in inputs)
+      foreach (var p in inputs.Where(p => p.Value is not (null or DBNull)))
       {
         var c = p.Clone();
         c.ParameterName = p.ParameterName.TrimStart('@').ToLowerInvariant();
@@ -196,7 +204,7 @@ namespace Microsoft.Data.SqlClient
         {
           bool b => (short)(b ? 1 : 0),               // bit columns are smallint
           Enum e => Convert.ChangeType(e, Enum.GetUnderlyingType(e.GetType())),
-          _ => p.Value ?? DBNull.Value
+          _ => p.Value
         };
         if (p.Value is bool || p.DbType == DbType.Boolean) c.DbType = DbType.Int16;
         cmd.Parameters.Add(c);
@@ -219,8 +227,12 @@ namespace Microsoft.Data.SqlClient
       // meanwhile), and at most 2 s, since SQL Server locks rows, not whole tables.
       if (awaited && SqlTransaction.Blocking(own, CommandText) is { Length: > 0 } blocking)
         await Task.WhenAny(Task.WhenAll(blocking), Task.Delay(2000)).ConfigureAwait(false);
+      // As SQL Server with MultipleActiveResultSets, commands sent at once on one connection all run:
+      // here one after another, each when the one before (and its reader) is done.
+      await _connection.Turn.WaitAsync().ConfigureAwait(false);
       try
       {
+        while (_connection.Pg.FullState.HasFlag(ConnectionState.Fetching)) await Task.Delay(1).ConfigureAwait(false);
         using var cmd = Build();
         if (CommandType != CommandType.StoredProcedure) return await run(cmd).ConfigureAwait(false);
         var ret = await cmd.ExecuteScalarAsync().ConfigureAwait(false);
@@ -229,6 +241,7 @@ namespace Microsoft.Data.SqlClient
         return typeof(T) == typeof(int) ? (T)(object)-1 : default;
       }
       catch (Exception e) when (SqlException.From(e, _connection) is { } x) { throw x; }
+      finally { _connection.Turn.Release(); }
     }
 
     public override int ExecuteNonQuery() => Run(c => Task.FromResult(c.ExecuteNonQuery())).GetAwaiter().GetResult();

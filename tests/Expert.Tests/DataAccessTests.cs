@@ -1,11 +1,18 @@
+using System.Collections.Concurrent;
 using System.Reflection;
+using System.Windows.Forms;
 using Dapper;
 using DevExpress.Xpo.DB.Exceptions;
+using Expert.Controls;
 using Expert.Controls.QueryReport.Attributes;
+using Expert.Forms.Refs;
+using Expert.ParametersControls;
 using Expert.Reports.QueryReports.GaugeCheckSchedule;
 using Expert.Reports.QueryReports.MetrologyPrintForms;
 using Expert.Services;
 using Expert.Utils;
+using ExpertModels;
+using ExpertModels.Documents;
 using ExpertModels.Laboratory;
 using ExpertModels.Parameters;
 using ExpertModels.Vehicle;
@@ -103,4 +110,103 @@ public class DataAccessTests(SchemaDatabase database)
             db.Execute("delete from gauges_checks where Document in (N'С-2', N'С-3')");
         }
     }
+
+    private static int Parameter(SqlConnection db, string name, SourceType source, ParameterView view = ParameterView.ИзменяемыеХарактеристики) => db.ExecuteScalar<int>(
+        "insert into parameters (Name, Start, IsActive, Tag, Source, Type, Fraction, OutputFormat, DelimeterType, ParameterView, Sort) values (@name, '2024-01-01', 1, @name, @source, @type, 1, 0, 0, @view, 1); select max(Id) from parameters",
+        new { name, source, type = ParameterType.Число, view });
+
+    /// <summary>
+    /// A job of the program's controls, run as on its UI thread: its awaits come back to this thread, which runs
+    /// them until the job ends (Mono's WinForms context would send them to the first thread that made one).
+    /// </summary>
+    private static void OnUiThread(Func<Task> job)
+    {
+        var previous = SynchronizationContext.Current;
+        var posted = new BlockingCollection<Action>();
+        WindowsFormsSynchronizationContext.AutoInstall = false;
+        SynchronizationContext.SetSynchronizationContext(new UiContext(posted));
+        try
+        {
+            var task = job();
+            while (!task.IsCompleted)
+                if (posted.TryTake(out var next, 10)) next();
+            task.GetAwaiter().GetResult();
+        }
+        finally
+        {
+            SynchronizationContext.SetSynchronizationContext(previous);
+            WindowsFormsSynchronizationContext.AutoInstall = true;
+        }
+    }
+
+    private sealed class UiContext(BlockingCollection<Action> posted) : SynchronizationContext
+    {
+        public override void Post(SendOrPostCallback d, object? state) => posted.Add(() => d(state));
+        public override SynchronizationContext CreateCopy() => this;
+    }
+
+    [Fact]
+    public void ConditionsDocument_KeepsTheParameterValuesEntered() => OnUiThread(async () =>
+    {
+        // As DocConditionRecordForm saves: its parameters tab filled for the document's date, values entered, saved under the document.
+        using var db = new SqlConnection(database.ConnectionString);
+        var temperature = Parameter(db, "Температура", SourceType.ДокументИзменениеДанныхОкружения);
+        var humidity = Parameter(db, "Влажность", SourceType.ДокументИзменениеДанныхОкружения);
+        var docId = await new DocConditionsCrudService().InsertAsync(new DocConditionModel { Dated = new DateTime(2024, 3, 1), LaboratoryAddressId = database.AddressId });
+        using var control = new DocConditionsParametersControl(new BaseRecordFormParametersOptions { SourceTypes = [SourceType.ДокументИзменениеДанныхОкружения] });
+        control.SetFillParametersAction(() => new ParameterFillListControlFillPayload { Dated = new DateTime(2024, 3, 1) });
+        await control.FillAsync();
+        control.BindingList.Single(p => p.ParameterId == temperature).Value = 21.5m;
+        control.BindingList.Single(p => p.ParameterId == humidity).Value = 45m;
+        await control.SaveAsync(docId);
+
+        var saved = await UiExts.GetEntityService<DocConditionParameterModel>().GetListAsync("MasterId = @docId", new { docId });
+        Assert.Equal([21.5m, 45m], new[] { temperature, humidity }.Select(id => saved.Single(p => p.ParameterId == id).Value));
+    });
+
+    [Fact]
+    public void ChecklistParameters_FillWithNoDate() => OnUiThread(async () =>
+    {
+        // DocChecklistRecordForm's tabs fill by the parameter view alone: the date goes as a null parameter.
+        using var db = new SqlConnection(database.ConnectionString);
+        var mileage = Parameter(db, "Пробег", SourceType.ДокументЧекЛист);
+        using var control = new DocChecklistParametersControl(new BaseRecordFormParametersOptions { SourceTypes = [SourceType.ДокументЧекЛист] });
+        control.SetFillParametersAction(() => new ParameterFillListControlFillPayload { ParameterView = ParameterView.ИзменяемыеХарактеристики });
+        await control.FillAsync();
+        Assert.Contains(control.BindingList, p => p.ParameterId == mileage);
+    });
+
+    [Fact]
+    public void AttachedFiles_AreDeletedWithTheirLinks_AsTheFilesTabDoes() => OnUiThread(async () =>
+    {
+        const BindingFlags instance = BindingFlags.Instance | BindingFlags.NonPublic;
+        ((LocalSettings)SchemaDatabase.Program.GetField("LocalSettings", BindingFlags.Static | BindingFlags.NonPublic)!.GetValue(null)!).PathToFiles = Path.GetTempPath();
+        using var db = new SqlConnection(database.ConnectionString);
+        var files = new FilesCrudService();
+        var ids = new List<int>();
+        foreach (var name in new[] { "акт.txt", "фото.txt" })
+        {
+            ids.Add(await files.InsertAsync(new FileModel { Type = FileType.Прочее, Filename = name, MimeType = "text/plain", Data = [1, 2, 3] }));
+            db.Execute("insert into files_sources (Source, SourceId, FileId) values (N'staff', 1, @fileId)", new { fileId = ids.Last() });
+        }
+        using var form = new StaffRecordForm(UiExts.GetCrudService<StaffModel>(), new StaffModel { Id = 1 }, new BaseRecordFormOptions { FilesParameters = new BaseRecordFormFilesParameters { HasFiles = true } });
+        typeof(BaseRecordForm<StaffModel>).GetMethod("SetFilesTab", instance)!.Invoke(form, null);
+        var grid = (FileGridControl)typeof(BaseRecordForm<StaffModel>).GetField("FilesCtrl", instance)!.GetValue(form)!;
+        var beforeDelete = (FileGridControl.BeforeFileDelete)typeof(FileGridControl).GetField(nameof(FileGridControl.OnBeforeFileDelete), instance)!.GetValue(grid)!;
+
+        // As FileGridControl's Delete button on two selected files: for each, the record form's handler
+        // (which unlinks it, not awaited) and the service, on one transaction.
+        await using var connection = new SqlConnection(database.ConnectionString);
+        await connection.OpenAsync();
+        await using var transaction = await connection.BeginTransactionAsync();
+        foreach (var id in ids)
+        {
+            beforeDelete(id, transaction);
+            Assert.True(await files.DeleteAsync(id, transaction));
+        }
+        await transaction.CommitAsync();
+
+        Assert.Equal(0, db.ExecuteScalar<int>("select count(*) from files_sources where FileId in @ids", new { ids }));
+        Assert.DoesNotContain(ids, id => File.Exists(FilesCrudService.GetStorageFilePath(id)));
+    });
 }
