@@ -111,9 +111,9 @@ public class DataAccessTests(SchemaDatabase database)
         }
     }
 
-    private static int Parameter(SqlConnection db, string name, SourceType source, ParameterView view = ParameterView.ИзменяемыеХарактеристики) => db.ExecuteScalar<int>(
+    private static int Parameter(SqlConnection db, string name, SourceType source) => db.ExecuteScalar<int>(
         "insert into parameters (Name, Start, IsActive, Tag, Source, Type, Fraction, OutputFormat, DelimeterType, ParameterView, Sort) values (@name, '2024-01-01', 1, @name, @source, @type, 1, 0, 0, @view, 1); select max(Id) from parameters",
-        new { name, source, type = ParameterType.Число, view });
+        new { name, source, type = ParameterType.Число, view = ParameterView.ИзменяемыеХарактеристики });
 
     /// <summary>
     /// A job of the program's controls, run as on its UI thread: its awaits come back to this thread, which runs
