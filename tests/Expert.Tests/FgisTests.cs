@@ -15,7 +15,7 @@ public class FgisTests
     public async Task ConsumerTypes_ComeFromTheShippedDataFile()
     {
         // As FgisBiApi.MakeConsumerTypeAsync asks: NsiApiCached over NsiApi, reading
-        // FgisLocalData/CustomerTypes.json from the working folder.
+        // FgisLocalData/CustomerTypes.json beside FgisLibV2.dll.
         var api = new FgisApiCached(new FgisApi("fgis.fsa.gov.ru", null), 60d, 50000L);
         foreach (var pair in FgisConstants.ConsumerTypesDic)
         {

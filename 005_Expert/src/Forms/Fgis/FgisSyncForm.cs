@@ -185,25 +185,44 @@ public class FgisSyncForm : XtraForm
         }
         Log($"НСИ методы испытаний - {methods.Count}");
 
-        var conditions = await ReadAllAsync<TestConditionIndexRequestModel, FgisLibV2.Models.Nsi.TestConditionIndexModel>(nsi.TestConditionIndexesAsync);
+        var conditions = await ReadConditionsAsync(nsi);
         await UpsertAsync(UiExts.GetCrudService<FgisTestConditionModel>(), conditions, x => x.Id, x => x.Name,
             update: (x, c) => x.Path = c.Path);
         Log($"НСИ условия испытаний - {conditions.Count}");
     }
 
     /// <summary>
-    /// Reads every page of an NSI list.
+    /// Reads the test-condition tree level by level (the registry serves the children of parentId);
+    /// Path is the chain of names from the root.
+    /// </summary>
+    private static async Task<List<FgisLibV2.Models.Nsi.TestConditionIndexModel>> ReadConditionsAsync(FgisLibV2.Apis.NsiApi nsi,
+        FgisLibV2.Models.Nsi.TestConditionIndexModel parent = null)
+    {
+        var result = new List<FgisLibV2.Models.Nsi.TestConditionIndexModel>();
+        foreach (var item in await ReadAllAsync<TestConditionIndexRequestModel, FgisLibV2.Models.Nsi.TestConditionIndexModel>(
+                     r => { r.ParentId = parent?.Id; return nsi.TestConditionIndexesAsync(r); }))
+        {
+            item.Path = parent == null ? item.Name : $"{parent.Path} / {item.Name}";
+            result.Add(item);
+            if (item.Leaf != true)
+                result.AddRange(await ReadConditionsAsync(nsi, item));
+        }
+        return result;
+    }
+
+    /// <summary>
+    /// Reads every page of an NSI list, until the server's total (or an empty page).
     /// </summary>
     private static async Task<List<T>> ReadAllAsync<TRequest, T>(Func<TRequest, Task<FgisLibV2.Models.ResponseModel<T>>> read)
         where TRequest : NsiRequestModel, new()
     {
         var result = new List<T>();
-        for (var offset = 0; ; offset += PageSize)
+        for (var offset = 0; ; offset = result.Count)
         {
             var page = await read(new TRequest { Offset = offset, Limit = PageSize });
             var items = page?.Items ?? [];
             result.AddRange(items);
-            if (items.Count < PageSize || (page?.Total is { } total && result.Count >= total))
+            if (items.Count == 0 || (page.Total is { } total ? result.Count >= total : items.Count < PageSize))
                 return result;
         }
     }
