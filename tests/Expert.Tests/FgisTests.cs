@@ -26,7 +26,7 @@ public class FgisTests
     public async Task ConsumerTypes_ComeFromTheShippedDataFile()
     {
         // As FgisBiApi.MakeConsumerTypeAsync asks: NsiApiCached over NsiApi, reading
-        // FgisLocalData/CustomerTypes.json beside FgisLibV2.dll.
+        // FgisLocalData/CustomerTypes.json beside the program (here the tests).
         var api = new FgisApiCached(new FgisApi("fgis.fsa.gov.ru", null), 60d, 50000L);
         foreach (var pair in FgisConstants.ConsumerTypesDic)
         {
@@ -158,7 +158,10 @@ public class WebServicesTests(SchemaDatabase database)
         using (var boxes = new Boxes())
         {
             using var form = new FgisSyncForm();
-            Api.GetApiCached(WebStandIn.RegNumber).Api.Token = WebStandIn.Token;
+            var api = Api.GetApiCached(WebStandIn.RegNumber).Api;
+            api.Token = WebStandIn.Token;
+            // (A token that the stand-in refuses would open TokenForm.)
+            Assert.True(Ui(api.Actual.GetAsync), "the web stand-in is not reachable or refuses the token");
             Ui(async () => { await (Task)typeof(FgisSyncForm).GetMethod("SyncAsync", Instance)!.Invoke(form, null)!; return 0; });
             Assert.Empty(boxes.Shown);
         }
@@ -204,9 +207,13 @@ public class WebServicesTests(SchemaDatabase database)
     private static ProcessItemModel Draft(FgisDocClaimModel claim, ToDoActionEnum action)
     {
         using var form = new FgisDraftProtocolsListForm();
-        var step = typeof(FgisDraftProtocolsListForm).GetMethods(Instance).Single(m => m.Name.StartsWith("<SendBtnOnItemClick>g__ToDoAction"));
+        // A local function of the button's handler, kept in its closure beside the form.
+        var step = typeof(FgisDraftProtocolsListForm).GetNestedTypes(BindingFlags.NonPublic).SelectMany(t => t.GetMethods(Instance))
+            .Single(m => m.Name.StartsWith("<SendBtnOnItemClick>g__ToDoAction"));
+        var closure = Activator.CreateInstance(step.DeclaringType!)!;
+        step.DeclaringType!.GetField("<>4__this")!.SetValue(closure, form);
         var result = new ProcessItemModel();
-        Ui(async () => { await (Task)step.Invoke(form, [new KeyValuePair<FgisDocClaimModel, ToDoActionEnum>(claim, action), new ProcessFormParametersModel(), result])!; return 0; });
+        Ui(async () => { await (Task)step.Invoke(closure, [new KeyValuePair<FgisDocClaimModel, ToDoActionEnum>(claim, action), new ProcessFormParametersModel(), result])!; return 0; });
         return result;
     }
 

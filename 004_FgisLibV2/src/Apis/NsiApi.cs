@@ -185,8 +185,8 @@ namespace FgisLibV2.Apis
 
         public async Task<List<ConsumerTypeModel>> GetConsumerTypes()
         {
-            // The file ships beside this assembly, whatever the working folder is.
-            var path = Path.Combine(Path.GetDirectoryName(typeof(NsiApi).Assembly.Location), "FgisLocalData", "CustomerTypes.json");
+            // The file ships beside the program, whatever the working folder is.
+            var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "FgisLocalData", "CustomerTypes.json");
             // A missing file yields an empty list, so lookups by consumer type then fail with the
             // not-found error.
             if (!File.Exists(path)) return [];

@@ -114,11 +114,14 @@ namespace FgisLibV2.Utils
         }
 
         /// <summary>
-        /// Empty or whitespace strings go to the base converter; anything else is parsed with the
-        /// current culture, so the fixed format applies only when writing.
+        /// An ISO date (the format written here) comes already read by the reader; empty or
+        /// whitespace strings go to the base converter; any other string is parsed with the
+        /// current culture.
         /// </summary>
         public override object ReadJson(JsonReader reader, Type objectType, object? existingValue, JsonSerializer serializer)
         {
+            if (reader.Value is DateTime date)
+                return date;
             string? value = (string?)reader.Value;
 
             if (string.IsNullOrWhiteSpace(value))
