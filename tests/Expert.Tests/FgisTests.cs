@@ -5,7 +5,6 @@ using FgisLibV2.Models.Protocol;
 using FgisLibV2.Models.Request;
 using FgisLibV2.Utils;
 using System.Reflection;
-using System.Windows.Forms;
 using Dapper;
 using Expert.Forms.Fgis;
 using Expert.Models;
@@ -101,25 +100,16 @@ public class WebServicesTests(SchemaDatabase database)
     private static int Add(SqlConnection db, string table, string columns, string values, object? args = null) =>
         db.ExecuteScalar<int>($"insert into {table} ({columns}) values ({values}); select max(Id) from {table}", args);
 
-    /// <summary>An async handler of a form, run as on the program's UI thread (its awaits come back here).</summary>
-    private static T Ui<T>(Func<Task<T>> handler)
+    /// <summary>
+    /// A form made on a test thread. Making a control installs WinForms' context, whose posts go to the
+    /// thread of the first form made in the run: its handlers' awaits come back through the test's instead.
+    /// </summary>
+    private static T Made<T>(Func<T> make)
     {
-        var previous = SynchronizationContext.Current;
-        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-        try
-        {
-            var task = handler();
-            while (!task.IsCompleted)
-            {
-                Application.DoEvents();
-                Thread.Sleep(10);
-            }
-            return task.GetAwaiter().GetResult();
-        }
-        finally
-        {
-            SynchronizationContext.SetSynchronizationContext(previous);
-        }
+        var context = SynchronizationContext.Current;
+        var form = make();
+        SynchronizationContext.SetSynchronizationContext(context);
+        return form;
     }
 
     /// <summary>
@@ -127,8 +117,9 @@ public class WebServicesTests(SchemaDatabase database)
     /// with one expert signer; Синхронизация with a stored token (as after a TokenForm); then the
     /// user's mappings of address, equipment, employee, function, norm documents and one measure.
     /// </summary>
-    private (int Lab, int Header, int Brand, int Model, int Frame, int Checklist) Lab()
+    private async Task<(int Lab, int Header, int Brand, int Model, int Frame, int Checklist)> Lab()
     {
+        _ = Api; // the program's client is this one, holding the token (a MainForm may have made another)
         if (_lab is { } lab)
             return lab;
         using var db = new SqlConnection(database.ConnectionString);
@@ -157,12 +148,12 @@ public class WebServicesTests(SchemaDatabase database)
 
         using (var boxes = new Boxes())
         {
-            using var form = new FgisSyncForm();
+            using var form = Made(() => new FgisSyncForm());
             var api = Api.GetApiCached(WebStandIn.RegNumber).Api;
             api.Token = WebStandIn.Token;
             // (A token that the stand-in refuses would open TokenForm.)
-            Assert.True(Ui(api.Actual.GetAsync), "the web stand-in is not reachable or refuses the token");
-            Ui(async () => { await (Task)typeof(FgisSyncForm).GetMethod("SyncAsync", Instance)!.Invoke(form, null)!; return 0; });
+            Assert.True(await api.Actual.GetAsync(), "the web stand-in is not reachable or refuses the token");
+            await (Task)typeof(FgisSyncForm).GetMethod("SyncAsync", Instance)!.Invoke(form, null)!;
             Assert.Empty(boxes.Shown);
         }
 
@@ -180,40 +171,40 @@ public class WebServicesTests(SchemaDatabase database)
     }
 
     /// <summary>The program's registry client, as MainForm makes it; the token asked for is the stand-in's (as pasted in TokenForm).</summary>
+    private static readonly FgisBiApi BiApi = new("fgis.fsa.gov.ru", a => { a.Token = WebStandIn.Token; return Task.CompletedTask; });
+
     private static FgisBiApi Api
     {
         get
         {
-            var program = SchemaDatabase.Program.GetField("FgisBiApi", BindingFlags.Static | BindingFlags.NonPublic)!;
-            if (program.GetValue(null) == null)
-                program.SetValue(null, new FgisBiApi("fgis.fsa.gov.ru", a => { a.Token = WebStandIn.Token; return Task.CompletedTask; }));
-            return (FgisBiApi)program.GetValue(null)!;
+            SchemaDatabase.Program.GetField("FgisBiApi", BindingFlags.Static | BindingFlags.NonPublic)!.SetValue(null, BiApi);
+            return BiApi;
         }
     }
 
     /// <summary>A committed claim of a company on the laboratory's checklist, with its scan "ПИ 0000n.pdf".</summary>
-    private FgisDocClaimModel Claim(int no)
+    private async Task<FgisDocClaimModel> Claim(int no)
     {
-        var lab = Lab();
+        var lab = await Lab();
         File.WriteAllText(Path.Combine(Scans, $"ПИ {no:00000}.pdf"), "%PDF-1.4\n1 0 obj<</Type/Catalog>>endobj\ntrailer<</Root 1 0 R>>\n%%EOF\n");
         using var db = new SqlConnection(database.ConnectionString);
         var claim = Add(db, "doc_claims", "HeaderId, LaboratoryId, No, Dated, ClaimType, Checked, Client, Ogrn, BrandId, ModelId, FrameId, Vin, ReleaseYear, CheckListId",
             "@Header, @Lab, @no, @today, @type, 1, N'ООО Ромашка', @Ogrn, @Brand, @Model, @Frame, N'XTC65200000000001', 2024, @Checklist",
             new { lab.Header, lab.Lab, no, today = DateTime.Today, type = ClaimType.ЗаявкаЮридическогоЛица, WebStandIn.Ogrn, lab.Brand, lab.Model, lab.Frame, lab.Checklist });
-        return Ui(() => new DocClaimsService().GetFgisDocClaimsAsync([claim])).Single();
+        return (await new DocClaimsService().GetFgisDocClaimsAsync([claim])).Single();
     }
 
     /// <summary>Черновик / Черновик и отправка: the list form's step for one claim, as its process form runs it.</summary>
-    private static ProcessItemModel Draft(FgisDocClaimModel claim, ToDoActionEnum action)
+    private static async Task<ProcessItemModel> Draft(FgisDocClaimModel claim, ToDoActionEnum action)
     {
-        using var form = new FgisDraftProtocolsListForm();
+        using var form = Made(() => new FgisDraftProtocolsListForm());
         // A local function of the button's handler, kept in its closure beside the form.
         var step = typeof(FgisDraftProtocolsListForm).GetNestedTypes(BindingFlags.NonPublic).SelectMany(t => t.GetMethods(Instance))
             .Single(m => m.Name.StartsWith("<SendBtnOnItemClick>g__ToDoAction"));
         var closure = Activator.CreateInstance(step.DeclaringType!)!;
         step.DeclaringType!.GetField("<>4__this")!.SetValue(closure, form);
         var result = new ProcessItemModel();
-        Ui(async () => { await (Task)step.Invoke(closure, [new KeyValuePair<FgisDocClaimModel, ToDoActionEnum>(claim, action), new ProcessFormParametersModel(), result])!; return 0; });
+        await (Task)step.Invoke(closure, [new KeyValuePair<FgisDocClaimModel, ToDoActionEnum>(claim, action), new ProcessFormParametersModel(), result])!;
         return result;
     }
 
@@ -224,9 +215,9 @@ public class WebServicesTests(SchemaDatabase database)
     }
 
     [Fact]
-    public void Sync_FillsTheLaboratorysRegistryTables()
+    public async Task Sync_FillsTheLaboratorysRegistryTables()
     {
-        var lab = Lab().Lab;
+        var lab = (await Lab()).Lab;
         using var db = new SqlConnection(database.ConnectionString);
         int Count(string table) => db.ExecuteScalar<int>($"select count(*) from {table} where LaboratoryId = @lab", new { lab });
         Assert.Equal((2, 3), (Count("fgis_address"), Count("fgis_equipments")));
@@ -240,10 +231,10 @@ public class WebServicesTests(SchemaDatabase database)
     }
 
     [Fact]
-    public void DraftAndSend_FromAClaim_StoresTheRegistrysProtocolAndSendDate()
+    public async Task DraftAndSend_FromAClaim_StoresTheRegistrysProtocolAndSendDate()
     {
-        var claim = Claim(1);
-        var result = Draft(claim, ToDoActionEnum.ВыгрузитьИОтправитьВоФгис);
+        var claim = await Claim(1);
+        var result = await Draft(claim, ToDoActionEnum.ВыгрузитьИОтправитьВоФгис);
         Assert.True(result.Result == ProcessItemResult.Успешно, result.ErrorMessage);
         var protocol = Protocol(claim.Id);
         Assert.True(protocol.FgisId > 0);
@@ -251,29 +242,29 @@ public class WebServicesTests(SchemaDatabase database)
     }
 
     [Fact]
-    public void SendExisting_FromTheProtocolsList_SetsTheSendDate()
+    public async Task SendExisting_FromTheProtocolsList_SetsTheSendDate()
     {
-        var claim = Claim(2);
-        Assert.True(Draft(claim, ToDoActionEnum.ВыгрузитьВоФгис).Result == ProcessItemResult.Успешно);
+        var claim = await Claim(2);
+        Assert.True((await Draft(claim, ToDoActionEnum.ВыгрузитьВоФгис)).Result == ProcessItemResult.Успешно);
         var protocol = Protocol(claim.Id);
         Assert.Null(protocol.SendDate);
 
-        using var form = new FgisProtocolListForm();
+        using var form = Made(() => new FgisProtocolListForm());
         var result = new ProcessItemModel();
-        Ui(async () => { await (Task)typeof(FgisProtocolListForm).GetMethod("ToDoAction", Instance)!.Invoke(form,
-            [new KeyValuePair<FgisProtocolModel, ToDoActionEnum>(protocol, ToDoActionEnum.ОтправитьВоФгис), new ProcessFormParametersModel(), result])!; return 0; });
+        await (Task)typeof(FgisProtocolListForm).GetMethod("ToDoAction", Instance)!.Invoke(form,
+            [new KeyValuePair<FgisProtocolModel, ToDoActionEnum>(protocol, ToDoActionEnum.ОтправитьВоФгис), new ProcessFormParametersModel(), result])!;
         Assert.True(result.Result == ProcessItemResult.Успешно, result.ErrorMessage);
         Assert.NotNull(Protocol(claim.Id).SendDate);
     }
 
     [Fact]
-    public void DaData_FillsTheCustomerAndItsBank()
+    public async Task DaData_FillsTheCustomerAndItsBank()
     {
         using (var db = new SqlConnection(database.ConnectionString))
             db.Execute("update sys_options set DadataKey = @DadataKey where Id = 1", new { WebStandIn.DadataKey });
-        var party = Ui(() => DaDataService.GetCustomersAsync(WebStandIn.PartyInn)).Single();
+        var party = (await DaDataService.GetCustomersAsync(WebStandIn.PartyInn)).Single();
         Assert.Equal((WebStandIn.PartyInn, WebStandIn.PartyName), (party.Inn, party.Name));
-        var bank = Ui(() => DaDataService.GetBanksAsync(WebStandIn.Bic)).Single();
+        var bank = (await DaDataService.GetBanksAsync(WebStandIn.Bic)).Single();
         Assert.Equal((WebStandIn.Bic, WebStandIn.BankName), (bank.Bik, bank.Name));
     }
 }
