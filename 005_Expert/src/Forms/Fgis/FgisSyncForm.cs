@@ -211,7 +211,8 @@ public class FgisSyncForm : XtraForm
     }
 
     /// <summary>
-    /// Reads every page of an NSI list, until the server's total (or an empty page).
+    /// Reads every page of an NSI list, as far as the server's total (an empty page, or without a
+    /// total a short one, ends it too).
     /// </summary>
     private static async Task<List<T>> ReadAllAsync<TRequest, T>(Func<TRequest, Task<FgisLibV2.Models.ResponseModel<T>>> read)
         where TRequest : NsiRequestModel, new()
