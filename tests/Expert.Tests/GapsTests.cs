@@ -4,7 +4,9 @@ using System.Reflection;
 using System.Windows.Forms;
 using Dapper;
 using Expert.Controls;
+using Expert.Forms.Documents;
 using Expert.Forms.Refs;
+using Expert.Forms.Users;
 using Expert.Reports.QueryReports.DocClaimsAddQueryReport;
 using Expert.Services;
 using Expert.Utils;
@@ -112,5 +114,68 @@ public class GapsDatabaseTests(SchemaDatabase database)
         check.ArshinId = " 1-412345679 ";
         await service.UpdateAsync(check);
         Assert.Equal("1-412345679", Saved());
+    }
+
+    /// <summary>A form's code run as on the program's UI thread: its awaits come back to this thread, which pumps messages until the job ends.</summary>
+    private static void OnUiThread(Func<Task> job)
+    {
+        var previous = SynchronizationContext.Current;
+        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+        try
+        {
+            var task = job();
+            while (!task.IsCompleted) { Application.DoEvents(); Thread.Sleep(10); }
+            task.GetAwaiter().GetResult();
+        }
+        finally { SynchronizationContext.SetSynchronizationContext(previous); }
+    }
+
+    /// <summary>Shows a record form for a new record and waits until it has loaded (its title is set last).</summary>
+    private static void ShowNew(Form form) => OnUiThread(async () =>
+    {
+        form.Show();
+        while (!form.Text.EndsWith("новая запись")) await Task.Delay(10);
+    });
+
+    [Fact]
+    public void ClaimForm_YearTypedInItsGeneratedEditor_IsSaved()
+    {
+        var claim = new DocClaimModel { LaboratoryId = database.LaboratoryId, No = 1, Dated = new DateTime(2024, 3, 1), Client = "Клиент" };
+        using var boxes = new Boxes();
+        using var form = new DocClaimRecordForm(claim);
+        ShowNew(form);
+        form.Controls.Find("ReleaseYearEdit", true).Single().Controls.OfType<NumericUpDown>().Single().Value = 2015;
+        var id = 0;
+        OnUiThread(async () => id = await new DocClaimsService().InsertAsync(claim));
+
+        using var db = new SqlConnection(database.ConnectionString);
+        Assert.Equal(2015, db.ExecuteScalar<int?>("select ReleaseYear from doc_claims where Id = @id", new { id }));
+        Assert.Empty(boxes.Shown);
+    }
+
+    [Fact]
+    public void UsersForm_TypedPassword_CreatesTheUser()
+    {
+        var user = new UserModel { Name = "Сидоров С.С.", Type = UserType.Эксперт, ShowAlerts = true, Login = SchemaDatabase.Name + "_form" };
+        using var boxes = new Boxes();
+        using var form = new UsersRecordForm(user);
+        ShowNew(form);
+        form.Controls.Find("PasswordEdit", true).Single().Controls.OfType<TextBox>().Single().Text = "Secret-1";
+        Task Step(string name, params object?[] args) => (Task)typeof(UsersRecordForm).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(form, args)!;
+
+        // As the form's save button: validated, saved and read back (the password comes back empty) in one transaction,
+        // here rolled back, as the login is a server role that a next run makes again.
+        OnUiThread(async () =>
+        {
+            await using var connection = new SqlConnection(database.ConnectionString);
+            await connection.OpenAsync();
+            var transaction = await connection.BeginTransactionAsync();
+            typeof(UsersRecordForm).GetMethod("ValidateRecord", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(form, null);
+            await Step("SaveRecordAsync", transaction);
+            await Step("ReadRecordAsync", transaction);
+            Assert.True(user.Id > 0);
+            await transaction.RollbackAsync();
+        });
+        Assert.Empty(boxes.Shown);
     }
 }

@@ -416,6 +416,7 @@ namespace DevExpress.XtraGrid.Views.Grid
             if (item != null) text = item.GetDisplayText(value);
             else if (value == null || value is DBNull) text = "";
             else if (value is bool b) text = b ? "Да" : "Нет";
+            else if (value is Enum) text = XtraEditors.Controls.EnumText.Of(value);
             else if (!string.IsNullOrEmpty(column.FormatString) && value is IFormattable f) text = f.ToString(column.FormatString, CultureInfo.CurrentCulture);
             else if (value is DateTime d) text = d.TimeOfDay == TimeSpan.Zero ? d.ToString("d") : d.ToString("g");
             else if (value is byte[] or Image) text = "";

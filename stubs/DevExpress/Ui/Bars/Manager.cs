@@ -104,7 +104,8 @@ namespace DevExpress.XtraBars
 
         internal void FitSize()
         {
-            var strips = Controls.OfType<ToolStrip>().Where(s => s.Visible || !IsHandleCreated).ToList();
+            // Every strip here is a shown bar (Arrange removes the others); a strip's Visible is false while its form is hidden, so it is not asked.
+            var strips = Controls.OfType<ToolStrip>().ToList();
             if (Dock is DockStyle.Top or DockStyle.Bottom) Height = strips.Sum(s => s.Height);
             else if (Dock is DockStyle.Left or DockStyle.Right) Width = strips.Sum(s => s.Width);
         }

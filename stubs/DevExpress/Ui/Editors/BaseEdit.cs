@@ -27,7 +27,7 @@ namespace DevExpress.XtraEditors
         /// <summary>A binding to a plain object follows its INotifyPropertyChanged, so a value set in code shows in the editor.</summary>
         private void OnBindingsChanged(object sender, CollectionChangeEventArgs e)
         {
-            if (e.Action == CollectionChangeAction.Add && e.Element is Binding added) added.Parse += NullToNullable;
+            if (e.Action == CollectionChangeAction.Add && e.Element is Binding added) added.Parse += ToPropertyType;
             foreach (var pair in _sourceHooks.Where(p => !DataBindings.Cast<Binding>().Contains(p.Key)).ToList())
             {
                 ((INotifyPropertyChanged)pair.Key.DataSource).PropertyChanged -= pair.Value;
@@ -47,10 +47,14 @@ namespace DevExpress.XtraEditors
             }
         }
 
-        /// <summary>An empty editor gives a Nullable source property null: Mono's Binding would hand it DBNull, which it cannot take.</summary>
-        private static void NullToNullable(object sender, ConvertEventArgs e)
+        /// <summary>The source property gets the value in its own type: an empty editor gives a reference or Nullable property null
+        /// (Mono's Binding would hand it DBNull, which it cannot take), and a number (a SpinEdit's decimal) becomes the property's
+        /// number type (Mono's Binding cannot put a decimal into an int?).</summary>
+        private static void ToPropertyType(object sender, ConvertEventArgs e)
         {
-            if (e.Value is DBNull && Nullable.GetUnderlyingType(e.DesiredType) != null) e.Value = null;
+            var type = Nullable.GetUnderlyingType(e.DesiredType) ?? e.DesiredType;
+            if (e.Value is DBNull && (!e.DesiredType.IsValueType || type != e.DesiredType)) e.Value = null;
+            else if (e.Value is decimal d && type != typeof(decimal) && type.IsPrimitive) e.Value = Convert.ChangeType(d, type);
         }
 
         protected virtual RepositoryItem CreateProperties() => new RepositoryItem();

@@ -55,7 +55,7 @@ namespace DevExpress.XtraEditors
             var cal = new MonthCalendar { MaxSelectionCount = 1, Location = new Point(4, 4) };
             if (EditValue is DateTime d && d >= cal.MinDate && d <= cal.MaxDate) cal.SetDate(d);
             var time = new DateTimePicker { Format = DateTimePickerFormat.Time, ShowUpDown = true, Width = 100, Visible = Properties.VistaEditTime == DefaultBoolean.True };
-            if (EditValue is DateTime t) time.Value = t;
+            if (EditValue is DateTime t && t >= time.MinDate && t <= time.MaxDate) time.Value = t;
             var ok = new Button { Text = "OK", Width = 60 };
             var clear = new Button { Text = "Очистить", Width = 80, Visible = Properties.AllowNullInput != DefaultBoolean.False };
             var bottom = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 30, FlowDirection = FlowDirection.RightToLeft };

@@ -181,8 +181,8 @@ namespace DevExpress.XtraDataLayout
                 if (format != null) text.Properties.FormatString = format;
                 edit = text;
             }
-            if (!prop.CanWrite || prop.GetSetMethod() == null || prop.GetCustomAttribute<ReadOnlyAttribute>()?.IsReadOnly == true
-                || prop.GetCustomAttribute<EditableAttribute>()?.AllowEdit == false)
+            // [Editable(false)] keeps a property out of the database writes (UserModel.Password), not out of the form.
+            if (!prop.CanWrite || prop.GetSetMethod() == null || prop.GetCustomAttribute<ReadOnlyAttribute>()?.IsReadOnly == true)
                 edit.ReadOnly = true;
             return edit;
         }
