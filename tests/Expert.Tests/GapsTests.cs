@@ -116,25 +116,39 @@ public class GapsDatabaseTests(SchemaDatabase database)
         Assert.Equal("1-412345679", Saved());
     }
 
-    /// <summary>A form's code run as on the program's UI thread: its awaits come back to this thread, which pumps messages until the job ends.</summary>
-    private static void OnUiThread(Func<Task> job)
+    /// <summary>A form's code run as on the program's UI thread: its awaits come back to this thread, which pumps messages until
+    /// the job ends (Mono's WindowsFormsSynchronizationContext, which every new control installs, sends them to the thread that made the first one).</summary>
+    private sealed class UiThread : SynchronizationContext
     {
-        var previous = SynchronizationContext.Current;
-        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
-        try
+        private readonly System.Collections.Concurrent.ConcurrentQueue<(SendOrPostCallback, object?)> _posted = new();
+        public override void Post(SendOrPostCallback d, object? state) => _posted.Enqueue((d, state));
+
+        public static void Run(Func<Task> job)
         {
-            var task = job();
-            while (!task.IsCompleted) { Application.DoEvents(); Thread.Sleep(10); }
-            task.GetAwaiter().GetResult();
+            var previous = Current;
+            var context = new UiThread();
+            SetSynchronizationContext(context);
+            WindowsFormsSynchronizationContext.AutoInstall = false;
+            try
+            {
+                var task = job();
+                while (!task.IsCompleted || !context._posted.IsEmpty)
+                {
+                    while (context._posted.TryDequeue(out var posted)) posted.Item1(posted.Item2);
+                    Application.DoEvents();
+                    Thread.Sleep(10);
+                }
+                task.GetAwaiter().GetResult();
+            }
+            finally { SetSynchronizationContext(previous); WindowsFormsSynchronizationContext.AutoInstall = true; }
         }
-        finally { SynchronizationContext.SetSynchronizationContext(previous); }
     }
 
     /// <summary>Shows a record form for a new record and waits until it has loaded (its title is set last).</summary>
-    private static void ShowNew(Form form) => OnUiThread(async () =>
+    private static void ShowNew(Form form) => UiThread.Run(async () =>
     {
         form.Show();
-        while (!form.Text.EndsWith("новая запись")) await Task.Delay(10);
+        for (var i = 0; i < 1000 && !form.Text.EndsWith("новая запись"); i++) await Task.Delay(10);
     });
 
     [Fact]
@@ -146,7 +160,7 @@ public class GapsDatabaseTests(SchemaDatabase database)
         ShowNew(form);
         form.Controls.Find("ReleaseYearEdit", true).Single().Controls.OfType<NumericUpDown>().Single().Value = 2015;
         var id = 0;
-        OnUiThread(async () => id = await new DocClaimsService().InsertAsync(claim));
+        UiThread.Run(async () => id = await new DocClaimsService().InsertAsync(claim));
 
         using var db = new SqlConnection(database.ConnectionString);
         Assert.Equal(2015, db.ExecuteScalar<int?>("select ReleaseYear from doc_claims where Id = @id", new { id }));
@@ -165,7 +179,7 @@ public class GapsDatabaseTests(SchemaDatabase database)
 
         // As the form's save button: validated, saved and read back (the password comes back empty) in one transaction,
         // here rolled back, as the login is a server role that a next run makes again.
-        OnUiThread(async () =>
+        UiThread.Run(async () =>
         {
             await using var connection = new SqlConnection(database.ConnectionString);
             await connection.OpenAsync();
