@@ -1,4 +1,3 @@
-using System.Collections.Concurrent;
 using System.Reflection;
 using System.Windows.Forms;
 using Dapper;
@@ -115,38 +114,8 @@ public class DataAccessTests(SchemaDatabase database)
         "insert into parameters (Name, Start, IsActive, Tag, Source, Type, Fraction, OutputFormat, DelimeterType, ParameterView, Sort) values (@name, '2024-01-01', 1, @name, @source, @type, 1, 0, 0, @view, 1); select max(Id) from parameters",
         new { name, source, type = ParameterType.Число, view = ParameterView.ИзменяемыеХарактеристики });
 
-    /// <summary>
-    /// A job of the program's controls, run as on its UI thread: its awaits come back to this thread, which runs
-    /// them until the job ends (Mono's WinForms context would send them to the first thread that made one).
-    /// </summary>
-    private static void OnUiThread(Func<Task> job)
-    {
-        var previous = SynchronizationContext.Current;
-        var posted = new BlockingCollection<Action>();
-        WindowsFormsSynchronizationContext.AutoInstall = false;
-        SynchronizationContext.SetSynchronizationContext(new UiContext(posted));
-        try
-        {
-            var task = job();
-            while (!task.IsCompleted)
-                if (posted.TryTake(out var next, 10)) next();
-            task.GetAwaiter().GetResult();
-        }
-        finally
-        {
-            SynchronizationContext.SetSynchronizationContext(previous);
-            WindowsFormsSynchronizationContext.AutoInstall = true;
-        }
-    }
-
-    private sealed class UiContext(BlockingCollection<Action> posted) : SynchronizationContext
-    {
-        public override void Post(SendOrPostCallback d, object? state) => posted.Add(() => d(state));
-        public override SynchronizationContext CreateCopy() => this;
-    }
-
     [Fact]
-    public void ConditionsDocument_KeepsTheParameterValuesEntered() => OnUiThread(async () =>
+    public void ConditionsDocument_KeepsTheParameterValuesEntered() => GapsDatabaseTests.UiThread.Run(async () =>
     {
         // As DocConditionRecordForm saves: its parameters tab filled for the document's date, values entered, saved under the document.
         using var db = new SqlConnection(database.ConnectionString);
@@ -165,7 +134,7 @@ public class DataAccessTests(SchemaDatabase database)
     });
 
     [Fact]
-    public void ChecklistParameters_FillWithNoDate() => OnUiThread(async () =>
+    public void ChecklistParameters_FillWithNoDate() => GapsDatabaseTests.UiThread.Run(async () =>
     {
         // DocChecklistRecordForm's tabs fill by the parameter view alone: the date goes as a null parameter.
         using var db = new SqlConnection(database.ConnectionString);
@@ -177,7 +146,7 @@ public class DataAccessTests(SchemaDatabase database)
     });
 
     [Fact]
-    public void AttachedFiles_AreDeletedWithTheirLinks_AsTheFilesTabDoes() => OnUiThread(async () =>
+    public void AttachedFiles_AreDeletedWithTheirLinks_AsTheFilesTabDoes() => GapsDatabaseTests.UiThread.Run(async () =>
     {
         const BindingFlags instance = BindingFlags.Instance | BindingFlags.NonPublic;
         ((LocalSettings)SchemaDatabase.Program.GetField("LocalSettings", BindingFlags.Static | BindingFlags.NonPublic)!.GetValue(null)!).PathToFiles = Path.GetTempPath();

@@ -118,7 +118,7 @@ public class GapsDatabaseTests(SchemaDatabase database)
 
     /// <summary>A form's code run as on the program's UI thread: its awaits come back to this thread, which pumps messages until
     /// the job ends (Mono's WindowsFormsSynchronizationContext, which every new control installs, sends them to the thread that made the first one).</summary>
-    private sealed class UiThread : SynchronizationContext
+    internal sealed class UiThread : SynchronizationContext
     {
         private readonly System.Collections.Concurrent.ConcurrentQueue<(SendOrPostCallback, object?)> _posted = new();
         public override void Post(SendOrPostCallback d, object? state) => _posted.Enqueue((d, state));
