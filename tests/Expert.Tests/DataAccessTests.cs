@@ -1,6 +1,9 @@
+using System.Globalization;
 using System.Reflection;
 using System.Windows.Forms;
 using Dapper;
+using DevExpress.XtraGrid.Columns;
+using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.Xpo.DB.Exceptions;
 using Expert.Controls;
 using Expert.Controls.QueryReport.Attributes;
@@ -110,27 +113,67 @@ public class DataAccessTests(SchemaDatabase database)
         }
     }
 
-    private static int Parameter(SqlConnection db, string name, SourceType source) => db.ExecuteScalar<int>(
+    private static int Parameter(SqlConnection db, string name, SourceType source, ParameterType type = ParameterType.Число) => db.ExecuteScalar<int>(
         "insert into parameters (Name, Start, IsActive, Tag, Source, Type, Fraction, OutputFormat, DelimeterType, ParameterView, Sort) values (@name, '2024-01-01', 1, @name, @source, @type, 1, 0, 0, @view, 1); select max(Id) from parameters",
-        new { name, source, type = ParameterType.Число, view = ParameterView.ИзменяемыеХарактеристики });
+        new { name, source, type, view = ParameterView.ИзменяемыеХарактеристики });
+
+    /// <summary>The conditions document's parameters tab, filled for its date and shown in a form, as DocConditionRecordForm has it.</summary>
+    private async Task<(int DocId, DocConditionsParametersControl Control)> ConditionsTab(Form form)
+    {
+        var docId = await new DocConditionsCrudService().InsertAsync(new DocConditionModel { Dated = new DateTime(2024, 3, 1), LaboratoryAddressId = database.AddressId });
+        var control = new DocConditionsParametersControl(new BaseRecordFormParametersOptions { SourceTypes = [SourceType.ДокументИзменениеДанныхОкружения] });
+        control.SetFillParametersAction(() => new ParameterFillListControlFillPayload { Dated = new DateTime(2024, 3, 1) });
+        form.Controls.Add(control);
+        form.Show();
+        await control.FillAsync();
+        return (docId, control);
+    }
+
+    /// <summary>Types text into a parameter's Значение cell as a user does: the cell clicked into edit, its text box typed into, the cell left open.</summary>
+    private static async Task TypeIntoValueCell(DocConditionsParametersControl control, int parameterId, string text)
+    {
+        var view = (GridView)typeof(ParametersListControl<DocConditionParameterModel>).GetField("GridVw", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(control)!;
+        view.FocusedRowHandle = view.LocateByValue(nameof(BaseEntityParameterModel.ParameterId), parameterId);
+        static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => All(x).Prepend(x));
+        var table = All(control).OfType<DataGridView>().Single();
+        for (var i = 0; i < 100 && table.CurrentRow == null; i++) await Task.Delay(10); // the table takes the focused row once shown
+        table.CurrentCell = table.CurrentRow!.Cells.Cast<DataGridViewCell>().Single(c => (table.Columns[c.ColumnIndex].Tag as GridColumn)?.FieldName == nameof(BaseEntityParameterModel.Value));
+        table.BeginEdit(true);
+        for (var i = 0; i < 100 && !All(table).OfType<TextBox>().Any(b => b.Visible); i++) await Task.Delay(10);
+        All(table).OfType<TextBox>().Single(b => b.Visible).Text = text;
+    }
 
     [Fact]
     public void ConditionsDocument_KeepsTheParameterValuesEntered() => GapsDatabaseTests.UiThread.Run(async () =>
     {
-        // As DocConditionRecordForm saves: its parameters tab filled for the document's date, values entered, saved under the document.
+        // As DocConditionRecordForm saves: its parameters tab filled for the document's date, values entered, saved under the document,
+        // the value typed last still in its cell's editor.
         using var db = new SqlConnection(database.ConnectionString);
         var temperature = Parameter(db, "Температура", SourceType.ДокументИзменениеДанныхОкружения);
         var humidity = Parameter(db, "Влажность", SourceType.ДокументИзменениеДанныхОкружения);
-        var docId = await new DocConditionsCrudService().InsertAsync(new DocConditionModel { Dated = new DateTime(2024, 3, 1), LaboratoryAddressId = database.AddressId });
-        using var control = new DocConditionsParametersControl(new BaseRecordFormParametersOptions { SourceTypes = [SourceType.ДокументИзменениеДанныхОкружения] });
-        control.SetFillParametersAction(() => new ParameterFillListControlFillPayload { Dated = new DateTime(2024, 3, 1) });
-        await control.FillAsync();
-        control.BindingList.Single(p => p.ParameterId == temperature).Value = 21.5m;
+        using var form = new Form();
+        var (docId, control) = await ConditionsTab(form);
         control.BindingList.Single(p => p.ParameterId == humidity).Value = 45m;
+        await TypeIntoValueCell(control, temperature, 21.5m.ToString(CultureInfo.CurrentCulture));
         await control.SaveAsync(docId);
 
         var saved = await UiExts.GetEntityService<DocConditionParameterModel>().GetListAsync("MasterId = @docId", new { docId });
         Assert.Equal([21.5m, 45m], new[] { temperature, humidity }.Select(id => saved.Single(p => p.ParameterId == id).Value));
+    });
+
+    [Fact]
+    public void ConditionsDocument_KeepsAStringTypedIntoItsCell() => GapsDatabaseTests.UiThread.Run(async () =>
+    {
+        // A Строка parameter has no editor of its own: the table's text box, still open when the document is saved.
+        using var db = new SqlConnection(database.ConnectionString);
+        var protocol = Parameter(db, "Номер протокола", SourceType.ДокументИзменениеДанныхОкружения, ParameterType.Строка);
+        using var form = new Form();
+        var (docId, control) = await ConditionsTab(form);
+        await TypeIntoValueCell(control, protocol, "P-002");
+        await control.SaveAsync(docId);
+
+        var saved = await UiExts.GetEntityService<DocConditionParameterModel>().GetListAsync("MasterId = @docId", new { docId });
+        Assert.Equal("P-002", saved.Single(p => p.ParameterId == protocol).Value);
     });
 
     [Fact]

@@ -231,6 +231,15 @@ public class WebServicesTests(SchemaDatabase database)
     }
 
     [Fact]
+    public async Task Sync_KeepsWhetherANormDocIsAMethod()
+    {
+        await Lab();
+        using var db = new SqlConnection(database.ConnectionString);
+        bool? IsMethod(int fgisId) => db.ExecuteScalar<bool?>("select IsMethod from fgis_norm_docs where FgisId = @fgisId", new { fgisId });
+        Assert.Equal(((bool?)true, (bool?)false), (IsMethod(WebStandIn.MethodNormDoc), IsMethod(WebStandIn.ObjectNormDoc)));
+    }
+
+    [Fact]
     public async Task DraftAndSend_FromAClaim_StoresTheRegistrysProtocolAndSendDate()
     {
         var claim = await Claim(1);

@@ -3,6 +3,7 @@ using System.ComponentModel.DataAnnotations;
 using System.Reflection;
 using System.Windows.Forms;
 using Dapper;
+using DevExpress.XtraEditors;
 using Expert.Controls;
 using Expert.Forms.Documents;
 using Expert.Forms.Refs;
@@ -152,18 +153,45 @@ public class GapsDatabaseTests(SchemaDatabase database)
     });
 
     [Fact]
-    public void ClaimForm_YearTypedInItsGeneratedEditor_IsSaved()
+    public void ClaimForm_NumbersTypedInItsGeneratedEditors_AreSavedAtOnce()
     {
-        var claim = new DocClaimModel { LaboratoryId = database.LaboratoryId, No = 1, Dated = new DateTime(2024, 3, 1), Client = "Клиент" };
+        var claim = new DocClaimModel { LaboratoryId = database.LaboratoryId, No = 1, Dated = new DateTime(2024, 3, 1), Client = "Клиент", EngineCapacity = 1600 };
         using var boxes = new Boxes();
         using var form = new DocClaimRecordForm(claim);
         ShowNew(form);
-        form.Controls.Find("ReleaseYearEdit", true).Single().Controls.OfType<NumericUpDown>().Single().Value = 2015;
+        // Typed into the editors' text boxes, as keys do, and saved with the cursor still in the last one.
+        TextBox Typed(string editor) => form.Controls.Find(editor, true).Single().Controls.OfType<NumericUpDown>().Single().Controls.OfType<TextBox>().Single();
+        Typed("ReleaseYearEdit").Text = "2015";
+        Typed("EngineCapacityEdit").Text = "";
         var id = 0;
         UiThread.Run(async () => id = await new DocClaimsService().InsertAsync(claim));
 
         using var db = new SqlConnection(database.ConnectionString);
         Assert.Equal(2015, db.ExecuteScalar<int?>("select ReleaseYear from doc_claims where Id = @id", new { id }));
+        Assert.Null(db.ExecuteScalar<int?>("select EngineCapacity from doc_claims where Id = @id", new { id }));
+        Assert.Empty(boxes.Shown);
+    }
+
+    [Fact]
+    public void PostedDocument_RolledBackInItsForm_CanBeEditedAtOnce()
+    {
+        var docs = new DocConditionsCrudService();
+        var id = 0;
+        UiThread.Run(async () => await docs.CommitAsync(id = await docs.InsertAsync(new DocConditionModel { Dated = new DateTime(2024, 3, 1), LaboratoryAddressId = database.AddressId })));
+        using var boxes = new Boxes();
+        using var form = new DocConditionRecordForm(id);
+        BaseEdit dated = null!;
+        UiThread.Run(async () =>
+        {
+            form.Show();
+            for (var i = 0; i < 1000 && !form.Text.EndsWith($"#{id}"); i++) await Task.Delay(10);
+            dated = (BaseEdit)form.Controls.Find("DatedEdit", true).Single();
+            Assert.True(dated.ReadOnly);
+            // As Откатить in the form's toolbar.
+            typeof(BaseRecordForm<DocConditionModel>).GetMethod("RollbackBtnOnItemClick", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(form, [null, null]);
+            for (var i = 0; i < 1000 && form.Record.HeaderId != null; i++) await Task.Delay(10);
+        });
+        Assert.False(dated.ReadOnly);
         Assert.Empty(boxes.Shown);
     }
 

@@ -107,7 +107,7 @@ namespace DevExpress.XtraGrid
         public GridLevelTree LevelTree { get; } = new();
         public object MenuManager { get; set; }
         public bool UseEmbeddedNavigator { get; set; }
-        private GridView View => _mainView as GridView;
+        internal GridView View => _mainView as GridView;
 
         public void BeginInit() { }
         public void EndInit() { SyncAll(); }
@@ -500,9 +500,13 @@ namespace DevExpress.XtraGrid
 
         private static bool IsPopupOpen(BaseEdit editor) => editor is PopupBaseEdit p && p.IsPopupOpen;
 
+        internal bool HasEditor => _editor != null;
+
+        /// <summary>Posts the open editor's value to its row: the stand-in's editor, or the table's own text box (a column with no repository item).</summary>
         internal void PostEditor(GridView view)
         {
-            if (view != View || _editor == null) return;
+            if (view != View) return;
+            if (_editor == null) { if (Table.IsCurrentCellInEditMode) Table.EndEdit(); return; }
             var editor = _editor;
             editor.DoValidate();
             if (_editHandle >= 0 && view.IsDataRow(_editHandle) && !Equals(view.GetRowCellValue(_editHandle, _editColumn), editor.EditValue))
@@ -535,6 +539,8 @@ namespace DevExpress.XtraGrid
 
         protected override bool ProcessDialogKey(Keys keyData)
         {
+            // Return or Tab in a cell's editor posts the typed value, then the table moves on.
+            if ((keyData & Keys.KeyCode) is Keys.Enter or Keys.Tab && Owner.HasEditor) { Owner.CloseEditor(Owner.View, true); Focus(); }
             if ((keyData & Keys.KeyCode) == Keys.Enter && !IsCurrentCellInEditMode)
             {
                 OnKeyDown(new KeyEventArgs(keyData));

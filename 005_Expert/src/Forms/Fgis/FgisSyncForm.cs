@@ -166,7 +166,8 @@ public class FgisSyncForm : XtraForm
         Log($"НСИ единицы измерения - {units.Count}");
 
         var normDocs = await ReadAllAsync<NormDocRequestModel, FgisLibV2.Models.Nsi.NormDocModel>(nsi.NormDocsAsync);
-        await UpsertAsync(UiExts.GetCrudService<FgisNormDocModel>(), normDocs.Where(w => w.Id.HasValue).ToList(), x => x.Id!.Value, x => x.Name);
+        await UpsertAsync(UiExts.GetCrudService<FgisNormDocModel>(), normDocs.Where(w => w.Id.HasValue).ToList(), x => x.Id!.Value, x => x.Name,
+            update: (x, d) => x.IsMethod = d.IsMethod);
         Log($"НСИ нормативные документы - {normDocs.Count}");
 
         var methods = await ReadAllAsync<TestingMethodRequestModel, FgisLibV2.Models.Nsi.TestingMethodModel>(nsi.TestingMethodsAsync);

@@ -76,17 +76,32 @@ namespace DevExpress.XtraEditors
         }
     }
 
-    /// <summary>Number editor over a NumericUpDown; EditValue is a decimal (or null when null input is allowed and the text is cleared).</summary>
+    /// <summary>Number editor over a NumericUpDown; EditValue is a decimal (or null when null input is allowed and the text is cleared).
+    /// The typed number is the value as it is typed; a null value shows an empty text.</summary>
     public class SpinEdit : BaseEdit
     {
-        private readonly NumericUpDown _num = new() { Minimum = -1000000000000m, Maximum = 1000000000000m, ThousandsSeparator = false };
+        private readonly NumBox _num;
 
         public SpinEdit()
         {
+            _num = new NumBox(this) { Minimum = -1000000000000m, Maximum = 1000000000000m, ThousandsSeparator = false };
             _num.ValueChanged += (_, _) => { if (!Updating) SetValue(_num.Value, true); };
-            _num.TextChanged += (_, _) => { if (!Updating && string.IsNullOrWhiteSpace(_num.Text) && Properties.AllowNullInput == DefaultBoolean.True) SetValue(null, true); };
+            _num.TextChanged += (_, _) => { if (!Updating) OnTextTyped(_num.Text); };
             Host(_num);
             base.EditValue = 0m;
+        }
+
+        private void OnTextTyped(string text)
+        {
+            if (string.IsNullOrWhiteSpace(text)) { if (Properties.AllowNullInput == DefaultBoolean.True) SetValue(null, true); }
+            else if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.CurrentCulture, out var d)) SetValue(d, true);
+        }
+
+        /// <summary>The NumericUpDown keeps an empty text while the value is null, where it would put back its last number.</summary>
+        private sealed class NumBox(SpinEdit owner) : NumericUpDown
+        {
+            protected override void ValidateEditText() { if (!string.IsNullOrWhiteSpace(Text) || owner.EditValue != null) base.ValidateEditText(); }
+            protected override void UpdateEditText() { if (owner.EditValue == null) Text = ""; else base.UpdateEditText(); }
         }
 
         protected override RepositoryItem CreateProperties() => new RepositoryItemSpinEdit();

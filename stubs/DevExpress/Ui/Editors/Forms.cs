@@ -22,6 +22,9 @@ namespace DevExpress.XtraEditors
             IconOptions = new FormIconOptions(this);
         }
         public FormIconOptions IconOptions { get; }
+
+        /// <summary>A Text set after the form is closed and disposed is kept without an error, as on .NET (Mono's MDI window manager throws on it).</summary>
+        protected override void OnTextChanged(EventArgs e) { if (!IsDisposed) base.OnTextChanged(e); }
     }
 
     /// <summary>The program's user-control base: a UserControl in AppearanceObject.DefaultFont.</summary>

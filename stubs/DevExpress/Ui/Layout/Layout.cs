@@ -68,7 +68,7 @@ namespace DevExpress.XtraLayout
         private readonly LayoutControl _owner;
         private DefaultBoolean _readOnly;
         internal LayoutOptionsView(LayoutControl owner) { _owner = owner; }
-        /// <summary>True makes every editor of the layout read-only.</summary>
+        /// <summary>True makes every editor of the layout read-only; back from True, each editor takes back its own setting.</summary>
         public DefaultBoolean IsReadOnly { get => _readOnly; set { _readOnly = value; _owner.ApplyReadOnly(); } }
         public bool UseDefaultDragAndDropRendering { get; set; }
     }
@@ -542,10 +542,23 @@ namespace DevExpress.XtraLayout
 
         internal void Relayout() { if (_lock == 0 && !_inLayout) PerformLayout(); }
 
+        /// <summary>Each editor's own ReadOnly, kept while the layout locks it and given back when the layout is no longer read-only.</summary>
+        private readonly Dictionary<BaseEdit, bool> _ownReadOnly = new();
+
         internal void ApplyReadOnly()
         {
-            if (OptionsView.IsReadOnly != DefaultBoolean.True || _root == null) return;
-            foreach (var c in _root.AllItems().OfType<LayoutControlItem>().Select(i => i.Control).OfType<BaseEdit>()) c.ReadOnly = true;
+            if (OptionsView.IsReadOnly != DefaultBoolean.True)
+            {
+                foreach (var pair in _ownReadOnly) pair.Key.ReadOnly = pair.Value;
+                _ownReadOnly.Clear();
+                return;
+            }
+            if (_root == null) return;
+            foreach (var c in _root.AllItems().OfType<LayoutControlItem>().Select(i => i.Control).OfType<BaseEdit>())
+            {
+                if (!_ownReadOnly.ContainsKey(c)) _ownReadOnly[c] = c.ReadOnly;
+                c.ReadOnly = true;
+            }
         }
 
         protected override void OnLayout(LayoutEventArgs e)
