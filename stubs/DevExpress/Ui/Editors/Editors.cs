@@ -94,7 +94,7 @@ namespace DevExpress.XtraEditors
         private void OnTextTyped(string text)
         {
             if (string.IsNullOrWhiteSpace(text)) { if (Properties.AllowNullInput == DefaultBoolean.True) SetValue(null, true); }
-            else if (decimal.TryParse(text, NumberStyles.Number, CultureInfo.CurrentCulture, out var d)) SetValue(d, true);
+            else if (decimal.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out var d)) SetValue(d, true);
         }
 
         /// <summary>The NumericUpDown keeps an empty text while the value is null, where it would put back its last number.</summary>
