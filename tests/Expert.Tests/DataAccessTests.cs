@@ -129,36 +129,65 @@ public class DataAccessTests(SchemaDatabase database)
         return (docId, control);
     }
 
-    /// <summary>Types text into a parameter's Значение cell as a user does: the cell clicked into edit, its text box typed into, the cell left open.</summary>
-    private static async Task TypeIntoValueCell(DocConditionsParametersControl control, int parameterId, string text)
+    /// <summary>The table of the parameters tab with a parameter's Значение cell current, as the user leaves it selected.</summary>
+    private static async Task<DataGridView> ValueCell(DocConditionsParametersControl control, int parameterId)
     {
         var view = (GridView)typeof(ParametersListControl<DocConditionParameterModel>).GetField("GridVw", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(control)!;
         view.FocusedRowHandle = view.LocateByValue(nameof(BaseEntityParameterModel.ParameterId), parameterId);
-        static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => All(x).Prepend(x));
         var table = All(control).OfType<DataGridView>().Single();
         for (var i = 0; i < 100 && table.CurrentRow == null; i++) await Task.Delay(10); // the table takes the focused row once shown
         table.CurrentCell = table.CurrentRow!.Cells.Cast<DataGridViewCell>().Single(c => (table.Columns[c.ColumnIndex].Tag as GridColumn)?.FieldName == nameof(BaseEntityParameterModel.Value));
+        return table;
+    }
+
+    private static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => All(x).Prepend(x));
+
+    /// <summary>The cell's editor opened after the text boxes already open.</summary>
+    private static async Task<TextBox> OpenedEditor(DataGridView table, List<TextBox> open)
+    {
+        for (var i = 0; i < 100 && !All(table).OfType<TextBox>().Any(b => b.Visible && !open.Contains(b)); i++) await Task.Delay(10);
+        return All(table).OfType<TextBox>().Single(b => b.Visible && !open.Contains(b));
+    }
+
+    /// <summary>Types text into a parameter's Значение cell as a user does: the cell clicked into edit, its text box typed into, the cell left open.</summary>
+    private static async Task TypeIntoValueCell(DocConditionsParametersControl control, int parameterId, string text)
+    {
+        var table = await ValueCell(control, parameterId);
+        var open = All(table).OfType<TextBox>().ToList();
         table.BeginEdit(true);
-        for (var i = 0; i < 100 && !All(table).OfType<TextBox>().Any(b => b.Visible); i++) await Task.Delay(10);
-        All(table).OfType<TextBox>().Single(b => b.Visible).Text = text;
+        (await OpenedEditor(table, open)).Text = text;
+    }
+
+    /// <summary>Types digits on a parameter's selected Значение cell with no editor open, each key's press and character reaching the table
+    /// as the keyboard's do; the cell is left open.</summary>
+    private static async Task TypeKeysOnValueCell(DocConditionsParametersControl control, int parameterId, string digits)
+    {
+        var table = await ValueCell(control, parameterId);
+        var open = All(table).OfType<TextBox>().ToList();
+        var processKey = typeof(Control).GetMethod("ProcessKeyMessage", BindingFlags.Instance | BindingFlags.NonPublic)!;
+        foreach (var ch in digits)
+        foreach (var (msg, key) in new[] { (0x100, Keys.D0 + (ch - '0')), (0x102, (Keys)ch) }) // WM_KEYDOWN, WM_CHAR
+            processKey.Invoke(table, [Message.Create(table.Handle, msg, (IntPtr)key, IntPtr.Zero)]);
+        await OpenedEditor(table, open);
     }
 
     [Fact]
     public void ConditionsDocument_KeepsTheParameterValuesEntered() => GapsDatabaseTests.UiThread.Run(async () =>
     {
         // As DocConditionRecordForm saves: its parameters tab filled for the document's date, values entered, saved under the document,
-        // the value typed last still in its cell's editor.
+        // the value typed last still in its cell's editor: typed into a clicked cell, and keyed on a selected cell over its value.
         using var db = new SqlConnection(database.ConnectionString);
         var temperature = Parameter(db, "Температура", SourceType.ДокументИзменениеДанныхОкружения);
         var humidity = Parameter(db, "Влажность", SourceType.ДокументИзменениеДанныхОкружения);
         using var form = new Form();
         var (docId, control) = await ConditionsTab(form);
-        control.BindingList.Single(p => p.ParameterId == humidity).Value = 45m;
+        control.BindingList.Single(p => p.ParameterId == humidity).Value = 52m;
         await TypeIntoValueCell(control, temperature, 21.5m.ToString(CultureInfo.CurrentCulture));
+        await TypeKeysOnValueCell(control, humidity, "47");
         await control.SaveAsync(docId);
 
         var saved = await UiExts.GetEntityService<DocConditionParameterModel>().GetListAsync("MasterId = @docId", new { docId });
-        Assert.Equal([21.5m, 45m], new[] { temperature, humidity }.Select(id => saved.Single(p => p.ParameterId == id).Value));
+        Assert.Equal([21.5m, 47m], new[] { temperature, humidity }.Select(id => saved.Single(p => p.ParameterId == id).Value));
     });
 
     [Fact]

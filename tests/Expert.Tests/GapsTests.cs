@@ -146,6 +146,8 @@ public class GapsDatabaseTests(SchemaDatabase database)
     }
 
     /// <summary>Shows a record form for a new record and waits until it has loaded (its title is set last).</summary>
+    private static Control Focused(Control c) => c.Focused ? c : c.Controls.Cast<Control>().Select(Focused).FirstOrDefault(f => f != null);
+
     private static void ShowNew(Form form) => UiThread.Run(async () =>
     {
         form.Show();
@@ -155,7 +157,7 @@ public class GapsDatabaseTests(SchemaDatabase database)
     [Fact]
     public void ClaimForm_NumbersTypedInItsGeneratedEditors_AreSavedAtOnce()
     {
-        var claim = new DocClaimModel { LaboratoryId = database.LaboratoryId, No = 1, Dated = new DateTime(2024, 3, 1), Client = "Клиент", EngineCapacity = 1600 };
+        var claim = new DocClaimModel { LaboratoryId = database.LaboratoryId, No = 1, Dated = new DateTime(2024, 3, 1), Client = "Клиент", EngineCapacity = 1600, MaxWeight = 3000 };
         using var boxes = new Boxes();
         using var form = new DocClaimRecordForm(claim);
         ShowNew(form);
@@ -163,12 +165,21 @@ public class GapsDatabaseTests(SchemaDatabase database)
         TextBox Typed(string editor) => form.Controls.Find(editor, true).Single().Controls.OfType<NumericUpDown>().Single().Controls.OfType<TextBox>().Single();
         Typed("ReleaseYearEdit").Text = "2015";
         Typed("EngineCapacityEdit").Text = "";
+        // Tab follows the fields as shown, row by row: from Мощность it reaches РММ (shown above СНАР МАССА) first, its number selected,
+        // so the key typed replaces it.
+        var tab = typeof(Control).GetMethod("ProcessDialogKey", BindingFlags.Instance | BindingFlags.NonPublic)!;
+        Typed("PowerEdit").Focus();
+        bool In(string editor) => form.Controls.Find(editor, true).Single().ContainsFocus;
+        for (var i = 0; i < 20 && !In("MaxWeightEdit") && !In("EquipedWeightEdit"); i++) tab.Invoke(Focused(form), [Keys.Tab]); // as the focused control passes Tab on
+        Assert.True(In("MaxWeightEdit"));
+        Typed("MaxWeightEdit").SelectedText = "8";
         var id = 0;
         UiThread.Run(async () => id = await new DocClaimsService().InsertAsync(claim));
 
         using var db = new SqlConnection(database.ConnectionString);
         Assert.Equal(2015, db.ExecuteScalar<int?>("select ReleaseYear from doc_claims where Id = @id", new { id }));
         Assert.Null(db.ExecuteScalar<int?>("select EngineCapacity from doc_claims where Id = @id", new { id }));
+        Assert.Equal(8, db.ExecuteScalar<int?>("select MaxWeight from doc_claims where Id = @id", new { id }));
         Assert.Empty(boxes.Shown);
     }
 

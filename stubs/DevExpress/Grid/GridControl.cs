@@ -47,6 +47,8 @@ namespace DevExpress.XtraGrid
         private BaseEdit _editor;
         private int _editHandle;
         private GridColumn _editColumn;
+        private bool _opening;
+        private string _typed;
 
         public GridControl()
         {
@@ -292,8 +294,13 @@ namespace DevExpress.XtraGrid
                 var item = view.GetCellEditor(handle, col);
                 if (item == null) return;
                 e.Cancel = true;
+                if (_opening) return;
+                _opening = true;
+                _typed = Table.Keying ? "" : null;
                 BeginInvoke(new Action(() => OpenEditor(view, handle, col, item, e.RowIndex, e.ColumnIndex)));
             };
+            // keys typed on a cell before its editor is open go to the editor
+            Table.KeyPress += (_, e) => { if (_opening && _typed != null && !char.IsControl(e.KeyChar)) { _typed += e.KeyChar; e.Handled = true; } };
             Table.CellClick += (_, e) =>
             {
                 if (e.RowIndex < 0 || View == null) return;
@@ -475,9 +482,13 @@ namespace DevExpress.XtraGrid
 
         // ---------------------------------------------------------------- in-place editors
 
-        /// <summary>Puts the repository item's editor over the cell; its value goes to the row on PostEditor/closing.</summary>
+        /// <summary>Puts the repository item's editor over the cell; its value goes to the row on PostEditor/closing.
+        /// Opened by a key, the keys typed replace the old value (none typed: the old value is selected).</summary>
         private void OpenEditor(GridView view, int handle, GridColumn col, RepositoryItem item, int line, int colIndex)
         {
+            var typed = _typed;
+            _opening = false;
+            _typed = null;
             if (view != View || line >= Table.RowCount) return;
             CloseEditor(view, true);
             var editor = item.CreateEditor();
@@ -496,7 +507,13 @@ namespace DevExpress.XtraGrid
             editor.Leave += (_, _) => BeginInvoke(new Action(() => { if (_editor == editor && !editor.ContainsFocus && !IsPopupOpen(editor)) CloseEditor(view, true); }));
             Table.Controls.Add(editor);
             editor.Focus();
+            if (typed == null || TextBoxOf(editor) is not { ReadOnly: false } box) return;
+            if (typed.Length == 0) { box.SelectAll(); return; }
+            box.Text = typed;
+            box.SelectionStart = typed.Length;
         }
+
+        private static TextBoxBase TextBoxOf(Control c) => c as TextBoxBase ?? c.Controls.Cast<Control>().Select(TextBoxOf).FirstOrDefault(b => b != null);
 
         private static bool IsPopupOpen(BaseEdit editor) => editor is PopupBaseEdit p && p.IsPopupOpen;
 
@@ -535,7 +552,27 @@ namespace DevExpress.XtraGrid
     {
         public GridControl Owner;
         public Action<int> CheckBoxClick;
+        /// <summary>True while a key is being handled (an edit it starts was started by a key).</summary>
+        public bool Keying;
         public GridDataGridView() { DoubleBuffered = true; }
+
+        /// <summary>Mono rounds each Fill column's share to the pixel, so together they can be a pixel wider than the table, which then
+        /// scrolls its last column into view and the others out: the last Fill column gives up the excess.</summary>
+        protected override void OnColumnWidthChanged(DataGridViewColumnEventArgs e)
+        {
+            base.OnColumnWidthChanged(e);
+            if (AutoSizeColumnsMode != DataGridViewAutoSizeColumnsMode.Fill) return;
+            var shown = Columns.Cast<DataGridViewColumn>().Where(c => c.Visible).ToList();
+            var last = shown.LastOrDefault(c => c.InheritedAutoSizeMode == DataGridViewAutoSizeColumnMode.Fill);
+            var over = shown.Sum(c => c.Width) - (ClientSize.Width - (VerticalScrollBar.Visible ? VerticalScrollBar.Width : 0));
+            if (last != null && over > 0 && last.Width - over >= last.MinimumWidth) last.Width -= over;
+        }
+
+        protected override bool ProcessKeyEventArgs(ref Message m)
+        {
+            Keying = true;
+            try { return base.ProcessKeyEventArgs(ref m); } finally { Keying = false; }
+        }
 
         protected override bool ProcessDialogKey(Keys keyData)
         {

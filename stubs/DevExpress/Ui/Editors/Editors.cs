@@ -77,7 +77,7 @@ namespace DevExpress.XtraEditors
     }
 
     /// <summary>Number editor over a NumericUpDown; EditValue is a decimal (or null when null input is allowed and the text is cleared).
-    /// The typed number is the value as it is typed; a null value shows an empty text.</summary>
+    /// The typed number is the value as it is typed; a null value shows an empty text; entered, its text is selected.</summary>
     public class SpinEdit : BaseEdit
     {
         private readonly NumBox _num;
@@ -87,6 +87,7 @@ namespace DevExpress.XtraEditors
             _num = new NumBox(this) { Minimum = -1000000000000m, Maximum = 1000000000000m, ThousandsSeparator = false };
             _num.ValueChanged += (_, _) => { if (!Updating) SetValue(_num.Value, true); };
             _num.TextChanged += (_, _) => { if (!Updating) OnTextTyped(_num.Text); };
+            _num.Enter += (_, _) => _num.Select(0, _num.Text.Length);
             Host(_num);
             base.EditValue = 0m;
         }

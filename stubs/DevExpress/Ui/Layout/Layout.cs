@@ -223,6 +223,7 @@ namespace DevExpress.XtraLayout
             var y = ContentVertAlignment == VertAlignment.Center ? rect.Y + (rect.Height - h) / 2 : rect.Y;
             _control.Bounds = new Rectangle(rect.X + labelWidth, y, Math.Max(w, 10), h);
             _control.Visible = true;
+            _control.TabIndex = p.TabIndex++;
             p.Controls.Add(_control);
         }
     }
@@ -335,6 +336,7 @@ namespace DevExpress.XtraLayout
                 if (Frame.Parent != container) container.Controls.Add(Frame);
                 Frame.Bounds = rect;
                 Frame.Visible = true;
+                Frame.TabIndex = p.TabIndex++;
                 host = Frame;
                 inner = new Rectangle(Edge, Caption, rect.Width - 2 * Edge, rect.Height - Caption - Edge);
             }
@@ -383,6 +385,7 @@ namespace DevExpress.XtraLayout
             if (_tabs.Parent != container) container.Controls.Add(_tabs);
             _tabs.Bounds = rect;
             _tabs.Visible = true;
+            _tabs.TabIndex = p.TabIndex++;
             var pages = TabPages.Where(t => t.Shown).ToList();
             while (_tabs.TabPages.Count > pages.Count) _tabs.TabPages.RemoveAt(_tabs.TabPages.Count - 1);
             while (_tabs.TabPages.Count < pages.Count) _tabs.TabPages.Add(new TabPage());
@@ -405,6 +408,8 @@ namespace DevExpress.XtraLayout
         private readonly Font _font;
         public readonly HashSet<Control> Controls = new();
         public int GroupLabelWidth;
+        /// <summary>The tab order: controls take it in the order they are placed, group by group, row by row, left to right.</summary>
+        public int TabIndex;
         public LayoutPlacer(Font font) { _font = font; }
         public Size Measure(string text) => TextRenderer.MeasureText(text ?? "", _font);
         private const int Gap = 2;
@@ -490,7 +495,7 @@ namespace DevExpress.XtraLayout
             var rowY = new int[rowCount + 1];
             for (var r = 0; r < rowCount; r++) rowY[r + 1] = rowY[r] + rowH[r] + Gap;
             if (host != null)
-                foreach (var it in items)
+                foreach (var it in items.OrderBy(i => i.OptionsTableLayoutItem.RowIndex).ThenBy(i => i.OptionsTableLayoutItem.ColumnIndex))
                 {
                     var o = it.OptionsTableLayoutItem;
                     var x0 = colX[Math.Min(n, o.ColumnIndex)]; var x1 = colX[Math.Min(n, o.ColumnIndex + o.ColumnSpan)];
