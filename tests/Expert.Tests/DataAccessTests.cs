@@ -142,9 +142,11 @@ public class DataAccessTests(SchemaDatabase database)
 
     private static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => All(x).Prepend(x));
 
-    /// <summary>The cell's editor opened after the text boxes already open.</summary>
-    private static async Task<TextBox> OpenedEditor(DataGridView table, List<TextBox> open)
+    /// <summary>The editor that start opens on the table's current cell (a text box not open before).</summary>
+    private static async Task<TextBox> EditorOpenedBy(DataGridView table, Action start)
     {
+        var open = All(table).OfType<TextBox>().ToList();
+        start();
         for (var i = 0; i < 100 && !All(table).OfType<TextBox>().Any(b => b.Visible && !open.Contains(b)); i++) await Task.Delay(10);
         return All(table).OfType<TextBox>().Single(b => b.Visible && !open.Contains(b));
     }
@@ -153,9 +155,7 @@ public class DataAccessTests(SchemaDatabase database)
     private static async Task TypeIntoValueCell(DocConditionsParametersControl control, int parameterId, string text)
     {
         var table = await ValueCell(control, parameterId);
-        var open = All(table).OfType<TextBox>().ToList();
-        table.BeginEdit(true);
-        (await OpenedEditor(table, open)).Text = text;
+        (await EditorOpenedBy(table, () => table.BeginEdit(true))).Text = text;
     }
 
     /// <summary>Types digits on a parameter's selected Значение cell with no editor open, each key's press and character reaching the table
@@ -163,12 +163,13 @@ public class DataAccessTests(SchemaDatabase database)
     private static async Task TypeKeysOnValueCell(DocConditionsParametersControl control, int parameterId, string digits)
     {
         var table = await ValueCell(control, parameterId);
-        var open = All(table).OfType<TextBox>().ToList();
         var processKey = typeof(Control).GetMethod("ProcessKeyMessage", BindingFlags.Instance | BindingFlags.NonPublic)!;
-        foreach (var ch in digits)
-        foreach (var (msg, key) in new[] { (0x100, Keys.D0 + (ch - '0')), (0x102, (Keys)ch) }) // WM_KEYDOWN, WM_CHAR
-            processKey.Invoke(table, [Message.Create(table.Handle, msg, (IntPtr)key, IntPtr.Zero)]);
-        await OpenedEditor(table, open);
+        await EditorOpenedBy(table, () =>
+        {
+            foreach (var ch in digits)
+            foreach (var (msg, key) in new[] { (0x100, Keys.D0 + (ch - '0')), (0x102, (Keys)ch) }) // WM_KEYDOWN, WM_CHAR
+                processKey.Invoke(table, [Message.Create(table.Handle, msg, (IntPtr)key, IntPtr.Zero)]);
+        });
     }
 
     [Fact]

@@ -145,9 +145,9 @@ public class GapsDatabaseTests(SchemaDatabase database)
         }
     }
 
-    /// <summary>Shows a record form for a new record and waits until it has loaded (its title is set last).</summary>
     private static Control Focused(Control c) => c.Focused ? c : c.Controls.Cast<Control>().Select(Focused).FirstOrDefault(f => f != null);
 
+    /// <summary>Shows a record form for a new record and waits until it has loaded (its title is set last).</summary>
     private static void ShowNew(Form form) => UiThread.Run(async () =>
     {
         form.Show();
