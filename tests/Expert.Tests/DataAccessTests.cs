@@ -176,19 +176,19 @@ public class DataAccessTests(SchemaDatabase database)
     public void ConditionsDocument_KeepsTheParameterValuesEntered() => GapsDatabaseTests.UiThread.Run(async () =>
     {
         // As DocConditionRecordForm saves: its parameters tab filled for the document's date, values entered, saved under the document,
-        // the value typed last still in its cell's editor: typed into a clicked cell, and keyed on a selected cell over its value.
+        // the value typed last still in its cell's editor: typed into a clicked cell (a decimal more than shown: saved as shown), and keyed on a selected cell over its value.
         using var db = new SqlConnection(database.ConnectionString);
         var temperature = Parameter(db, "Температура", SourceType.ДокументИзменениеДанныхОкружения);
         var humidity = Parameter(db, "Влажность", SourceType.ДокументИзменениеДанныхОкружения);
         using var form = new Form();
         var (docId, control) = await ConditionsTab(form);
         control.BindingList.Single(p => p.ParameterId == humidity).Value = 52m;
-        await TypeIntoValueCell(control, temperature, 21.5m.ToString(CultureInfo.CurrentCulture));
+        await TypeIntoValueCell(control, temperature, 21.55m.ToString(CultureInfo.CurrentCulture));
         await TypeKeysOnValueCell(control, humidity, "47");
         await control.SaveAsync(docId);
 
         var saved = await UiExts.GetEntityService<DocConditionParameterModel>().GetListAsync("MasterId = @docId", new { docId });
-        Assert.Equal([21.5m, 47m], new[] { temperature, humidity }.Select(id => saved.Single(p => p.ParameterId == id).Value));
+        Assert.Equal([21.6m, 47m], new[] { temperature, humidity }.Select(id => saved.Single(p => p.ParameterId == id).Value));
     });
 
     [Fact]

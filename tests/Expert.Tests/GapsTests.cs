@@ -158,13 +158,16 @@ public class GapsDatabaseTests(SchemaDatabase database)
     public void ClaimForm_NumbersTypedInItsGeneratedEditors_AreSavedAtOnce()
     {
         var claim = new DocClaimModel { LaboratoryId = database.LaboratoryId, No = 1, Dated = new DateTime(2024, 3, 1), Client = "Клиент", EngineCapacity = 1600, MaxWeight = 3000 };
+        using var db = new SqlConnection(database.ConnectionString);
+        db.Execute("insert into vehicle_brands (Name) values (N'Марка 1'), (N'Марка 2'), (N'Марка 3')");
         using var boxes = new Boxes();
         using var form = new DocClaimRecordForm(claim);
         ShowNew(form);
-        // Typed into the editors' text boxes, as keys do, and saved with the cursor still in the last one.
+        // Typed into the editors' text boxes, as keys do, and saved with the cursor still in the last one; a number is saved as it is shown.
         TextBox Typed(string editor) => form.Controls.Find(editor, true).Single().Controls.OfType<NumericUpDown>().Single().Controls.OfType<TextBox>().Single();
         Typed("ReleaseYearEdit").Text = "2015";
         Typed("EngineCapacityEdit").Text = "";
+        Typed("PowerEdit").Text = 75.555m.ToString(System.Globalization.CultureInfo.CurrentCulture);
         // Tab follows the fields as shown, row by row: from Мощность it reaches РММ (shown above СНАР МАССА) first, its number selected,
         // so the key typed replaces it.
         var tab = typeof(Control).GetMethod("ProcessDialogKey", BindingFlags.Instance | BindingFlags.NonPublic)!;
@@ -173,12 +176,36 @@ public class GapsDatabaseTests(SchemaDatabase database)
         for (var i = 0; i < 20 && !In("MaxWeightEdit") && !In("EquipedWeightEdit"); i++) tab.Invoke(Focused(form), [Keys.Tab]); // as the focused control passes Tab on
         Assert.True(In("MaxWeightEdit"));
         Typed("MaxWeightEdit").SelectedText = "8";
+        // Марка picked with the keys in its popup, opened on the current brand: Down from the search box into the list, Down, Return.
+        var brand = (SearchLookUpEdit)form.Controls.Find("BrandIdEdit", true).Single();
+        var view = brand.Properties.View;
+        UiThread.Run(async () => { for (var i = 0; i < 500 && view.RowCount < 3; i++) await Task.Delay(10); });
+        brand.EditValue = ((BaseModel)view.GetRow(1)).Id;
+        var next = ((BaseModel)view.GetRow(2)).Id;
+        brand.ShowPopup();
+        var processKey = typeof(Control).GetMethod("ProcessKeyMessage", BindingFlags.Instance | BindingFlags.NonPublic)!;
+        UiThread.Run(async () =>
+        {
+            foreach (var key in new[] { Keys.Down, Keys.Down, Keys.Enter })
+            {
+                await Task.Delay(50); // what the last key posted runs first, as between a user's keys
+                // Mono's message loop hands a key, while a drop-down holds the keyboard, to the drop-down, then, unless it took it, to the focused control.
+                Control drop = view.GridControl;
+                while (drop is not ToolStripDropDown) drop = drop.Parent;
+                var m = Message.Create(drop.Handle, 0x100, (IntPtr)key, IntPtr.Zero); // WM_KEYDOWN
+                if (drop.PreProcessControlMessage(ref m) == PreProcessControlState.MessageProcessed) continue;
+                var focused = Focused(drop)!;
+                m.HWnd = focused.Handle;
+                if (focused.PreProcessControlMessage(ref m) != PreProcessControlState.MessageProcessed) processKey.Invoke(focused, [m]);
+            }
+        });
         var id = 0;
         UiThread.Run(async () => id = await new DocClaimsService().InsertAsync(claim));
 
-        using var db = new SqlConnection(database.ConnectionString);
         Assert.Equal(2015, db.ExecuteScalar<int?>("select ReleaseYear from doc_claims where Id = @id", new { id }));
         Assert.Null(db.ExecuteScalar<int?>("select EngineCapacity from doc_claims where Id = @id", new { id }));
+        Assert.Equal(75.56m, db.ExecuteScalar<decimal?>("select Power from doc_claims where Id = @id", new { id }));
+        Assert.Equal(next, db.ExecuteScalar<int?>("select BrandId from doc_claims where Id = @id", new { id }));
         Assert.Equal(8, db.ExecuteScalar<int?>("select MaxWeight from doc_claims where Id = @id", new { id }));
         Assert.Empty(boxes.Shown);
     }

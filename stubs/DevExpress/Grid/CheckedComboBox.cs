@@ -131,6 +131,7 @@ namespace DevExpress.XtraEditors
                 }
                 finally { busy = false; }
             };
+            box.KeyDown += (_, e) => { if (e.KeyCode == Keys.Enter) ClosePopup(); };
             return box;
         }
 

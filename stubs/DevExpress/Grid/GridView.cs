@@ -111,15 +111,16 @@ namespace DevExpress.XtraGrid.Views.Grid
 
         // ---------------------------------------------------------------- data source and shape
 
+        /// <summary>Takes the list (again): its rows and fields are read anew; the same list keeps its focused record.</summary>
         internal override void OnDataSourceChanged(object dataSource)
         {
             if (_hooked != null) _hooked.ListChanged -= OnListChanged;
+            if (dataSource != _dataSource) _focusedList = -1;
             _dataSource = dataSource;
             _hooked = dataSource as IBindingList;
             if (_hooked != null) _hooked.ListChanged += OnListChanged;
             _selected.Clear();
             _unbound.Clear();
-            _focusedList = -1;
             ReadSource();
             if (Columns.Count == 0 && _props != null) PopulateColumns();
             Invalidate();

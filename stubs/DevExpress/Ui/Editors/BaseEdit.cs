@@ -363,7 +363,7 @@ namespace DevExpress.XtraEditors
             if (content == null) return;
             var min = Properties.PopupFormMinSize;
             content.Size = new Size(Math.Max(content.Width, Math.Max(Width, min.Width)), Math.Max(content.Height, min.Height));
-            _drop = new ToolStripDropDown { AutoClose = true, Padding = Padding.Empty };
+            _drop = new PopupDropDown { AutoClose = true, Padding = Padding.Empty };
             _drop.Items.Add(new ToolStripControlHost(content) { Margin = Padding.Empty, Padding = Padding.Empty, AutoSize = false, Size = content.Size });
             var drop = _drop;
             // Disposed on the UI thread once closed: Mono's control host would otherwise dispose the content from the finalizer.
@@ -380,6 +380,16 @@ namespace DevExpress.XtraEditors
         }
 
         public virtual void ClosePopup() { _drop?.Close(); }
+
+        /// <summary>Mono's drop-down takes the arrow keys and Return for its own items: here they reach the control it shows, when that has the focus.</summary>
+        private sealed class PopupDropDown : ToolStripDropDown
+        {
+            protected override bool ProcessDialogKey(Keys keyData)
+            {
+                if ((keyData & Keys.KeyCode) is Keys.Up or Keys.Down or Keys.Enter && Items[0] is ToolStripControlHost { Control.ContainsFocus: true }) return false;
+                return base.ProcessDialogKey(keyData);
+            }
+        }
     }
 
     /// <summary>Multi-line text editor.</summary>

@@ -77,7 +77,7 @@ namespace DevExpress.XtraEditors
     }
 
     /// <summary>Number editor over a NumericUpDown; EditValue is a decimal (or null when null input is allowed and the text is cleared).
-    /// The typed number is the value as it is typed; a null value shows an empty text; entered, its text is selected.</summary>
+    /// The typed number is the value, rounded to the decimals shown; a null value shows an empty text; entered, its text is selected.</summary>
     public class SpinEdit : BaseEdit
     {
         private readonly NumBox _num;
@@ -85,7 +85,7 @@ namespace DevExpress.XtraEditors
         public SpinEdit()
         {
             _num = new NumBox(this) { Minimum = -1000000000000m, Maximum = 1000000000000m, ThousandsSeparator = false };
-            _num.ValueChanged += (_, _) => { if (!Updating) SetValue(_num.Value, true); };
+            _num.ValueChanged += (_, _) => { if (!Updating) SetValue(Shown(_num.Value), true); };
             _num.TextChanged += (_, _) => { if (!Updating) OnTextTyped(_num.Text); };
             _num.Enter += (_, _) => _num.Select(0, _num.Text.Length);
             Host(_num);
@@ -95,8 +95,11 @@ namespace DevExpress.XtraEditors
         private void OnTextTyped(string text)
         {
             if (string.IsNullOrWhiteSpace(text)) { if (Properties.AllowNullInput == DefaultBoolean.True) SetValue(null, true); }
-            else if (decimal.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out var d)) SetValue(d, true);
+            else if (decimal.TryParse(text, NumberStyles.Float, CultureInfo.CurrentCulture, out var d)) SetValue(Shown(d), true);
         }
+
+        /// <summary>The number as the editor shows it: rounded to its decimal places.</summary>
+        private decimal Shown(decimal d) => Math.Round(d, _num.DecimalPlaces, MidpointRounding.AwayFromZero);
 
         /// <summary>The NumericUpDown keeps an empty text while the value is null, where it would put back its last number.</summary>
         private sealed class NumBox(SpinEdit owner) : NumericUpDown
