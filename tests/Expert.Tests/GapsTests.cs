@@ -183,6 +183,8 @@ public class GapsDatabaseTests(SchemaDatabase database)
         brand.EditValue = ((BaseModel)view.GetRow(1)).Id;
         var next = ((BaseModel)view.GetRow(2)).Id;
         brand.ShowPopup();
+        Control drop = view.GridControl;
+        while (drop is not ToolStripDropDown) drop = drop.Parent;
         var processKey = typeof(Control).GetMethod("ProcessKeyMessage", BindingFlags.Instance | BindingFlags.NonPublic)!;
         UiThread.Run(async () =>
         {
@@ -190,8 +192,6 @@ public class GapsDatabaseTests(SchemaDatabase database)
             {
                 await Task.Delay(50); // what the last key posted runs first, as between a user's keys
                 // Mono's message loop hands a key, while a drop-down holds the keyboard, to the drop-down, then, unless it took it, to the focused control.
-                Control drop = view.GridControl;
-                while (drop is not ToolStripDropDown) drop = drop.Parent;
                 var m = Message.Create(drop.Handle, 0x100, (IntPtr)key, IntPtr.Zero); // WM_KEYDOWN
                 if (drop.PreProcessControlMessage(ref m) == PreProcessControlState.MessageProcessed) continue;
                 var focused = Focused(drop)!;
