@@ -5,6 +5,8 @@ using System.Windows.Forms;
 using Dapper;
 using DevExpress.XtraEditors;
 using Expert.Controls;
+using DevExpress.XtraGrid.Views.Grid;
+using Expert.Forms;
 using Expert.Forms.Documents;
 using Expert.Forms.Refs;
 using Expert.Forms.Users;
@@ -17,6 +19,7 @@ using ExpertModels.Documents;
 using ExpertModels.Fgis;
 using ExpertModels.Laboratory;
 using ExpertModels.Parameters;
+using ExpertModels.Vehicle;
 using Microsoft.Data.SqlClient;
 using Xunit;
 
@@ -180,9 +183,13 @@ public class GapsDatabaseTests(SchemaDatabase database)
         var brand = (SearchLookUpEdit)form.Controls.Find("BrandIdEdit", true).Single();
         var view = brand.Properties.View;
         UiThread.Run(async () => { for (var i = 0; i < 500 && view.RowCount < 3; i++) await Task.Delay(10); });
-        brand.EditValue = ((BaseModel)view.GetRow(1)).Id;
-        var next = ((BaseModel)view.GetRow(2)).Id;
+        int Brand(string name) => ((BaseModel)view.GetRow(view.LocateByValue("Name", name))).Id;
+        brand.EditValue = Brand("Марка 2");
+        var next = Brand("Марка 3");
+        // The popup reloads its list as it opens, where the current brand has moved up a row.
+        db.Execute("delete from vehicle_brands where Id = @gone; insert into vehicle_brands (Name) values (N'Марка 4')", new { gone = Brand("Марка 1") });
         brand.ShowPopup();
+        UiThread.Run(async () => { for (var i = 0; i < 500 && view.LocateByValue("Name", "Марка 4") == int.MinValue; i++) await Task.Delay(10); });
         Control drop = view.GridControl;
         while (drop is not ToolStripDropDown) drop = drop.Parent;
         var processKey = typeof(Control).GetMethod("ProcessKeyMessage", BindingFlags.Instance | BindingFlags.NonPublic)!;
@@ -207,6 +214,44 @@ public class GapsDatabaseTests(SchemaDatabase database)
         Assert.Equal(75.56m, db.ExecuteScalar<decimal?>("select Power from doc_claims where Id = @id", new { id }));
         Assert.Equal(next, db.ExecuteScalar<int?>("select BrandId from doc_claims where Id = @id", new { id }));
         Assert.Equal(8, db.ExecuteScalar<int?>("select MaxWeight from doc_claims where Id = @id", new { id }));
+        Assert.Empty(boxes.Shown);
+    }
+
+    [Fact]
+    public void VehicleCatalog_ChoosingABrand_ShowsItsModelsFrames()
+    {
+        using var db = new SqlConnection(database.ConnectionString);
+        var category = db.ExecuteScalar<int>("insert into vehicle_categories (Code) values (N'M1'); select max(Id) from vehicle_categories");
+        foreach (var (brand, model, frame) in new[] { ("TOYOTA", "CAMRY", "XV50"), ("LADA", "VESTA", "GFL") })
+            db.Execute("insert into vehicle_brands (Name) values (@brand); insert into vehicle_engines (BrandId, Name) select max(Id), N'Двигатель' from vehicle_brands; " +
+                "insert into vehicle_models (BrandId, Name) select max(Id), @model from vehicle_brands; " +
+                "insert into vehicle_frames (ModelId, CategoryId, EngineId, Name) select (select max(Id) from vehicle_models), @category, max(Id), @frame from vehicle_engines",
+                new { brand, model, frame, category });
+        using var boxes = new Boxes();
+        using var form = new VehicleCatalogForm();
+        const BindingFlags Instance = BindingFlags.Instance | BindingFlags.NonPublic;
+        BaseListControl<T> List<T>(string name) where T : BaseModel => (BaseListControl<T>)typeof(VehicleCatalogForm).GetField(name, Instance)!.GetValue(form)!;
+        GridView View<T>(BaseListControl<T> list) where T : BaseModel => (GridView)typeof(BaseListControl<T>).GetField("GridVw", Instance)!.GetValue(list)!;
+        var brands = View(List<VehicleBrandModel>("_brandsList"));
+        var framesList = List<VehicleFrameModel>("_framesList");
+        string Frames() => string.Join(",", Enumerable.Range(0, View(framesList).RowCount).Select(h => View(framesList).GetRowCellValue(h, "Name")));
+
+        // A click on a brand: its model gets the focus, and the model's frames are shown.
+        void Choose(string brand, string frame) => UiThread.Run(async () =>
+        {
+            brands.FocusedRowHandle = brands.LocateByValue("Name", brand);
+            for (var i = 0; i < 500 && Frames() != frame; i++) await Task.Delay(10);
+        });
+        UiThread.Run(async () =>
+        {
+            form.Show();
+            for (var i = 0; i < 500 && brands.RowCount == 0; i++) await Task.Delay(10);
+        });
+        Choose("TOYOTA", "XV50");
+        Choose("LADA", "GFL");
+
+        Assert.Equal("GFL", Frames());
+        Assert.Equal(db.ExecuteScalar<int>("select Id from vehicle_models where Name = N'VESTA'"), framesList.Options.RecordDefaultValues[nameof(VehicleFrameModel.ModelId)]);
         Assert.Empty(boxes.Shown);
     }
 

@@ -63,6 +63,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         private readonly HashSet<string> _expanded = new();
         private readonly HashSet<int> _selected = new(); // list indices
         private int _focusedList = -1;                   // list index of the focused data row
+        private object _focusedRecord;                   // the focused data row's record, kept when the list changes
         private int _focused = NoRow;                    // focused row handle
         private string _findText = "";
         private readonly Dictionary<(int, GridColumn), object> _unbound = new();
@@ -149,6 +150,8 @@ namespace DevExpress.XtraGrid.Views.Grid
             if (e.ListChangedType is ListChangedType.PropertyDescriptorAdded or ListChangedType.PropertyDescriptorChanged or ListChangedType.PropertyDescriptorDeleted or ListChangedType.Reset)
                 _props = _dataSource == null ? null : ListBindingHelper.GetListItemProperties(_dataSource);
             Invalidate();
+            // A focused record that is removed loses the focus at once (FocusedRowChanged), not at the next read.
+            if (e.ListChangedType is ListChangedType.ItemDeleted or ListChangedType.Reset && _focusedRecord != null && _updateLock == 0) EnsureRows();
         }
 
         private HashSet<string> _sortOrGroupFields() => new(Columns.Where(c => c.SortOrder != ColumnSortOrder.None || c.GroupIndex >= 0).Select(c => c.FieldName));
@@ -264,9 +267,15 @@ namespace DevExpress.XtraGrid.Views.Grid
             BuildGroups();
             _selected.RemoveWhere(i => i >= count);
             var prev = _focused;
-            _focused = _focusedList >= 0 && _handleOfList.TryGetValue(_focusedList, out var fh) ? fh : (_rows.Count > 0 ? FirstDataHandleShown() : NoRow);
+            var prevRecord = _focusedRecord;
+            // The focused record where it is now; when it is gone, the row that took its place.
+            var at = prevRecord == null ? -1 : _focusedList >= 0 && _focusedList < count && ReferenceEquals(_list[_focusedList], prevRecord) ? _focusedList : _list?.IndexOf(prevRecord) ?? -1;
+            if (at < 0 && prevRecord != null) at = Math.Min(_focusedList, count - 1);
+            _focused = at >= 0 && _handleOfList.TryGetValue(at, out var fh) ? fh : (_rows.Count > 0 ? FirstDataHandleShown() : NoRow);
             _focusedList = _focused >= 0 ? _rows[_focused] : -1;
-            if (prev != _focused || _focused == NoRow) OnFocusedChanged(prev, false);
+            _focusedRecord = _focusedList >= 0 ? _list[_focusedList] : null;
+            var changed = prev != _focused || !ReferenceEquals(prevRecord, _focusedRecord);
+            if (changed || _focused == NoRow) OnFocusedChanged(prev, changed);
         }
 
         private int FirstDataHandleShown() => _display.Count > 0 ? _display[0] : 0;
@@ -529,6 +538,7 @@ namespace DevExpress.XtraGrid.Views.Grid
                 var prev = _focused;
                 _focused = value;
                 _focusedList = value >= 0 ? _rows[value] : -1;
+                _focusedRecord = value >= 0 ? _list[_focusedList] : null;
                 if (prev != value) OnFocusedChanged(prev, true);
                 else Grid?.SyncFocus(this);
             }
@@ -536,12 +546,12 @@ namespace DevExpress.XtraGrid.Views.Grid
 
         public GridColumn FocusedColumn { get; set; }
 
-        private void OnFocusedChanged(int prev, bool sync)
+        private void OnFocusedChanged(int prev, bool changed)
         {
             Grid?.SyncFocus(this);
             if (_focusedList >= 0 && Grid?.BindingContextOf(_dataSource) is { } cm && cm.Count > _focusedList && cm.Position != _focusedList)
                 try { cm.Position = _focusedList; } catch (Exception) { }
-            if (prev != _focused) FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(prev, _focused));
+            if (changed) FocusedRowChanged?.Invoke(this, new FocusedRowChangedEventArgs(prev, _focused));
         }
 
         /// <summary>Called by the grid control when the user moves to another line.</summary>

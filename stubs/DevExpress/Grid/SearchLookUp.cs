@@ -169,8 +169,11 @@ namespace DevExpress.XtraGrid.Editors
             Grid.MainView = view;
             view.OnDataSourceChanged(props.DataSource);
             view.ClearFindFilter();
-            var current = props.GetRowByKeyValue(owner.EditValue);
-            if (current != null && props.List is { } list) view.FocusedRowHandle = view.GetRowHandle(list.IndexOf(current));
+            FocusCurrent();
+            // A list put in anew (a lookup that reloads when it opens) is shown from its current value's row too.
+            var source = props.DataSource as IBindingList;
+            ListChangedEventHandler reloaded = (_, e) => { if (e.ListChangedType == ListChangedType.Reset) { view.RefreshData(); FocusCurrent(); } };
+            if (source != null) source.ListChanged += reloaded;
 
             findBtn.Click += (_, _) => view.ApplyFindFilter(_find.Text);
             clearBtn.Click += (_, _) => { _find.Text = ""; view.ApplyFindFilter(""); };
@@ -184,7 +187,15 @@ namespace DevExpress.XtraGrid.Editors
             };
             view.DoubleClick += OnViewDoubleClick;
             view.KeyDown += OnViewKeyDown;
-            Disposed += (_, _) => { view.DoubleClick -= OnViewDoubleClick; view.KeyDown -= OnViewKeyDown; };
+            Disposed += (_, _) => { view.DoubleClick -= OnViewDoubleClick; view.KeyDown -= OnViewKeyDown; if (source != null) source.ListChanged -= reloaded; };
+        }
+
+        /// <summary>Focuses the row of the editor's value.</summary>
+        private void FocusCurrent()
+        {
+            var props = _owner.Properties;
+            var current = props.GetRowByKeyValue(_owner.EditValue);
+            if (current != null && props.List is { } list) props.View.FocusedRowHandle = props.View.GetRowHandle(list.IndexOf(current));
         }
 
         private static LayoutControlItem Item(LayoutControl layout, Control control, string name)
