@@ -234,7 +234,8 @@ public class GapsDatabaseTests(SchemaDatabase database)
         GridView View<T>(BaseListControl<T> list) where T : BaseModel => (GridView)typeof(BaseListControl<T>).GetField("GridVw", Instance)!.GetValue(list)!;
         var brands = View(List<VehicleBrandModel>("_brandsList"));
         var framesList = List<VehicleFrameModel>("_framesList");
-        string Frames() => string.Join(",", Enumerable.Range(0, View(framesList).RowCount).Select(h => View(framesList).GetRowCellValue(h, "Name")));
+        var frames = View(framesList);
+        string Frames() => string.Join(",", Enumerable.Range(0, frames.RowCount).Select(h => frames.GetRowCellValue(h, "Name")));
 
         // A click on a brand: its model gets the focus, and the model's frames are shown.
         void Choose(string brand, string frame) => UiThread.Run(async () =>
