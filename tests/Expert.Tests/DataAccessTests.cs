@@ -113,7 +113,7 @@ public class DataAccessTests(SchemaDatabase database)
         }
     }
 
-    private static int Parameter(SqlConnection db, string name, SourceType source, ParameterType type = ParameterType.Число) => db.ExecuteScalar<int>(
+    internal static int Parameter(SqlConnection db, string name, SourceType source, ParameterType type = ParameterType.Число) => db.ExecuteScalar<int>(
         "insert into parameters (Name, Start, IsActive, Tag, Source, Type, Fraction, OutputFormat, DelimeterType, ParameterView, Sort) values (@name, '2024-01-01', 1, @name, @source, @type, 1, 0, 0, @view, 1); select max(Id) from parameters",
         new { name, source, type, view = ParameterView.ИзменяемыеХарактеристики });
 
@@ -140,7 +140,7 @@ public class DataAccessTests(SchemaDatabase database)
         return table;
     }
 
-    private static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => All(x).Prepend(x));
+    internal static IEnumerable<Control> All(Control c) => c.Controls.Cast<Control>().SelectMany(x => All(x).Prepend(x));
 
     /// <summary>The editor that start opens on the table's current cell (a text box not open before).</summary>
     private static async Task<TextBox> EditorOpenedBy(DataGridView table, Action start)
@@ -152,7 +152,7 @@ public class DataAccessTests(SchemaDatabase database)
     }
 
     /// <summary>Types text into a parameter's Значение cell as a user does: the cell clicked into edit, its text box typed into, the cell left open.</summary>
-    private static async Task TypeIntoValueCell(DocConditionsParametersControl control, int parameterId, string text)
+    internal static async Task TypeIntoValueCell(DocConditionsParametersControl control, int parameterId, string text)
     {
         var table = await ValueCell(control, parameterId);
         (await EditorOpenedBy(table, () => table.BeginEdit(true))).Text = text;

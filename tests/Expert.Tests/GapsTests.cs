@@ -10,6 +10,7 @@ using Expert.Forms;
 using Expert.Forms.Documents;
 using Expert.Forms.Refs;
 using Expert.Forms.Users;
+using Expert.ParametersControls;
 using Expert.Reports.QueryReports.DocClaimsAddQueryReport;
 using Expert.Services;
 using Expert.Utils;
@@ -227,6 +228,9 @@ public class GapsDatabaseTests(SchemaDatabase database)
                 "insert into vehicle_models (BrandId, Name) select max(Id), @model from vehicle_brands; " +
                 "insert into vehicle_frames (ModelId, CategoryId, EngineId, Name) select (select max(Id) from vehicle_models), @category, max(Id), @frame from vehicle_engines",
                 new { brand, model, frame, category });
+        db.Execute("insert into vehicle_frames (ModelId, CategoryId, EngineId, Name) select ModelId, CategoryId, EngineId, N'XV70' from vehicle_frames where Name = N'XV50'; " +
+            "insert into vehicle_config_types (Name) values (N'Тип'); " +
+            "insert into vehicle_configs (FrameId, ConfigTypeId, Name) select f.Id, (select max(Id) from vehicle_config_types), f.Name from vehicle_frames f where f.Name in (N'XV50', N'XV70')");
         using var boxes = new Boxes();
         using var form = new VehicleCatalogForm();
         const BindingFlags Instance = BindingFlags.Instance | BindingFlags.NonPublic;
@@ -253,6 +257,23 @@ public class GapsDatabaseTests(SchemaDatabase database)
 
         Assert.Equal("GFL", Frames());
         Assert.Equal(db.ExecuteScalar<int>("select Id from vehicle_models where Name = N'VESTA'"), framesList.Options.RecordDefaultValues[nameof(VehicleFrameModel.ModelId)]);
+
+        // The second frame's form closed: the frames reload onto it, and the configurations shown and the new one's frame stay its own.
+        Choose("TOYOTA", "XV50,XV70");
+        var configsList = List<VehicleConfigModel>("_configsList");
+        var configs = View(configsList);
+        var xv70 = db.ExecuteScalar<int>("select Id from vehicle_frames where Name = N'XV70'");
+        for (var i = 0; i < 10; i++)
+        {
+            UiThread.Run(async () =>
+            {
+                frames.FocusedRowHandle = frames.LocateByValue("Id", xv70);
+                await framesList.LoadDataAsync(xv70);
+                await Task.Delay(300);
+            });
+            Assert.Equal(xv70, configs.GetRowCellValue(0, nameof(VehicleConfigModel.FrameId)));
+            Assert.Equal(xv70, configsList.Options.RecordDefaultValues[nameof(VehicleConfigModel.FrameId)]);
+        }
         Assert.Empty(boxes.Shown);
     }
 
@@ -261,7 +282,15 @@ public class GapsDatabaseTests(SchemaDatabase database)
     {
         var docs = new DocConditionsCrudService();
         var id = 0;
-        UiThread.Run(async () => await docs.CommitAsync(id = await docs.InsertAsync(new DocConditionModel { Dated = new DateTime(2024, 3, 1), LaboratoryAddressId = database.AddressId })));
+        using var db = new SqlConnection(database.ConnectionString);
+        var humidity = DataAccessTests.Parameter(db, "Влажность", SourceType.ДокументИзменениеДанныхОкружения);
+        string? Saved() => db.ExecuteScalar<string?>("select Value from doc_conditions_parameters where MasterId = @id", new { id });
+        UiThread.Run(async () =>
+        {
+            id = await docs.InsertAsync(new DocConditionModel { Dated = new DateTime(2024, 3, 1), LaboratoryAddressId = database.AddressId });
+            db.Execute("insert into doc_conditions_parameters (MasterId, ParameterId) values (@id, @humidity)", new { id, humidity });
+            await docs.CommitAsync(id);
+        });
         using var boxes = new Boxes();
         using var form = new DocConditionRecordForm(id);
         BaseEdit dated = null!;
@@ -274,8 +303,14 @@ public class GapsDatabaseTests(SchemaDatabase database)
             // As Откатить in the form's toolbar.
             typeof(BaseRecordForm<DocConditionModel>).GetMethod("RollbackBtnOnItemClick", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(form, [null, null]);
             for (var i = 0; i < 1000 && form.Record.HeaderId != null; i++) await Task.Delay(10);
+            // A value typed into the parameters' grid, once what the rollback posted has run (as before a user's click), and saved with the form.
+            await Task.Delay(50);
+            await DataAccessTests.TypeIntoValueCell(DataAccessTests.All(form).OfType<DocConditionsParametersControl>().Single(), humidity, "23");
+            typeof(BaseRecordForm<DocConditionModel>).GetMethod("SaveBtnOnItemClick", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(form, [null, null]);
+            for (var i = 0; i < 1000 && Saved() == null; i++) await Task.Delay(10);
         });
         Assert.False(dated.ReadOnly);
+        Assert.Equal("23.0", Saved()); // with the parameter's one decimal
         Assert.Empty(boxes.Shown);
     }
 

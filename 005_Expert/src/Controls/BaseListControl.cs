@@ -33,6 +33,9 @@ public partial class BaseListControl<T> : XtraUserControl where T: BaseModel
     // Создать запись является асинхронной операцией - во избежании двойного открытия формы при 2х кликах/нажатиях кнопки флаг означает, очор запись уже открывается
     private bool _creating;
     
+    // Загрузки идут по очереди, в порядке запуска: последняя начатая показывается последней
+    private readonly SemaphoreSlim _loadTurn = new(1, 1);
+    
     // Layout (высоты/координаты кнопок) снимается после создания handle и масштабирования контролов
     private int _panelHeight0;
     private int _buttonsTop0;
@@ -132,6 +135,7 @@ public partial class BaseListControl<T> : XtraUserControl where T: BaseModel
     {
         if (Options?.CrudService == null) return;
 
+        await _loadTurn.WaitAsync();
         GridVw.ShowLoadingPanel();
 
         try
@@ -173,6 +177,7 @@ public partial class BaseListControl<T> : XtraUserControl where T: BaseModel
         finally
         {
             GridVw.HideLoadingPanel();
+            _loadTurn.Release();
         }
     }
 

@@ -71,6 +71,7 @@ namespace DevExpress.XtraGrid.Views.Grid
         public GridView()
         {
             Columns = CreateColumnCollection();
+            OptionsBehavior.Changed = OnColumnsChanged; // the editors' read-only state follows at once
         }
 
         protected virtual GridColumnCollection CreateColumnCollection() => new(this);

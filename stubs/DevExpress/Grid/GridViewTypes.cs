@@ -60,8 +60,10 @@ namespace DevExpress.XtraGrid.Views.Grid
 
     public class GridOptionsBehavior
     {
-        public bool Editable { get; set; } = true;
-        public bool ReadOnly { get; set; }
+        internal Action Changed;
+        private bool _editable = true, _readOnly;
+        public bool Editable { get => _editable; set { _editable = value; Changed?.Invoke(); } }
+        public bool ReadOnly { get => _readOnly; set { _readOnly = value; Changed?.Invoke(); } }
     }
 
     public class GridOptionsView
