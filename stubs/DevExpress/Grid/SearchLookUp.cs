@@ -172,7 +172,7 @@ namespace DevExpress.XtraGrid.Editors
             FocusCurrent();
             // A list put in anew (a lookup that reloads when it opens) is shown from its current value's row too.
             var source = props.DataSource as IBindingList;
-            ListChangedEventHandler reloaded = (_, e) => { if (e.ListChangedType == ListChangedType.Reset) { view.RefreshData(); FocusCurrent(); } };
+            ListChangedEventHandler reloaded = (_, e) => { if (e.ListChangedType == ListChangedType.Reset) FocusCurrent(); };
             if (source != null) source.ListChanged += reloaded;
 
             findBtn.Click += (_, _) => view.ApplyFindFilter(_find.Text);
