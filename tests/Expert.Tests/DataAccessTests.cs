@@ -207,6 +207,20 @@ public class DataAccessTests(SchemaDatabase database)
     });
 
     [Fact]
+    public async Task ConditionsDocument_DeletedAsItsFormDoes_TakesItsParameterRows()
+    {
+        // BaseRecordForm's Удалить calls the document's service on the master row alone; the rows saved with it go with it.
+        using var db = new SqlConnection(database.ConnectionString);
+        var docs = new DocConditionsCrudService();
+        var docId = await docs.InsertAsync(new DocConditionModel { Dated = new DateTime(2024, 3, 2), LaboratoryAddressId = database.AddressId });
+        await UiExts.GetEntityService<DocConditionParameterModel>().InsertAsync(new DocConditionParameterModel
+            { MasterId = docId, ParameterId = Parameter(db, "Давление", SourceType.ДокументИзменениеДанныхОкружения), Value = 101m });
+
+        Assert.True(await docs.DeleteAsync(docId));
+        Assert.Equal(0, db.ExecuteScalar<int>("select (select count(*) from doc_conditions where Id = @docId) + (select count(*) from doc_conditions_parameters where MasterId = @docId)", new { docId }));
+    }
+
+    [Fact]
     public void ChecklistParameters_FillWithNoDate() => GapsDatabaseTests.UiThread.Run(async () =>
     {
         // DocChecklistRecordForm's tabs fill by the parameter view alone: the date goes as a null parameter.

@@ -90,7 +90,7 @@ CREATE TABLE dbo.brokers_parameters (
   MasterId int NOT NULL,
   ParameterId int NOT NULL,
   Value nvarchar(max) NULL,
-  CONSTRAINT FK_brokers_parameters_MasterId FOREIGN KEY (MasterId) REFERENCES dbo.brokers (Id),
+  CONSTRAINT FK_brokers_parameters_MasterId FOREIGN KEY (MasterId) REFERENCES dbo.brokers (Id) ON DELETE CASCADE,
   CONSTRAINT FK_brokers_parameters_ParameterId FOREIGN KEY (ParameterId) REFERENCES dbo.parameters (Id)
 );
 GO
@@ -384,7 +384,7 @@ CREATE TABLE dbo.doc_checklists_conditions (
   MasterId int NOT NULL,
   ParameterId int NOT NULL,
   Value nvarchar(max) NULL,
-  CONSTRAINT FK_doc_checklists_conditions_MasterId FOREIGN KEY (MasterId) REFERENCES dbo.doc_checklists (Id),
+  CONSTRAINT FK_doc_checklists_conditions_MasterId FOREIGN KEY (MasterId) REFERENCES dbo.doc_checklists (Id) ON DELETE CASCADE,
   CONSTRAINT FK_doc_checklists_conditions_ParameterId FOREIGN KEY (ParameterId) REFERENCES dbo.parameters (Id)
 );
 GO
@@ -397,7 +397,7 @@ CREATE TABLE dbo.doc_checklists_parameters (
   MasterId int NOT NULL,
   ParameterId int NOT NULL,
   Value nvarchar(max) NULL,
-  CONSTRAINT FK_doc_checklists_parameters_MasterId FOREIGN KEY (MasterId) REFERENCES dbo.doc_checklists (Id),
+  CONSTRAINT FK_doc_checklists_parameters_MasterId FOREIGN KEY (MasterId) REFERENCES dbo.doc_checklists (Id) ON DELETE CASCADE,
   CONSTRAINT FK_doc_checklists_parameters_ParameterId FOREIGN KEY (ParameterId) REFERENCES dbo.parameters (Id)
 );
 GO
@@ -481,7 +481,7 @@ CREATE TABLE dbo.doc_claims_parameters (
   MasterId int NOT NULL,
   ParameterId int NOT NULL,
   Value nvarchar(max) NULL,
-  CONSTRAINT FK_doc_claims_parameters_MasterId FOREIGN KEY (MasterId) REFERENCES dbo.doc_claims (Id),
+  CONSTRAINT FK_doc_claims_parameters_MasterId FOREIGN KEY (MasterId) REFERENCES dbo.doc_claims (Id) ON DELETE CASCADE,
   CONSTRAINT FK_doc_claims_parameters_ParameterId FOREIGN KEY (ParameterId) REFERENCES dbo.parameters (Id)
 );
 GO
@@ -507,7 +507,7 @@ CREATE TABLE dbo.doc_conditions_parameters (
   MasterId int NOT NULL,
   ParameterId int NOT NULL,
   Value nvarchar(max) NULL,
-  CONSTRAINT FK_doc_conditions_parameters_MasterId FOREIGN KEY (MasterId) REFERENCES dbo.doc_conditions (Id),
+  CONSTRAINT FK_doc_conditions_parameters_MasterId FOREIGN KEY (MasterId) REFERENCES dbo.doc_conditions (Id) ON DELETE CASCADE,
   CONSTRAINT FK_doc_conditions_parameters_ParameterId FOREIGN KEY (ParameterId) REFERENCES dbo.parameters (Id)
 );
 GO
@@ -1331,7 +1331,7 @@ CREATE TABLE dbo.vehicle_brands_parameters (
   MasterId int NOT NULL,
   ParameterId int NOT NULL,
   Value nvarchar(max) NULL,
-  CONSTRAINT FK_vehicle_brands_parameters_MasterId FOREIGN KEY (MasterId) REFERENCES dbo.vehicle_brands (Id),
+  CONSTRAINT FK_vehicle_brands_parameters_MasterId FOREIGN KEY (MasterId) REFERENCES dbo.vehicle_brands (Id) ON DELETE CASCADE,
   CONSTRAINT FK_vehicle_brands_parameters_ParameterId FOREIGN KEY (ParameterId) REFERENCES dbo.parameters (Id)
 );
 GO
@@ -1345,7 +1345,7 @@ CREATE TABLE dbo.vehicle_categories_conditions (
   ParameterId int NOT NULL,
   Value nvarchar(max) NULL,
   ClaimType int NOT NULL,
-  CONSTRAINT FK_vehicle_categories_conditions_MasterId FOREIGN KEY (MasterId) REFERENCES dbo.vehicle_categories (Id),
+  CONSTRAINT FK_vehicle_categories_conditions_MasterId FOREIGN KEY (MasterId) REFERENCES dbo.vehicle_categories (Id) ON DELETE CASCADE,
   CONSTRAINT FK_vehicle_categories_conditions_ParameterId FOREIGN KEY (ParameterId) REFERENCES dbo.parameters (Id)
 );
 GO
@@ -1358,7 +1358,7 @@ CREATE TABLE dbo.vehicle_categories_parameters (
   MasterId int NOT NULL,
   ParameterId int NOT NULL,
   Value nvarchar(max) NULL,
-  CONSTRAINT FK_vehicle_categories_parameters_MasterId FOREIGN KEY (MasterId) REFERENCES dbo.vehicle_categories (Id),
+  CONSTRAINT FK_vehicle_categories_parameters_MasterId FOREIGN KEY (MasterId) REFERENCES dbo.vehicle_categories (Id) ON DELETE CASCADE,
   CONSTRAINT FK_vehicle_categories_parameters_ParameterId FOREIGN KEY (ParameterId) REFERENCES dbo.parameters (Id)
 );
 GO
@@ -1371,7 +1371,7 @@ CREATE TABLE dbo.vehicle_engines_parameters (
   MasterId int NOT NULL,
   ParameterId int NOT NULL,
   Value nvarchar(max) NULL,
-  CONSTRAINT FK_vehicle_engines_parameters_MasterId FOREIGN KEY (MasterId) REFERENCES dbo.vehicle_engines (Id),
+  CONSTRAINT FK_vehicle_engines_parameters_MasterId FOREIGN KEY (MasterId) REFERENCES dbo.vehicle_engines (Id) ON DELETE CASCADE,
   CONSTRAINT FK_vehicle_engines_parameters_ParameterId FOREIGN KEY (ParameterId) REFERENCES dbo.parameters (Id)
 );
 GO
@@ -1384,7 +1384,7 @@ CREATE TABLE dbo.vehicle_frames_parameters (
   MasterId int NOT NULL,
   ParameterId int NOT NULL,
   Value nvarchar(max) NULL,
-  CONSTRAINT FK_vehicle_frames_parameters_MasterId FOREIGN KEY (MasterId) REFERENCES dbo.vehicle_frames (Id),
+  CONSTRAINT FK_vehicle_frames_parameters_MasterId FOREIGN KEY (MasterId) REFERENCES dbo.vehicle_frames (Id) ON DELETE CASCADE,
   CONSTRAINT FK_vehicle_frames_parameters_ParameterId FOREIGN KEY (ParameterId) REFERENCES dbo.parameters (Id)
 );
 GO
@@ -1397,7 +1397,7 @@ CREATE TABLE dbo.vehicle_models_parameters (
   MasterId int NOT NULL,
   ParameterId int NOT NULL,
   Value nvarchar(max) NULL,
-  CONSTRAINT FK_vehicle_models_parameters_MasterId FOREIGN KEY (MasterId) REFERENCES dbo.vehicle_models (Id),
+  CONSTRAINT FK_vehicle_models_parameters_MasterId FOREIGN KEY (MasterId) REFERENCES dbo.vehicle_models (Id) ON DELETE CASCADE,
   CONSTRAINT FK_vehicle_models_parameters_ParameterId FOREIGN KEY (ParameterId) REFERENCES dbo.parameters (Id)
 );
 GO

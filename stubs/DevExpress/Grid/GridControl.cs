@@ -588,6 +588,8 @@ namespace DevExpress.XtraGrid
 
         protected override void OnMouseDown(MouseEventArgs e)
         {
+            // A click gives the grid the keyboard (Mono's table does not take it); an open cell editor is left to the click as before.
+            if (!ContainsFocus) Focus();
             var hit = HitTest(e.X, e.Y);
             if (e.Button == MouseButtons.Left && hit.Type == DataGridViewHitTestType.Cell && hit.RowIndex >= 0
                 && Columns[hit.ColumnIndex] is DataGridViewCheckBoxColumn && Columns[hit.ColumnIndex].Tag == null)
