@@ -98,7 +98,7 @@ public static class DxPdf
         {
             for (var i = 1; i <= processor.Document.Pages.Count; i++)
             {
-                var bitmap = processor.CreateBitmap(i, largestEdgeLength);
+                using var bitmap = processor.CreateBitmap(i, largestEdgeLength);
 
                 var jpgStream = new MemoryStream();
                 bitmap.Save(jpgStream, ImageFormat.Jpeg);
@@ -396,7 +396,7 @@ public static class DxPdf
             // Pages are rendered one at a time, recompressed with JpegOptim and drawn into the
             // destination. The output holds only images, so the text of the source is not kept as
             // text.
-            var bitmap = sourceProcessor.CreateBitmap(i, options.LargestEdgeLength);
+            using var bitmap = sourceProcessor.CreateBitmap(i, options.LargestEdgeLength);
 
             using var sourceStream = new MemoryStream();
             bitmap.Save(sourceStream, ImageFormat.Jpeg);
@@ -404,7 +404,7 @@ public static class DxPdf
             // ProcessAsync gets sourceStream right after Save, so its position is at the end of
             // the written data.
             var dest = await opt.ProcessAsync(sourceStream);
-            var image = Image.FromStream(dest);
+            using var image = Image.FromStream(dest);
 
             // A square page counts as portrait. Landscape pages get the rotated A4 sheet and its
             // swapped pixel limits, so wide pages are not shrunk to the portrait width.
