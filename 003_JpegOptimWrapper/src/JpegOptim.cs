@@ -106,6 +106,9 @@ public class JpegOptim
         // Reads until the tool closes its stdout, which is the compressed image.
         await p.StandardOutput.BaseStream.CopyToAsync(ms);
         p.StandardOutput.Close();
+        await p.WaitForExitAsync();
+        if (p.ExitCode != 0)
+            throw new InvalidOperationException($"JpegOptim exited with code {p.ExitCode}");
 
         // The returned stream is left positioned at its end, so callers must rewind it before
         // reading.
