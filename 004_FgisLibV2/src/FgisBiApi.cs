@@ -97,9 +97,8 @@ public class FgisBiApi(
                 if (responseCreate?.Id == null)
                     throw new FgisException($"ФГИС не вернул идентификатор созданного протокола");
 
-                // From this point ProtocolBiId in the events carries the id returned by the
-                // service, and the caller's protocol object is changed too.
-                protocol.Id = responseCreate.Id.Value;
+                // From this point the events carry the id returned by the service in
+                // ProtocolFgisId, and the caller's protocol object keeps its own id.
                 protocolFgisId = responseCreate.Id;
                 Process?.Invoke(this,
                     new ProcessEventArgs
@@ -116,7 +115,7 @@ public class FgisBiApi(
                 if (send)
                 {
                     ProtocolSentResponseModel? responseSend =
-                        await response.Item1.Api.Protocols.SendAsync(protocol.Id);
+                        await response.Item1.Api.Protocols.SendAsync(protocolFgisId.Value);
                     protocolFgisSent = responseSend?.SendDate;
                     Process?.Invoke(this, new ProcessEventArgs
                     {
