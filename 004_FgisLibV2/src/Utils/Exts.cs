@@ -122,7 +122,7 @@ namespace FgisLibV2.Utils
         {
             if (reader.Value is DateTime date)
                 return date;
-            string? value = (string?)reader.Value;
+            string? value = reader.Value as string;
 
             if (string.IsNullOrWhiteSpace(value))
             {
