@@ -192,8 +192,8 @@ public partial class BaseListControl<T> : XtraUserControl where T: BaseModel
     {
         var rowHandle = GridVw.LocateByValue("Id", recordId);
         // The record may already be present, for example after a reload triggered elsewhere.
-        // Returning early keeps the same Id from being added twice.
-        if(rowHandle != int.MinValue) return;
+        // The list is then reloaded instead, so the same Id is not added twice.
+        if(rowHandle != int.MinValue) { await LoadDataAsync(recordId); return; }
         
         var record = await Options.CrudService.GetAsync(recordId);
         if(record == null) return;
@@ -303,6 +303,8 @@ public partial class BaseListControl<T> : XtraUserControl where T: BaseModel
 
         async Task HandleCreateCopy()
         {
+          try
+          {
             if(Options?.CrudService == null) return;
             var focusedRowData = (rowData ?? GridVw.GetFocusedRowData<T>());
             if (focusedRowData == null) return;
@@ -341,6 +343,12 @@ public partial class BaseListControl<T> : XtraUserControl where T: BaseModel
                     else BindingSource.Remove(record);
                 };
             }
+          }
+          catch(Exception ex)
+          {
+              Program.Log.Error(ex);
+              XtraMessageBox.Show(ex.Message, "Создание", MessageBoxButtons.OK, MessageBoxIcon.Error);
+          }
         }
     }
     

@@ -828,9 +828,9 @@ namespace Expert.Controls
 
     protected virtual async Task ItemAddedAsync(int recordId)
     {
-      // Если в списке такая запись есть - ничего не делаю
+      // Если в списке такая запись есть - перечитываю список, чтобы показать её новые значения
       var rowHandle = GridVw.LocateByValue("Id", recordId);
-      if (rowHandle != int.MinValue) return;
+      if (rowHandle != int.MinValue) { await LoadDataAsync(recordId); return; }
 
       // Если нет - получить из бд и вставить
       var item = await Options.CrudService.GetAsync(recordId);
