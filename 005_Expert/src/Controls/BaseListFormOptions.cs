@@ -50,8 +50,9 @@ public class BaseListFormOptions<T> where T : BaseModel
         if (attr == null) return;
 
         // Registers default to view-only: no editing or creating, but cards open in view mode.
-        // AllowCopy stays true here, and a caller must clear it if needed.
+        // AllowCopy is cleared here as well, and a caller may enable it if needed.
         Editable = false;
+        AllowCopy = false;
         AllowCreate = false;
         ViewEnabled = true;
     }
