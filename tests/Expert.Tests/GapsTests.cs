@@ -159,6 +159,26 @@ public class GapsDatabaseTests(SchemaDatabase database)
     });
 
     [Fact]
+    public void ChangedRecord_ClosedWithSaving_StaysOpenWhenTheSaveFails()
+    {
+        // A card whose ФИО is changed to a blank and then closed: «Сохранить запись?» answered Yes, and the
+        // validation refuses the save.
+        ResourceManagerHack.OverrideComponentModelAnnotationsResourceManager(); // as Program.Main does at start
+        using var boxes = new Boxes(DialogResult.Yes);
+        using var form = new StaffRecordForm(UiExts.GetCrudService<StaffModel>(), new StaffModel { NameFull = "" });
+        ShowNew(form);
+        UiThread.Run(async () =>
+        {
+            form.Record.NameFull = " ";
+            form.Close();
+            for (var i = 0; i < 1000 && boxes.Shown.Count < 2; i++) await Task.Delay(10);
+        });
+        Assert.Equal("Запись изменена: Сохранить запись?", boxes.Shown[0]);
+        Assert.StartsWith("Ошибки ввода: ", boxes.Shown[1]);
+        Assert.True(form.Visible);
+    }
+
+    [Fact]
     public void ClaimForm_NumbersTypedInItsGeneratedEditors_AreSavedAtOnce()
     {
         var claim = new DocClaimModel { LaboratoryId = database.LaboratoryId, No = 1, Dated = new DateTime(2024, 3, 1), Client = "Клиент", EngineCapacity = 1600, MaxWeight = 3000 };

@@ -66,6 +66,8 @@ public partial class BaseRecordForm<T> : ABaseRecordForm<T> where T : BaseModel
 
     private bool _isErrorOccured;
 
+    private bool _closeAfterSave;
+
 
 
     protected List<IRecordFormAddService> RecordAdds = new();
@@ -424,6 +426,8 @@ public partial class BaseRecordForm<T> : ABaseRecordForm<T> where T : BaseModel
 
         var transaction = await connection.BeginTransactionAsync();
 
+        var initialId = Record?.Id ?? 0;
+
         try
 
         {
@@ -469,6 +473,16 @@ public partial class BaseRecordForm<T> : ABaseRecordForm<T> where T : BaseModel
 
             // The commit comes last, so a failure while re-reading also rolls back the save.
             await transaction.CommitAsync();
+
+            if (_closeAfterSave)
+
+            {
+
+                _closeAfterSave = false;
+
+                Close();
+
+            }
 
 
 
@@ -550,6 +564,10 @@ public partial class BaseRecordForm<T> : ABaseRecordForm<T> where T : BaseModel
         // returns before it. The flag therefore means that the last save attempt failed.
         _isErrorOccured = true;
 
+        _closeAfterSave = false;
+
+        if (Record != null) Record.Id = initialId;
+
     }
 
 
@@ -575,11 +593,12 @@ public partial class BaseRecordForm<T> : ABaseRecordForm<T> where T : BaseModel
 
                 case DialogResult.Yes:
 
+                    // The form stays open while saving and closes itself once the save succeeds.
+                    _closeAfterSave = true;
+
                     SaveBtnOnItemClick(this, null);
 
-                    if (_isErrorOccured) return true;
-
-                    break;
+                    return true;
 
                 case DialogResult.No:
 
@@ -2038,11 +2057,11 @@ public partial class BaseRecordForm<T> : ABaseRecordForm<T> where T : BaseModel
 
         // A posted document, meaning one with HeaderId > 0, cannot be saved, deleted or posted
         // again. Only rollback is available.
-        SaveBtn.Enabled = !(headerId > 0);
+        SaveBtn.Enabled = Options.Editable && !(headerId > 0);
 
-        DeleteBtn.Enabled = !(headerId > 0);
+        DeleteBtn.Enabled = Options.Editable && !(headerId > 0);
 
-        CommitBtn.Enabled = !(headerId > 0);
+        CommitBtn.Enabled = Options.Editable && !(headerId > 0);
 
         RollbackBtn.Enabled = headerId > 0;
 
@@ -2065,10 +2084,10 @@ public partial class BaseRecordForm<T> : ABaseRecordForm<T> where T : BaseModel
 
 
         // Editing is allowed only while the document is not posted, meaning HeaderId is null or 0
-        // or less.
-        DataLayout.OptionsView.IsReadOnly = headerId is null or <= 0 ? DefaultBoolean.False : DefaultBoolean.True;
+        // or less, and only when the form is editable.
+        DataLayout.OptionsView.IsReadOnly = Options.Editable && headerId is null or <= 0 ? DefaultBoolean.False : DefaultBoolean.True;
 
-        Footer.FooterLayoutCtrl.OptionsView.IsReadOnly = headerId is null or <= 0 ? DefaultBoolean.False : DefaultBoolean.True;
+        Footer.FooterLayoutCtrl.OptionsView.IsReadOnly = Options.Editable && headerId is null or <= 0 ? DefaultBoolean.False : DefaultBoolean.True;
 
 
 
@@ -2076,7 +2095,7 @@ public partial class BaseRecordForm<T> : ABaseRecordForm<T> where T : BaseModel
 
         {
 
-            recordAdd.SetEditable(!(headerId > 0));
+            recordAdd.SetEditable(Options.Editable && !(headerId > 0));
 
         }
 
