@@ -80,7 +80,7 @@ namespace Expert.Controls
             {
                 _emptySpaceItem1.Visibility = LayoutVisibility.Always;
                 _commentsCtrlItm.Visibility = LayoutVisibility.Always;
-                FooterLayoutCtrl.Height = UiExts.ZoomToHeight(90, 114, 50);
+                FooterLayoutCtrl.Height = UiExts.ZoomToHeight(90, 114, 150);
                 Height = UiExts.ZoomToHeight(100, 128, 165);
 
                 _commentsEdt.DataBindings.Clear();
