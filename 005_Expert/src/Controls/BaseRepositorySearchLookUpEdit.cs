@@ -82,9 +82,9 @@ public class BaseRepositorySearchLookUpEdit<T> : RepositoryItemSearchLookUpEdit 
                             // cancelled rather than pointing the cell at a missing row.
                             if (form.Record.Id > 0)
                             {
-                                await AddNewRecordToSource(form.Record.Id);
                                 args.NewValue = form.Record.Id;
                                 args.Cancel = false;
+                                await AddNewRecordToSource(form.Record.Id);
 
                                 OwnerGridView.SetFocusedValue(form.Record.Id);
                             }
@@ -156,9 +156,9 @@ public class BaseRepositorySearchLookUpEdit<T> : RepositoryItemSearchLookUpEdit 
         };
 
         Buttons.Add(OpenValueFormBtn);
-        // The first load runs off the UI thread from the constructor, so its result can arrive
+        // The first load is started from the constructor without waiting, so its result can arrive
         // after a popup has already triggered a load.
-        Task.Run(async () => { await LoadDataAsync(); });
+        _ = LoadDataAsync();
     }
 
     /// <summary>
@@ -257,13 +257,14 @@ public class BaseRepositorySearchLookUpEdit<T> : RepositoryItemSearchLookUpEdit 
 
             Data = new BindingList<T>(data);
             BindingSource.DataSource = Data;
-            // An exception skips EndUpdate, so the BeginUpdate above stays unbalanced after an
-            // error.
-            EndUpdate();
         }
         catch (Exception e)
         {
             XtraMessageBox.Show(e.Message, "Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Error);
+        }
+        finally
+        {
+            EndUpdate();
         }
     }
 }
