@@ -499,7 +499,17 @@ public partial class FileGridControl : XtraUserControl
 
         await using var connection = new SqlConnection(Program.LocalSettings.ConnectionString);
 
-        await connection.OpenAsync();
+        try
+        {
+            await connection.OpenAsync();
+        }
+        catch (Exception ex)
+        {
+            GridVw.HideLoadingPanel();
+            Program.Log.Error(ex);
+            XtraMessageBox.Show(ex.Message, "Ошибка", MessageBoxButtons.OK, MessageBoxIcon.Error);
+            return;
+        }
         await using var trn = await connection.BeginTransactionAsync();
         try
         {
@@ -797,7 +807,9 @@ public partial class FileGridControl : XtraUserControl
         {
             var newName = Path.GetTempFileName();
             File.Copy(filename, newName, true);
-            e.Value = Image.FromFile(newName);
+            using (var img = Image.FromFile(newName))
+                e.Value = new Bitmap(img);
+            File.Delete(newName);
         }
         catch (Exception ex)
         {
