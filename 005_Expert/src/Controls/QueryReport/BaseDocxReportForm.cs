@@ -176,6 +176,7 @@ public abstract partial class BaseDocxReportForm<T, TP> : XtraForm where TP : ne
             // instead of building a document.
             if (Data.Count == 0 && !BuildWhenEmpty)
             {
+                _documentFile = null;
                 docCtrl.CreateNewDocument(false);
                 // The overlay is closed before the message box so the box is not covered by it.
                 // The finally block then calls HideOverlay again, which does nothing because
@@ -282,7 +283,7 @@ public abstract partial class BaseDocxReportForm<T, TP> : XtraForm where TP : ne
             .Select(prop => new
             {
                 Property = prop,
-                Order = prop.GetCustomAttribute<DisplayAttribute>()?.Order ?? 999
+                Order = prop.GetCustomAttribute<DisplayAttribute>()?.GetOrder() ?? 999
             })
             .OrderBy(x => x.Order)
             .ThenBy(x => x.Property.Name)
@@ -477,7 +478,10 @@ public abstract partial class BaseDocxReportForm<T, TP> : XtraForm where TP : ne
 
             case Keys.F5:
                 // F5 and Escape work from any editor because the form has KeyPreview enabled.
-                await BuildReportAsync();
+                if (buildBarBtn.Enabled)
+                {
+                    await BuildReportAsync();
+                }
                 break;
         }
     }
