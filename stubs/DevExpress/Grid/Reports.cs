@@ -196,6 +196,7 @@ namespace DevExpress.XtraReports.UI
             float y = area.Top;
             using var font = BaseFont;
             using var bold = new Font(font, FontStyle.Bold);
+            if (_page == 1) y = DrawBand(g, _report.Bands[BandKind.ReportHeader], area, y);
             y = DrawBand(g, _report.Bands[BandKind.PageHeader], area, y);
             var cols = _report.Columns;
             var total = cols.Sum(c => c.width);

@@ -49,6 +49,8 @@ namespace Expert.Controls.QueryReport
 
         private string? _sql;
 
+        private bool _isBuilding;
+
         public delegate void CellDoubleClick(T data, string fieldName);
         public event CellDoubleClick? OnCellDoubleClick;
 
@@ -211,6 +213,11 @@ namespace Expert.Controls.QueryReport
 
         private async Task BuildReportAsync()
         {
+            if (_isBuilding)
+                return;
+
+            _isBuilding = true;
+
             // The finally block hides the loading panel even when the query throws.
             gridVw.ShowLoadingPanel();
 
@@ -220,20 +227,25 @@ namespace Expert.Controls.QueryReport
                 // columns are filled, so the view regroups once at EndDataUpdate.
                 gridVw.BeginDataUpdate();
 
-                Data.Clear();
-                
-                // A new connection is opened for each build and disposed when the try block ends.
-                await using var connection = new Microsoft.Data.SqlClient.SqlConnection(Program.LocalSettings.ConnectionString);
+                try
+                {
+                    Data.Clear();
+                    
+                    // A new connection is opened for each build and disposed when the try block ends.
+                    await using var connection = new Microsoft.Data.SqlClient.SqlConnection(Program.LocalSettings.ConnectionString);
 
-                // Dapper maps the public properties of Parameters to the same-named SQL
-                // parameters.
-                var result = await connection.QueryAsync<T>(_sql, Parameters);
+                    // Dapper maps the public properties of Parameters to the same-named SQL
+                    // parameters.
+                    var result = await connection.QueryAsync<T>(_sql, Parameters);
 
-                Data.AddRange(result);
+                    Data.AddRange(result);
 
-                await FillUnboundColumnsAsync();
-
-                gridVw.EndDataUpdate();
+                    await FillUnboundColumnsAsync();
+                }
+                finally
+                {
+                    gridVw.EndDataUpdate();
+                }
                 gridVw.MoveFirst();
                 gridVw.HideLoadingPanel();
                 // Groups only exist after EndDataUpdate regroups the new rows, so expanding has to
@@ -249,6 +261,7 @@ namespace Expert.Controls.QueryReport
             finally
             {
                 gridVw.HideLoadingPanel();
+                _isBuilding = false;
             }
         }
 
@@ -590,7 +603,7 @@ namespace Expert.Controls.QueryReport
                                  HeightF = 10
                              });
             
-            report.Bands[BandKind.PageHeader].Controls.Add(pageHeaderLabel);
+            report.Bands[BandKind.ReportHeader].Controls.Add(pageHeaderLabel);
         }
 
         private async void printBarBtn_ItemClick(object? sender, ItemClickEventArgs e)
