@@ -7,6 +7,8 @@ namespace Expert.Models
     /// </summary>
     public class FgisEmployeeRoleFunctionModel
     {
+        public int StaffId { get; set; }
+
         public StaffPlanType? StaffType { get; set; }
 
         public int EmployeeFgisId { get; set; }

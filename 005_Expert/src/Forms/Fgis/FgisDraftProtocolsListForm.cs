@@ -600,7 +600,8 @@ public class FgisDraftProtocolsListForm : BaseListForm<FgisDraftProtocolModel>
             .Distinct().ToList();
 
         await using var connection = new SqlConnection(Program.LocalSettings.ConnectionString);
-        var dataResult = await connection.QueryAsync<FgisEmployeeRoleFunctionModel>($@"SELECT x.StaffType,
+        var dataResult = await connection.QueryAsync<FgisEmployeeRoleFunctionModel>($@"SELECT x.StaffId,
+                           x.StaffType,
                            e.FgisId AS EmployeeFgisId,
                            e.[Name] AS EmployeeFgisName,
                            x.FgisId AS PositionFgisId,
@@ -618,9 +619,9 @@ public class FgisDraftProtocolsListForm : BaseListForm<FgisDraftProtocolModel>
                           AND x.StaffId IN ({string.Join(',', staffIds)})", claim);
         var data = dataResult.ToList();
 
-        var check = data.Select(ss => ss.EmployeeFgisId).Distinct().ToList();
-        // This compares distinct registry employee ids with local staff ids. The not-found list
-        // compares those two kinds of ids as well, so it can list ids that were in fact found.
+        var check = data.Select(ss => ss.StaffId).Distinct().ToList();
+        // This compares the local staff ids found in the registry mapping with the requested
+        // local staff ids, and lists the requested ones that were not found.
         if (check.Count() != staffIds.Count)
         {
             var idsNotFound = staffIds.Where(w => check.All(a => a != w)).ToList();
