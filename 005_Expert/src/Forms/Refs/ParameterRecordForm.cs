@@ -55,7 +55,7 @@ public class ParameterRecordForm : BaseRecordForm<ParameterModel>
                 EnableControls(type);
             }
 
-            sourceCtrl.EditValueChanged += (_, args) =>
+            sourceCtrl.EditValueChanging += (_, args) =>
             {
                 // Only ChangingEventArgs carries the new value, so other argument types are
                 // ignored.
@@ -77,7 +77,7 @@ public class ParameterRecordForm : BaseRecordForm<ParameterModel>
                 EnableControls(parameterType: type);
             }
 
-            typeCtrl.EditValueChanged += (_, args) =>
+            typeCtrl.EditValueChanging += (_, args) =>
             {
                 if (args is not ChangingEventArgs a) return;
                 if (a.NewValue == null) return;
