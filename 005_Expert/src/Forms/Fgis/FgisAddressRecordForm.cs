@@ -48,10 +48,11 @@ public class FgisAddressRecordForm : BaseRecordForm<FgisAddressModel>
                 return;
             }
 
-            // Choosing a different laboratory narrows the addresses to it and reloads them
-            // immediately.
+            // Choosing a different laboratory narrows the addresses to it, clears the chosen one
+            // and reloads them immediately.
             addressCtrl.Options.QueryConditions = " LaboratoryId = @LaboratoryId ";
             addressCtrl.Options.QueryParameters.AddOrUpdate("LaboratoryId", ctrl.EditValue);
+            addressCtrl.EditValue = null;
             await addressCtrl.LoadDataAsync();
         };
 

@@ -67,12 +67,13 @@ public class TemplateRecordForm : BaseRecordForm<TemplateModel>
             addressCtrl.Options.QueryParameters.AddOrUpdate(nameof(Record.LaboratoryId), Record.LaboratoryId);
         }
 
-        // The address list is reloaded for the new laboratory, but the chosen address is kept.
+        // The address list is reloaded for the new laboratory, and the chosen address is cleared.
         laboratoryCtrl.EditValueChanged += async (sender, _) =>
         {
             if (sender is not BaseSearchLookUpEdit<LaboratoryModel> laboratorySender) return;
             addressCtrl.Options.QueryConditions = " LaboratoryId = @LaboratoryId ";
             addressCtrl.Options.QueryParameters.AddOrUpdate(nameof(Record.LaboratoryId), laboratorySender.EditValue);
+            addressCtrl.EditValue = null;
             await addressCtrl.LoadDataAsync();
         };
 
