@@ -586,8 +586,8 @@ public partial class ClaimsImportForm : XtraForm
         var claimsEdit = (GridVw.Columns.ColumnByFieldName(nameof(ClaimExcelModel.DocClaimId))?.ColumnEdit) as DocClaimsRepositoryLookUpEdit;
         if (claimsEdit != null)
         {
-            // The claims lookup filters CheckListId by the laboratory id.
-            claimsEdit.Options.QueryConditions = " CheckListId = @Id ";
+            // The claims lookup filters LaboratoryId by the laboratory id.
+            claimsEdit.Options.QueryConditions = " LaboratoryId = @Id ";
             claimsEdit.Options.QueryParameters ??= new Dictionary<string, object>();
             claimsEdit.Options.QueryParameters.AddOrUpdate("Id", _laboratory.Id);
         }
@@ -1177,10 +1177,10 @@ public partial class ClaimsImportForm : XtraForm
         var mappingKey = $"{colIndex}|{rowIndex}";
         // Names that are not in _available, such as SkipName, are coloured but never stored.
         // Skipping a column therefore removes it from the mapping.
-        if (!_available.ContainsKey(name))
-            return;
         if(_mapping.ContainsKey(mappingKey))
             _mapping.Remove(mappingKey);
+        if (!_available.ContainsKey(name))
+            return;
         _mapping.Add(mappingKey, new Tuple<string, string>(_available[name], name));
         #endregion
     }
