@@ -379,6 +379,14 @@ public partial class EquipmentImportForm : XtraForm
 
          await _importService.ValidateAsync([.. _data], addressId, _tagPrefix);
       }
+      catch (Exception ex)
+      {
+         Program.Log.Error(ex);
+
+         if (generation == _validateGeneration)
+            SetStatus("Проверка не выполнена. Измените адрес, владельца или префикс, чтобы повторить.");
+         return;
+      }
       finally
       {
          _validateGate.Release();
@@ -459,7 +467,8 @@ public partial class EquipmentImportForm : XtraForm
          Cursor = Cursors.WaitCursor;
          _importBtn.Enabled = false;
 
-         var result = await _importService.WriteAsync([.. _data], addressId, ownerId);
+         // The gate keeps validations from touching the rows while they are being written.
+         var result = await UnderGateAsync(() => _importService.WriteAsync([.. _data], addressId, ownerId));
 
          SetStatus("Книга загружена.");
          XtraMessageBox.Show(result.ToString(), "Загрузка оборудования", MessageBoxButtons.OK, MessageBoxIcon.Information);
@@ -480,6 +489,19 @@ public partial class EquipmentImportForm : XtraForm
       {
          Cursor = Cursors.Default;
          RefreshImportButton();
+      }
+   }
+
+   private async Task<T> UnderGateAsync<T>(Func<Task<T>> action)
+   {
+      await _validateGate.WaitAsync();
+      try
+      {
+         return await action();
+      }
+      finally
+      {
+         _validateGate.Release();
       }
    }
 }
