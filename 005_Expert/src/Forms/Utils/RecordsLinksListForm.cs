@@ -154,7 +154,9 @@ public class RecordsLinksListForm : XtraForm
 
 
             // All branches share the single @id parameter.
-            var data = (await db.QueryAsync<Models.RecordLinkModel>(unionSql, new { id = _sourceId })).ToList();
+            var data = string.IsNullOrWhiteSpace(unionSql)
+                ? new List<Models.RecordLinkModel>()
+                : (await db.QueryAsync<Models.RecordLinkModel>(unionSql, new { id = _sourceId })).ToList();
             SetDataSource(new BindingList<Models.RecordLinkModel>(data));
 
             if (recordIdToMove.HasValue)
