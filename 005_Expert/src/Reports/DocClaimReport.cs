@@ -136,8 +136,9 @@ namespace Expert.Reports
                         }
                         foreach (var row in table.Rows)
                         {
-                            foreach (var cell in row.Cells)
+                            for (int i = row.Cells.Count - 1; i >= 0; i--)
                             {
+                                var cell = row.Cells[i];
                                 // The last cell of a row is never deleted here, because the next
                                 // pass needs it to absorb the freed width by merging.
                                 if (document.GetText(cell.Range).Contains("#DELETE#") && cell != row.LastCell)
@@ -205,6 +206,21 @@ namespace Expert.Reports
                 document.EndUpdate();
             }
         }
+        private static string GetSubDocumentText(SubDocument sd)
+        {
+            string text = sd.GetText(sd.Range);
+            if (sd.Shapes != null)
+            {
+                foreach (var shape in sd.Shapes)
+                {
+                    if (shape?.ShapeFormat?.HasText == true && shape.ShapeFormat.TextBox?.Document != null)
+                    {
+                        text += "\n" + shape.ShapeFormat.TextBox.Document.GetText(shape.ShapeFormat.TextBox.Document.Range);
+                    }
+                }
+            }
+            return text;
+        }
         private async Task<ReportResultModel> FillFileTemplateAsync(DocClaimModel claim, FileModel filex, ParametersResultModel parameters)
         {
             string format = filex.MimeType;
@@ -236,7 +252,38 @@ namespace Expert.Reports
                 // closing braces and a tag may wrap across lines. Spacing variants such as "{{ a
                 // }}" and "{{a}}" fall under the same key and are each replaced on their own.
                 Regex regexp = new Regex(@"{{(.*?)}}", RegexOptions.Singleline);
-                foreach (Match match in regexp.Matches(document.Text))
+                string allText = document.Text;
+                foreach (DevExpress.XtraRichEdit.API.Native.Section section in document.Sections)
+                {
+                    foreach (HeaderFooterType hft in new[] { HeaderFooterType.First, HeaderFooterType.Odd, HeaderFooterType.Primary, HeaderFooterType.Even })
+                    {
+                        if (section.HasHeader(hft))
+                        {
+                            SubDocument sd = section.BeginUpdateHeader(hft);
+                            try
+                            {
+                                allText += "\n" + GetSubDocumentText(sd);
+                            }
+                            finally
+                            {
+                                section.EndUpdateHeader(sd);
+                            }
+                        }
+                        if (section.HasFooter(hft))
+                        {
+                            SubDocument sd = section.BeginUpdateFooter(hft);
+                            try
+                            {
+                                allText += "\n" + GetSubDocumentText(sd);
+                            }
+                            finally
+                            {
+                                section.EndUpdateFooter(sd);
+                            }
+                        }
+                    }
+                }
+                foreach (Match match in regexp.Matches(allText))
                 {
                     string foundTag = match.Value.Replace("{", "", StringComparison.InvariantCultureIgnoreCase)
                         .Replace("}", "", StringComparison.InvariantCultureIgnoreCase)
