@@ -232,6 +232,8 @@ namespace DevExpress.XtraGrid.Views.Grid
             }
         }
 
+        public void RefreshRowCell(int rowHandle, GridColumn column) => RefreshRow(rowHandle);
+
         /// <summary>Works the shown rows out: search, sorting, grouping; keeps the focused record.</summary>
         internal void EnsureRows()
         {

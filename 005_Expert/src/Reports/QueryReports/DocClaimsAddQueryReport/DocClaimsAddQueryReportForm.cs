@@ -395,8 +395,8 @@ namespace Expert.Reports.QueryReports.DocClaimsAddQueryReport
         }
 
         /// <summary>
-        /// async void: on a cache miss e.Value is set after the await, when the grid may already
-        /// have read the cell, so the value can show only on a later repaint.
+        /// async void: on a cache miss the values are fetched and the cell is refreshed, so the
+        /// grid reads it again from the cache.
         /// </summary>
         private async void GridVwOnCustomUnboundColumnData(object? sender, CustomColumnDataEventArgs e)
         {
@@ -415,9 +415,13 @@ namespace Expert.Reports.QueryReports.DocClaimsAddQueryReport
                 result = _cache[row.Id];
             else
             {
+                var listSourceRowIndex = e.ListSourceRowIndex;
+                var column = e.Column;
                 var builder = new ParametersValuesService(row.Id);
                 result = await builder.ExecuteAsync(true);
                 _cache.TryAdd(row.Id, result);
+                gridVw.RefreshRowCell(gridVw.GetRowHandle(listSourceRowIndex), column);
+                return;
             }
 
             if (result == null)
