@@ -23,7 +23,7 @@ namespace Expert.Services
     /// </summary>
     public static void Init()
     {
-      _cache = [];
+      var cache = new List<ClassPropertyDisplayName>();
 
       foreach (var c in AppDomain.CurrentDomain.GetAssemblies()
         .Where(w => w.FullName.StartsWith("Expert"))
@@ -46,8 +46,10 @@ namespace Expert.Services
         string displayName = c.GetCustomAttribute<DisplayAttribute>()?.Name ?? c.Name;
         // The path starts from the bare class name, so a property reads like
         // "DocX|Field|SubField".
-        ProcessProperties(c, displayName, c.Name, _cache);
+        ProcessProperties(c, displayName, c.Name, cache);
       }
+
+      _cache = cache;
     }
 
     public static List<ClassPropertyDisplayName> Get()
