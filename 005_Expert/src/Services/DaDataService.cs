@@ -121,11 +121,11 @@ namespace Expert.Services
         addressParts.Add("Российская Федерация");
 
         //регион
-        if (request.region_type.Equals("респ", StringComparison.InvariantCultureIgnoreCase))
+        if (string.Equals(request.region_type, "респ", StringComparison.InvariantCultureIgnoreCase))
           addressParts.Add(request.region_type_full + " " + request.region);
-        else if (request.region_type.Equals("обл", StringComparison.InvariantCultureIgnoreCase))
+        else if (string.Equals(request.region_type, "обл", StringComparison.InvariantCultureIgnoreCase))
           addressParts.Add(request.region + " " + request.region_type_full);
-        else if (request.region_type.Equals("край", StringComparison.InvariantCultureIgnoreCase))
+        else if (string.Equals(request.region_type, "край", StringComparison.InvariantCultureIgnoreCase))
           addressParts.Add(request.region + " " + request.region_type_full);
         else
           addressParts.Add(request.region_with_type);
