@@ -84,11 +84,9 @@ public class EquipmentImportService
 			// повтор инвентарного номера внутри макета: вторую строку молча перезаписать нельзя
 			if (!string.IsNullOrWhiteSpace(row.InvNo))
 			{
-				// Lookup key for duplicates and existing equipment. The in-sheet key is only
-				// lower-cased, while gaugeByInv keys are also run through
-				// EquipmentImportParser.Normalize, so existing equipment is matched only where
-				// both forms agree.
-				var inv = row.InvNo.ToLowerInvariant();
+				// Lookup key for duplicates and existing equipment, built the same way as the
+				// gaugeByInv keys: run through EquipmentImportParser.Normalize, then lower-cased.
+				var inv = EquipmentImportParser.Normalize(row.InvNo).ToLowerInvariant();
 				if (seenInInput.TryGetValue(inv, out var firstSheetRow))
 					errors.Add($"инвентарный номер повторяется, уже был в строке {firstSheetRow}");
 				else
