@@ -2,6 +2,7 @@ using System.Globalization;
 using System.Reflection;
 using System.Windows.Forms;
 using Dapper;
+using DevExpress.XtraBars;
 using DevExpress.XtraGrid.Columns;
 using DevExpress.XtraGrid.Views.Grid;
 using DevExpress.Xpo.DB.Exceptions;
@@ -248,21 +249,33 @@ public class DataAccessTests(SchemaDatabase database)
         using var form = new StaffRecordForm(UiExts.GetCrudService<StaffModel>(), new StaffModel { Id = 1 }, new BaseRecordFormOptions { FilesParameters = new BaseRecordFormFilesParameters { HasFiles = true } });
         typeof(BaseRecordForm<StaffModel>).GetMethod("SetFilesTab", instance)!.Invoke(form, null);
         var grid = (FileGridControl)typeof(BaseRecordForm<StaffModel>).GetField("FilesCtrl", instance)!.GetValue(form)!;
-        var beforeDelete = (FileGridControl.BeforeFileDelete)typeof(FileGridControl).GetField(nameof(FileGridControl.OnBeforeFileDelete), instance)!.GetValue(grid)!;
+        bool Stored(int id) => File.Exists(FilesCrudService.GetStorageFilePath(id));
 
-        // As FileGridControl's Delete button on two selected files: for each, the record form's handler
-        // (which unlinks it, not awaited) and the service, on one transaction.
-        await using var connection = new SqlConnection(database.ConnectionString);
-        await connection.OpenAsync();
-        await using var transaction = await connection.BeginTransactionAsync();
-        foreach (var id in ids)
+        // A delete whose transaction is rolled back keeps the stored body with its row.
+        await using (var connection = new SqlConnection(database.ConnectionString))
         {
-            beforeDelete(id, transaction);
-            Assert.True(await files.DeleteAsync(id, transaction));
+            await connection.OpenAsync();
+            await using var transaction = await connection.BeginTransactionAsync();
+            await connection.ExecuteAsync("delete from files_sources where FileId = @id", new { id = ids[0] }, transaction);
+            Assert.True(await files.DeleteAsync(ids[0], transaction));
+            await transaction.RollbackAsync();
         }
-        await transaction.CommitAsync();
+        Assert.True(Stored(ids[0]));
 
+        // Both files selected in the tab and deleted with its Удалить button, answered Yes: the record form's
+        // handler unlinks each, and the rows and then the bodies go.
+        using var tab = new Form();
+        tab.Controls.Add(grid);
+        tab.Show();
+        await grid.RefreshAsync();
+        ((GridView)typeof(FileGridControl).GetField("GridVw", instance)!.GetValue(grid)!).SelectAll();
+        using var boxes = new Boxes(DialogResult.Yes);
+        ((BarItem)typeof(FileGridControl).GetField("DeleteBtn", instance)!.GetValue(grid)!).PerformClick();
+        for (var i = 0; i < 1000 && ids.Any(Stored); i++) await Task.Delay(10);
+
+        Assert.Equal(["Удаление: Удалить выделенные записи?"], boxes.Shown);
         Assert.Equal(0, db.ExecuteScalar<int>("select count(*) from files_sources where FileId in @ids", new { ids }));
-        Assert.DoesNotContain(ids, id => File.Exists(FilesCrudService.GetStorageFilePath(id)));
+        Assert.Equal(0, db.ExecuteScalar<int>("select count(*) from files where Id in @ids", new { ids }));
+        Assert.DoesNotContain(ids, Stored);
     });
 }

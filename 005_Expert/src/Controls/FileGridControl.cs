@@ -437,6 +437,9 @@ public partial class FileGridControl : XtraUserControl
             }
 
             await trn.CommitAsync();
+            // The stored bodies go only once the deletes are committed; a rollback keeps them.
+            foreach (FileModel row in selectedRowsData)
+                File.Delete(FilesCrudService.GetStorageFilePath(row.Id));
         }
         catch (SqlException se)
         {

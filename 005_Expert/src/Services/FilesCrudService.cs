@@ -19,11 +19,12 @@ public class FilesCrudService : BaseCrudService<FileModel>, IFilesCrudService
     public override async Task<bool> DeleteAsync(int id, System.Data.IDbTransaction? transaction = null)
     {
         // The stored file is removed only after the row delete succeeds, so a failed delete leaves
-        // both in place; a body file that is already gone is not an error.
+        // both in place; a body file that is already gone is not an error. Inside a caller's
+        // transaction the file is kept, since that transaction may still be rolled back.
         if (await base.DeleteAsync(id, transaction))
         {
             var path = GetStorageFilePath(id);
-            if (File.Exists(path))
+            if (transaction == null && File.Exists(path))
             {
                 File.Delete(path);
             }
