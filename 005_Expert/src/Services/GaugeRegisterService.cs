@@ -132,18 +132,18 @@ public class GaugeRegisterService
       return;
     }
 
-    // The inequality skips rows that already hold the address; rows whose address is NULL are not
-    // updated either.
+    // The inequality skips rows that already hold the address; rows whose address is NULL are
+    // updated as well.
     await db.ExecuteAsync(
       @"update dbo.gauges
                  set LaboratoryAddressId = @addressId
-               where Id = @gaugeId and LaboratoryAddressId <> @addressId",
+               where Id = @gaugeId and (LaboratoryAddressId is null or LaboratoryAddressId <> @addressId)",
       new { gaugeId, addressId }, trn);
 
     await db.ExecuteAsync(
       @"update dbo.gauge_maintenance_kinds
                  set LaboratoryAddressId = @addressId
-               where GaugeId = @gaugeId and LaboratoryAddressId <> @addressId",
+               where GaugeId = @gaugeId and (LaboratoryAddressId is null or LaboratoryAddressId <> @addressId)",
       new { gaugeId, addressId }, trn);
   }
 
