@@ -73,14 +73,14 @@ namespace Expert.Utils
 
         /// <summary>
         /// An image fills the unit square under the matrix. For (200,0,0,100,50,300): p1 (50,300),
-        /// p2 (50,400), p3 (250,300), MappedHeight 100, MappedWidth about 223.6.
+        /// p2 (50,400), p3 (250,300), MappedHeight 100, MappedWidth 200.
         /// </summary>
         void DrawImage(PdfImage image)
         {
             var p1 = _ctm.Transform(new PdfPoint(0, 0));
             var p2 = _ctm.Transform(new PdfPoint(0, 1));
             var p3 = _ctm.Transform(new PdfPoint(1, 0));
-            ImageMetadata.Add(new ImageMetadata(image.Width, image.Height, GetLength(p2, p3), GetLength(p2, p1)) { BottomRight = p3, TopLeft = p2 });
+            ImageMetadata.Add(new ImageMetadata(image.Width, image.Height, GetLength(p1, p3), GetLength(p2, p1)) { BottomRight = p3, TopLeft = p2 });
         }
 
         void ExecuteChildCommands(IList<PdfCommand> commands)
