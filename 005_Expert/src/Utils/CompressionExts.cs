@@ -67,7 +67,9 @@ namespace Expert.Utils
                     if (!Path.GetFullPath(destinationPath).StartsWith(rootPath, StringComparison.OrdinalIgnoreCase))
                         throw new IOException($"Элемент архива '{entry.FullName}' находится вне папки извлечения");
 
-                    Directory.CreateDirectory(Path.GetDirectoryName(destinationPath));
+                    var directoryName = Path.GetDirectoryName(destinationPath);
+                    if (!string.IsNullOrEmpty(directoryName))
+                        Directory.CreateDirectory(directoryName);
                     // An empty Name marks a directory entry, so only the folder is created.
                     if (string.IsNullOrEmpty(entry.Name))
                         continue;
