@@ -115,10 +115,16 @@ public static class DbExts
 
     public static async Task<UserModel> GetUserByLogin(this string login, IDbTransaction transaction = null)
     {
+        if (transaction != null)
+        {
+            return await transaction.Connection.QueryFirstOrDefaultAsync<UserModel>("select * from users where Login = @login",
+                new { login }, transaction);
+        }
+
         var db = new SqlConnection(Program.LocalSettings.ConnectionString);
         await using var _ = db.ConfigureAwait(false);
-        // Returns null when no user has that login. The transaction must belong to a different
-        // connection than the one opened here.
+        // Returns null when no user has that login. With a transaction, the query runs on the
+        // transaction's own connection instead of the one opened here.
         return await db.QueryFirstOrDefaultAsync<UserModel>("select * from users where Login = @login",
             new { login }, transaction);
     }
