@@ -132,7 +132,7 @@ public static class Exts
     }
 
     /// <summary>
-    ///     AddRange for BindingList with Parallel.ForEach
+    ///     AddRange for BindingList
     /// </summary>
     public static void AddRangeParallel<T>(this BindingList<T> list, IEnumerable<T> data)
     {
@@ -141,9 +141,9 @@ public static class Exts
             return;
         }
 
-        // BindingList is not thread-safe, and Parallel.ForEach calls Add concurrently from several
-        // threads. The order of the items in the list does not follow the order of data.
-        Parallel.ForEach(data, (t, _) => { list.Add(t); });
+        // BindingList is not thread-safe, so the items are added one at a time on the calling
+        // thread, in the order of data.
+        list.AddRange(data);
     }
 
     public static DateTime Trunc(this DateTime value)
@@ -647,8 +647,8 @@ public static class Exts
         var smaller = -delta;
         while (smaller <= bigger)
         {
-            smaller += step;
             pool.Add(smaller);
+            smaller += step;
         }
 
         var random = new Random();
