@@ -55,11 +55,8 @@ public class ParameterRecordForm : BaseRecordForm<ParameterModel>
                 EnableControls(type);
             }
 
-            sourceCtrl.EditValueChanging += (_, args) =>
+            sourceCtrl.EditValueChanging += (_, a) =>
             {
-                // Only ChangingEventArgs carries the new value, so other argument types are
-                // ignored.
-                if (args is not ChangingEventArgs a) return;
                 // Clearing the choice leaves the fields as they were instead of resetting them.
                 if (a.NewValue == null) return;
                 var type = (SourceType)a.NewValue;
@@ -77,9 +74,8 @@ public class ParameterRecordForm : BaseRecordForm<ParameterModel>
                 EnableControls(parameterType: type);
             }
 
-            typeCtrl.EditValueChanging += (_, args) =>
+            typeCtrl.EditValueChanging += (_, a) =>
             {
-                if (args is not ChangingEventArgs a) return;
                 if (a.NewValue == null) return;
                 var type = (ParameterType)a.NewValue;
                 EnableControls(parameterType: type);
