@@ -174,7 +174,7 @@ public class DataAccessTests(SchemaDatabase database)
     }
 
     [Fact]
-    public void ConditionsDocument_KeepsTheParameterValuesEntered() => GapsDatabaseTests.UiThread.Run(async () =>
+    public void ConditionsDocument_KeepsTheParameterValuesEntered() => RecordFormsDatabaseTests.UiThread.Run(async () =>
     {
         // As DocConditionRecordForm saves: its parameters tab filled for the document's date, values entered, saved under the document,
         // the value typed last still in its cell's editor: typed into a clicked cell (a decimal more than shown: saved as shown), and keyed on a selected cell over its value.
@@ -193,7 +193,7 @@ public class DataAccessTests(SchemaDatabase database)
     });
 
     [Fact]
-    public void ConditionsDocument_KeepsAStringTypedIntoItsCell() => GapsDatabaseTests.UiThread.Run(async () =>
+    public void ConditionsDocument_KeepsAStringTypedIntoItsCell() => RecordFormsDatabaseTests.UiThread.Run(async () =>
     {
         // A Строка parameter has no editor of its own: the table's text box, still open when the document is saved.
         using var db = new SqlConnection(database.ConnectionString);
@@ -222,7 +222,7 @@ public class DataAccessTests(SchemaDatabase database)
     }
 
     [Fact]
-    public void ChecklistParameters_FillWithNoDate() => GapsDatabaseTests.UiThread.Run(async () =>
+    public void ChecklistParameters_FillWithNoDate() => RecordFormsDatabaseTests.UiThread.Run(async () =>
     {
         // DocChecklistRecordForm's tabs fill by the parameter view alone: the date goes as a null parameter.
         using var db = new SqlConnection(database.ConnectionString);
@@ -234,7 +234,7 @@ public class DataAccessTests(SchemaDatabase database)
     });
 
     [Fact]
-    public void AttachedFiles_AreDeletedWithTheirLinks_AsTheFilesTabDoes() => GapsDatabaseTests.UiThread.Run(async () =>
+    public void AttachedFiles_AreDeletedWithTheirLinks_AsTheFilesTabDoes() => RecordFormsDatabaseTests.UiThread.Run(async () =>
     {
         const BindingFlags instance = BindingFlags.Instance | BindingFlags.NonPublic;
         ((LocalSettings)SchemaDatabase.Program.GetField("LocalSettings", BindingFlags.Static | BindingFlags.NonPublic)!.GetValue(null)!).PathToFiles = Path.GetTempPath();

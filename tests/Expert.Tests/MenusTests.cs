@@ -7,7 +7,7 @@ namespace Expert.Tests;
 
 /// <summary>Jobs behind the menus' list forms, as the forms run them.</summary>
 [Collection("Database")]
-public class Menus9Tests(SchemaDatabase database)
+public class MenusTests(SchemaDatabase database)
 {
     [Fact]
     public async Task RecordAddedFromAList_IsReadByTheListBeforeTheRecordFormCommits()

@@ -27,13 +27,13 @@ using Xunit;
 namespace Expert.Tests;
 
 /// <summary>
-/// The program's own jobs that issue 7's added classes serve: the staff form's name buttons
+/// The program's own jobs run through its record forms: the staff form's name buttons
 /// (NameCaseLib), record validation in Russian (ResourceManagerHack), FGIS claims
 /// (FgisDocClaimModel) and Arshin links on verification documents.
 /// Forms are made on the test thread, so these run in one collection with the other UI tests.
 /// </summary>
 [Collection("Database")]
-public class GapsTests
+public class RecordFormsTests
 {
     private const BindingFlags Instance = BindingFlags.Instance | BindingFlags.NonPublic;
 
@@ -73,7 +73,7 @@ public class GapsTests
 }
 
 [Collection("Database")]
-public class GapsDatabaseTests(SchemaDatabase database)
+public class RecordFormsDatabaseTests(SchemaDatabase database)
 {
     [Fact]
     public async Task FgisClaims_ComeOncePerProtocolType_WithTheRegistrysConsumerType()
