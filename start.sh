@@ -7,12 +7,12 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
-dotnet build 005_Expert/Expert.csproj -nologo -v q
+dotnet build Expert/Expert.csproj -nologo -v q
 bash stubs/SqlServer/setup.sh
 bash stubs/Printer/setup.sh
 bash stubs/WebServices/start.sh
 if [ -n "${DISPLAY:-}" ]; then
-  exec mono 005_Expert/bin/Debug/Expert.exe "$@"
+  exec mono Expert/bin/Debug/Expert.exe "$@"
 else
-  exec xvfb-run -a -s "-screen 0 1600x1000x24" mono 005_Expert/bin/Debug/Expert.exe "$@"
+  exec xvfb-run -a -s "-screen 0 1600x1000x24" mono Expert/bin/Debug/Expert.exe "$@"
 fi

@@ -25,5 +25,5 @@ psqlx -tAc "select 1 from pg_database where datname = '$db'" | grep -q 1 || psql
 psqlx -d "$db" -v admin="$login" < "$here/setup.sql"
 
 dotnet build "$here/setup/DbSetup.csproj" -nologo -v q >/dev/null
-exe=$(ls "$root"/005_Expert/bin/Debug/Expert.exe "$root"/005_Expert/bin/Debug/Expert.dll 2>/dev/null | head -1 || true)
+exe=$(ls "$root"/Expert/bin/Debug/Expert.exe "$root"/Expert/bin/Debug/Expert.dll 2>/dev/null | head -1 || true)
 mono "$here/setup/bin/Debug/DbSetup.exe" "Server=127.0.0.1,5432;Database=$db;User Id=$login;password=$pass" "$exe"
