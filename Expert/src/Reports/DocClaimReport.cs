@@ -252,10 +252,13 @@ namespace Expert.Reports
                 // closing braces and a tag may wrap across lines. Spacing variants such as "{{ a
                 // }}" and "{{a}}" fall under the same key and are each replaced on their own.
                 Regex regexp = new Regex(@"{{(.*?)}}", RegexOptions.Singleline);
+                // First, Odd, Primary and Even are all tried, and the HasHeader and HasFooter
+                // checks skip the kinds a section does not define.
+                HeaderFooterType[] headerFooterTypes = new[] { HeaderFooterType.First, HeaderFooterType.Odd, HeaderFooterType.Primary, HeaderFooterType.Even };
                 string allText = document.Text;
                 foreach (DevExpress.XtraRichEdit.API.Native.Section section in document.Sections)
                 {
-                    foreach (HeaderFooterType hft in new[] { HeaderFooterType.First, HeaderFooterType.Odd, HeaderFooterType.Primary, HeaderFooterType.Even })
+                    foreach (HeaderFooterType hft in headerFooterTypes)
                     {
                         if (section.HasHeader(hft))
                         {
@@ -323,9 +326,6 @@ namespace Expert.Reports
                 {
                     throw new Exception($"Неизвестные теги в файле шаблона {file.Filename} #{file.Id}: {string.Join(", ", unknownNumberic)}");
                 }
-                // First, Odd, Primary and Even are all tried, and the HasHeader and HasFooter
-                // checks skip the kinds a section does not define.
-                HeaderFooterType[] headerFooterTypes = new[] { HeaderFooterType.First, HeaderFooterType.Odd, HeaderFooterType.Primary, HeaderFooterType.Even };
                 foreach (string foundTag in foundTags)
                 {
                     ParameterValueModel? parameterValue = parameters.Parameters.FirstOrDefault(f => f.Tag == foundTag);
