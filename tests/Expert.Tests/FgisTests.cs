@@ -3,6 +3,7 @@ using FgisLibV2.Models;
 using FgisLibV2.Models.Bi;
 using FgisLibV2.Models.Protocol;
 using FgisLibV2.Models.Request;
+using FgisLibV2.Models.Request.Address;
 using FgisLibV2.Utils;
 using System.Reflection;
 using Dapper;
@@ -57,6 +58,15 @@ public class FgisTests
             "{\"offset\":0,\"limit\":1,\"attrs\":[{\"name\":\"isUsedForTestReport\",\"operation\":\"=\",\"value\":1}," +
             "{\"name\":\"id\",\"operation\":\"=\",\"value\":1}],\"columns\":[{\"names\":[\"name\"],\"search\":\"\"}]}",
             JsonConvert.SerializeObject(request));
+    }
+
+    [Fact]
+    public async Task FiasHouse_KeepsTheHousesFullName()
+    {
+        // As FgisBiApi asks for the house of an address on the street that holds it.
+        var request = new FiasHouseRequestModel(new List<string> { "9ac2dbd2-7b23-4b8f-9d0b-6c2f1d6a5e11" }) { Limit = 1 };
+        var houses = await new FgisApi("fgis.fsa.gov.ru", null) { Token = WebStandIn.Token }.Addresses.FiasHouseAsync(request);
+        Assert.Equal("дом 5, строение 1", houses.Items.Single().ToFiasHouse().Name);
     }
 
     [Fact]

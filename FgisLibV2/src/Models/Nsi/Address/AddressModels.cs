@@ -142,11 +142,7 @@ namespace FgisLibV2.Models.Nsi.Address
         [Display(Name = "Название")]
         public string? Name { get; set; }
 
-        /// <summary>
-        /// This JSON key is matched exactly as written, so the FullName value is filled only when
-        /// the incoming field carries this name.
-        /// </summary>
-        [JsonProperty("FDM-56112")]
+        [JsonProperty("fullName")]
         [Display(Name = "Полное название")]
         public string? FullName { get; set; }
 
